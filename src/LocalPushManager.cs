@@ -1,0 +1,71 @@
+using UnityEngine;
+using System;
+
+using IgaworksUnityAOS;
+
+public class LocalPushManager : MonoBehaviour {//싱글톤
+    
+	public static LocalPushManager Instance {
+		get { 
+			if(m_Instance == null)
+				m_Instance =  new GameObject ("LocalPushManager").AddComponent<LocalPushManager>();
+
+			return m_Instance; 
+		}
+	}
+
+    private static LocalPushManager m_Instance = null;
+
+    public enum NotificationType{
+        CreateGold = 1,//골드가 다 찾을때
+        OneDay,
+        ThreeDay,
+        Week,
+    }
+
+    void Awake ()
+    {
+        DontDestroyOnLoad(this);
+        
+        m_Instance = this;
+    }
+
+    //로컬 푸시 설정 ALOPS
+    public void InitLocalPush()
+    {
+    }
+
+    //로컬 푸시 등록
+    public void SetNotification (NotificationType type, string title, string text, long time)
+    {
+        if(PlayerPrefs.GetInt("push", 1) == 1)
+        {
+            IgaworksUnityPluginAOS.LiveOps.setNormalClientPushEvent(time, text, (int)type, false);
+            LiveOpsPluginIOS.LiveOpsRegisterLocalPushNotification((int)type, DateTime.Now.AddSeconds(time).ToString("yyyyMMddHHmmss"), text, "OK", "nil", 0, "nil");
+        }
+    }
+
+    //로컬 푸시 지우기
+    public void DeleteNotification(NotificationType type)
+    {
+        IgaworksUnityPluginAOS.LiveOps.cancelClientPushEvent((int)type);
+        LiveOpsPluginIOS.LiveOpsCancelLocalPush((int)type);
+    }
+
+    void OnApplicationPause(bool pauseStatus)
+    {
+        // Application.pause가 true일 때 게임화면(Home)으로 나감
+        if(pauseStatus == true)
+        {   
+            //iGaworks : 로그분석 (Cross Promotion)
+            IgaworksUnityPluginAOS.Common.endSession();
+        }
+        else if(pauseStatus == false)
+        {
+            //iGaworks : 로그분석 (Cross Promotion)
+            IgaworksUnityPluginAOS.Common.startSession();
+
+            IgaworksUnityPluginAOS.LiveOps.resume();
+        }
+    }
+}
