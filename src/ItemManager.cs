@@ -4,6 +4,29 @@ using ChemiJson;
 using GameDataEditor;
 
 public class ItemManager{
+    /// <summary>
+    /// Item kinds, the values of ItemData.m_iType. Quest items do not take inventory space when
+    /// a citizen brings them back from an exploration.
+    /// </summary>
+    public enum ItemType
+    {
+        MATERIAL = 1,
+        CLOTHING = 2,
+        MASK = 3,
+        PET = 4, // robot
+        Quest = 6,
+    }
+
+    /// <summary>
+    /// The item grades that get their own frame (lobby_content_profilebox_rare / _uniq), values of
+    /// ItemData.m_iGrade.
+    /// </summary>
+    public enum Grade
+    {
+        Rare = 2,
+        Unique = 3,
+    }
+
     public class ItemData{
         public int m_iId;
         public int m_iType; //1:재료 , 2:옷, 3:마스크, 4:로봇

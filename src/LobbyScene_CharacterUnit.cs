@@ -78,6 +78,7 @@ public class LobbyScene_CharacterUnit : MonoBehaviour
         ElevatorNormalWait,
         ElevatorMove,
         ElevatorEntry,
+        Undefined,
     }
 
     /// <summary>

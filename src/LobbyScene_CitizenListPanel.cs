@@ -250,7 +250,7 @@ public class LobbyScene_CitizenListPanel : MonoBehaviour
                         // Only citizens in a room whose m_iType is 5 are skipped; citizens in any
                         // other room stay eligible.
                         RoomManager.RoomFloorData roomfloorData = RoomManager.GetInst().GetIsCharacterFloorData(tempOwn.m_iId);
-                        RoomManager.Room roomData = RoomManager.GetInst().GetRoomData(roomfloorData.m_iShelterRoomId);
+                        RoomManager.RoomsData roomData = RoomManager.GetInst().GetRoomData(roomfloorData.m_iShelterRoomId);
 
                         if (roomData.m_iType == 5)
                         {
@@ -295,7 +295,7 @@ public class LobbyScene_CitizenListPanel : MonoBehaviour
                     if(RoomManager.GetInst().GetIsCharacterFloorData(tempOwn.m_iId) != null)
                     {
                         RoomManager.RoomFloorData roomfloorData = RoomManager.GetInst().GetIsCharacterFloorData(tempOwn.m_iId);
-                        RoomManager.Room roomData = RoomManager.GetInst().GetRoomData(roomfloorData.m_iShelterRoomId);
+                        RoomManager.RoomsData roomData = RoomManager.GetInst().GetRoomData(roomfloorData.m_iShelterRoomId);
 
                         if (roomData.m_iType == 5)
                         {

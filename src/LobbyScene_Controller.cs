@@ -3113,7 +3113,7 @@ public class LobbyScene_Controller : MonoBehaviour {
     m_pFeedBackPanel.OpenOkPanel(str, state);
   }
 
-  public void OpenOkCancelPanel(string str, UI_OkCancel.State state, bool isImg, JsonObjectCollection jsonData = null)
+  public void OpenOkCancelPanel(string str, UI_OkCancel.State state, bool isImg = true, JsonObjectCollection jsonData = null)
   {
     m_pFeedBackPanel.gameObject.SetActive(true);
     m_pFeedBackPanel.OpenOkCancelPanel(str, state, isImg, jsonData);

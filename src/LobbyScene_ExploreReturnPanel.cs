@@ -99,7 +99,7 @@ public class LobbyScene_ExploreReturnPanel : MonoBehaviour {
         // 가이드 스탭 1 : 수거하기 를 선택했다면
         m_pLobbyScene.GuideFocusOff(transform.Find("ReturnBtn"));
 
-        if(TutorialManager.Instance.isEnable == false && PlayerPrefs.GetInt("ExploreReturn", 0) == 0 && PlayerPrefs.GetInt("GuideStep", 1) == (int)GuideManager.GuideFocus.ExploreOK)
+        if(TutorialManager.Instance.isEnable == false && PlayerPrefs.GetInt("ExploreReturn", 0) == 0 && PlayerPrefs.GetInt("GuideStep", 1) == (int)GuideManager.LobbySceneStep.ExploreReturn)
         {
             // 수거하기 버튼 포커스
             m_pLobbyScene.GuideFocusOn(transform.Find("ReturnBtn"), true);

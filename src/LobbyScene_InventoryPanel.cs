@@ -91,10 +91,10 @@ public class LobbyScene_InventoryPanel : MonoBehaviour {
 				tempItemList.Add(InventoryManager.GetInst().m_lItemInventory[i]);
 			}
 		}
-		else if(m_pCurrentToggle.GetComponent<LobbyScene_ItemListShow>().m_eShowType == LobbyScene_ItemListShow.ShowType.Plus) {
+		else if(m_pCurrentToggle.GetComponent<LobbyScene_ItemListShow>().m_eShowType == LobbyScene_ItemListShow.ShowType.Material) {
 			for(int i = 0; i < InventoryManager.GetInst().m_lItemInventory.Count; i++) {
 				ItemManager.ItemData 						itemData = ItemManager.GetInst().GetItemData(InventoryManager.GetInst().m_lItemInventory[i].m_iId);
-				if(itemData.m_iType == (int)ItemManager.Type.Plus) {
+				if(itemData.m_iType == (int)ItemManager.ItemType.MATERIAL) {
 					tempItemList.Add(InventoryManager.GetInst().m_lItemInventory[i]);
 				}
 			}
@@ -102,7 +102,7 @@ public class LobbyScene_InventoryPanel : MonoBehaviour {
 		else if(m_pCurrentToggle.GetComponent<LobbyScene_ItemListShow>().m_eShowType == LobbyScene_ItemListShow.ShowType.Suit) {
 			for(int i = 0; i < InventoryManager.GetInst().m_lItemInventory.Count; i++) {
 				ItemManager.ItemData 						itemData = ItemManager.GetInst().GetItemData(InventoryManager.GetInst().m_lItemInventory[i].m_iId);
-				if(itemData.m_iType == (int)ItemManager.Type.Suit) {
+				if(itemData.m_iType == (int)ItemManager.ItemType.CLOTHING) {
 					tempItemList.Add(InventoryManager.GetInst().m_lItemInventory[i]);
 				}
 			}
@@ -110,7 +110,7 @@ public class LobbyScene_InventoryPanel : MonoBehaviour {
 		else if(m_pCurrentToggle.GetComponent<LobbyScene_ItemListShow>().m_eShowType == LobbyScene_ItemListShow.ShowType.Mask) {
 			for(int i = 0; i < InventoryManager.GetInst().m_lItemInventory.Count; i++) {
 				ItemManager.ItemData 						itemData = ItemManager.GetInst().GetItemData(InventoryManager.GetInst().m_lItemInventory[i].m_iId);
-				if(itemData.m_iType == (int)ItemManager.Type.Mask) {
+				if(itemData.m_iType == (int)ItemManager.ItemType.MASK) {
 					tempItemList.Add(InventoryManager.GetInst().m_lItemInventory[i]);
 				}
 			}
@@ -118,7 +118,7 @@ public class LobbyScene_InventoryPanel : MonoBehaviour {
 		else if(m_pCurrentToggle.GetComponent<LobbyScene_ItemListShow>().m_eShowType == LobbyScene_ItemListShow.ShowType.Bot) {
 			for(int i = 0; i < InventoryManager.GetInst().m_lItemInventory.Count; i++) {
 				ItemManager.ItemData 						itemData = ItemManager.GetInst().GetItemData(InventoryManager.GetInst().m_lItemInventory[i].m_iId);
-				if(itemData.m_iType == (int)ItemManager.Type.DefenceBot) {
+				if(itemData.m_iType == (int)ItemManager.ItemType.PET) {
 					tempItemList.Add(InventoryManager.GetInst().m_lItemInventory[i]);
 				}
 			}

@@ -19,19 +19,19 @@ public class LobbyScene_ItemRecipeGetPanel : MonoBehaviour {
 			transform.Find("ItemImg").GetComponent<UISprite>().spriteName = "lobby_content_profilebox_uniq";
 		}
 
-		if(itemData.m_iType == (int)ItemManager.Type.Plus) {
+		if(itemData.m_iType == (int)ItemManager.ItemType.MATERIAL) {
 			transform.Find("ItemImg/Img").GetComponent<UISprite>().atlas = m_pLobbyScene.m_pItemAtlas;
 			transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "item_" + itemData.m_strResName;
 		}
 		else {
 			transform.Find("ItemImg/Img").GetComponent<UISprite>().atlas = m_pLobbyScene.m_pInvenAtlas;
-			if(itemData.m_iType == (int)ItemManager.Type.Suit) {
+			if(itemData.m_iType == (int)ItemManager.ItemType.CLOTHING) {
 				transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "inven_" + itemData.m_strResName;
 			}
-			else if(itemData.m_iType == (int)ItemManager.Type.Mask) {
+			else if(itemData.m_iType == (int)ItemManager.ItemType.MASK) {
 				transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "inven_mask_" + itemData.m_strResName;
 			}
-			else if(itemData.m_iType == (int)ItemManager.Type.DefenceBot) {
+			else if(itemData.m_iType == (int)ItemManager.ItemType.PET) {
 				transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "inven_pet_" + itemData.m_strResName;
 			}
 		}
@@ -41,7 +41,7 @@ public class LobbyScene_ItemRecipeGetPanel : MonoBehaviour {
 		string					rightAbilityText = string.Empty;
 
 
-		if(itemData.m_iType == (int)ItemManager.Type.Suit) {
+		if(itemData.m_iType == (int)ItemManager.ItemType.CLOTHING) {
 			ItemManager.ItemSuitData	itemSuitData = ItemManager.GetInst().GetSuitItemDataByItemId(itemData.m_iId);
 			if(itemSuitData.m_iCon != 0) {
 				leftAbilityText += "Con\n";
@@ -73,7 +73,7 @@ public class LobbyScene_ItemRecipeGetPanel : MonoBehaviour {
 				rightAbilityText += ": " + itemSuitData.m_iPlusRp + "\n";
 			}
 		}
-		else if(itemData.m_iType == (int)ItemManager.Type.Mask) {
+		else if(itemData.m_iType == (int)ItemManager.ItemType.MASK) {
 			ItemManager.ItemMaskData	itemMaskData = ItemManager.GetInst().GetMaskItemDataByItemId(itemData.m_iId);
 			if(itemMaskData.m_iCon != 0) {
 				leftAbilityText += "Con\n";
@@ -105,7 +105,7 @@ public class LobbyScene_ItemRecipeGetPanel : MonoBehaviour {
 				rightAbilityText += ": " + itemMaskData.m_iPlusRp + "\n";
 			}
 		}
-		else if(itemData.m_iType == (int)ItemManager.Type.DefenceBot) {
+		else if(itemData.m_iType == (int)ItemManager.ItemType.PET) {
 			ItemManager.ItemBotData		itemBotData = ItemManager.GetInst().GetBotItemDataByItemId(itemData.m_iId);
 			if(itemBotData.m_iAttackDamage != 0) {
 				leftAbilityText += LanguageManager.GetInst().GetText("ATTACK_DAMAGE") + "\n";

@@ -64,7 +64,7 @@ public class LobbyScene_MarketPackageContent : MonoBehaviour
 			else if(rewardDataList[i].m_eType == RewardManager.Type.Item)
 			{
 				string strName = LanguageManager.GetInst().GetText("ITEM_" + rewardDataList[i].m_iRefId);
-				if(ItemManager.GetInst().GetItemData(rewardDataList[i].m_iRefId).m_iType == (int)ItemManager.Type.Item_Bot)
+				if(ItemManager.GetInst().GetItemData(rewardDataList[i].m_iRefId).m_iType == (int)ItemManager.ItemType.PET)
 				{
 					strName = strName + " " + LanguageManager.GetInst().GetText("BOT");
 				}

@@ -166,7 +166,7 @@ public class LobbyScene_MutationListContent : UIReuseScrollViewCell
         transform.Find("CitizenImg").Find("Mask").gameObject.SetActive(false);
         for(int i=0; i<m_pCellData.m_pCharacterOwn.m_lEquipItem.Count; i++)
         {
-            if(ItemManager.GetInst().GetItemData(m_pCellData.m_pCharacterOwn.m_lEquipItem[i].m_iId).m_iType == (int)ItemManager.ItemType.Suit)
+            if(ItemManager.GetInst().GetItemData(m_pCellData.m_pCharacterOwn.m_lEquipItem[i].m_iId).m_iType == (int)ItemManager.ItemType.CLOTHING)
             {
                 transform.Find("CitizenImg").Find("Suit").gameObject.SetActive(true);
 
@@ -181,7 +181,7 @@ public class LobbyScene_MutationListContent : UIReuseScrollViewCell
                     transform.Find("CitizenImg").Find("Suit").GetComponent<UISprite>().spriteName = "thumbnail_" + ItemManager.GetInst().GetItemData(m_pCellData.m_pCharacterOwn.m_lEquipItem[i].m_iId).m_strResName;
                 }
             }
-            else if(ItemManager.GetInst().GetItemData(m_pCellData.m_pCharacterOwn.m_lEquipItem[i].m_iId).m_iType == (int)ItemManager.ItemType.Mask)
+            else if(ItemManager.GetInst().GetItemData(m_pCellData.m_pCharacterOwn.m_lEquipItem[i].m_iId).m_iType == (int)ItemManager.ItemType.MASK)
             {
                 transform.Find("CitizenImg").Find("Mask").gameObject.SetActive(true);
                 transform.Find("CitizenImg").Find("Mask").GetComponent<UISprite>().spriteName = "thumbnail_mu_mask_" + ItemManager.GetInst().GetItemData(m_pCellData.m_pCharacterOwn.m_lEquipItem[i].m_iId).m_strResName;
@@ -370,7 +370,7 @@ public class LobbyScene_MutationListContent : UIReuseScrollViewCell
             RoomManager.RoomFloorData _pFloorData = RoomManager.GetInst().m_lRoomFloorData[i];
             if(!_pFloorData.m_isLock)
             {
-                if(RoomManager.GetInst().GetRoomData(_pFloorData.m_iShelterRoomId).m_iType == (int)RoomManager.RoomType.Shelter)
+                if(RoomManager.GetInst().GetRoomData(_pFloorData.m_iShelterRoomId).m_iType == RoomManager.ROOM_TYPE.BASIC)
                 {
                     RoomManager.RoomLevelData _pLevelData = RoomManager.GetInst().GetRoomNowLevelData(_pFloorData);
 
@@ -419,7 +419,7 @@ public class LobbyScene_MutationListContent : UIReuseScrollViewCell
             {
                 if(!RoomManager.GetInst().m_lRoomFloorData[i].m_isLock)
                 {
-                    if(RoomManager.GetInst().GetRoomData(RoomManager.GetInst().m_lRoomFloorData[i].m_iShelterRoomId).m_iType == (int)RoomManager.RoomType.Shelter)
+                    if(RoomManager.GetInst().GetRoomData(RoomManager.GetInst().m_lRoomFloorData[i].m_iShelterRoomId).m_iType == RoomManager.ROOM_TYPE.BASIC)
                     {
                         _isHasShelter = true;
                         break;

@@ -61,7 +61,7 @@ public class LobbyScene_MutationWaitListContent : MonoBehaviour
         // between sexes take the "_w" suffix.
         for(int i=0; i<m_pCharacterOwn.m_lEquipItem.Count; i++)
         {
-            if(ItemManager.GetInst().GetItemData(m_pCharacterOwn.m_lEquipItem[i].m_iId).m_iType == (int)ItemManager.ItemType.Suit)
+            if(ItemManager.GetInst().GetItemData(m_pCharacterOwn.m_lEquipItem[i].m_iId).m_iType == (int)ItemManager.ItemType.CLOTHING)
             {
                 transform.Find("CitizenImg").Find("Suit").gameObject.SetActive(true);
 
@@ -74,7 +74,7 @@ public class LobbyScene_MutationWaitListContent : MonoBehaviour
                     transform.Find("CitizenImg").Find("Suit").GetComponent<UISprite>().spriteName = "thumbnail_" + ItemManager.GetInst().GetItemData(m_pCharacterOwn.m_lEquipItem[i].m_iId).m_strResName;
                 }
             }
-            else if(ItemManager.GetInst().GetItemData(m_pCharacterOwn.m_lEquipItem[i].m_iId).m_iType == (int)ItemManager.ItemType.Mask)
+            else if(ItemManager.GetInst().GetItemData(m_pCharacterOwn.m_lEquipItem[i].m_iId).m_iType == (int)ItemManager.ItemType.MASK)
             {
                 transform.Find("CitizenImg").Find("Mask").gameObject.SetActive(true);
                 transform.Find("CitizenImg").Find("Mask").GetComponent<UISprite>().spriteName = "thumbnail_mu_mask_" + ItemManager.GetInst().GetItemData(m_pCharacterOwn.m_lEquipItem[i].m_iId).m_strResName;

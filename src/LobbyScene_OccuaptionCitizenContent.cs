@@ -101,7 +101,7 @@ public class LobbyScene_OccuaptionCitizenContent : MonoBehaviour
         transform.Find( "CitizenImg" ).Find( "Mask" ).gameObject.SetActive( false );
         for ( int i = 0; i < m_pCharacterOwn.m_lEquipItem.Count; ++i )
         {
-            if ( ItemManager.GetInst().GetItemData( m_pCharacterOwn.m_lEquipItem[i].m_iId ).m_iType == (int)EItemType.Suit )
+            if ( ItemManager.GetInst().GetItemData( m_pCharacterOwn.m_lEquipItem[i].m_iId ).m_iType == (int)ItemManager.ItemType.CLOTHING )
             {
                 transform.Find( "CitizenImg/Suit" ).gameObject.SetActive( true );
                 // A sex-shared suit has one sprite for both sexes, so the suffix is skipped.
@@ -116,7 +116,7 @@ public class LobbyScene_OccuaptionCitizenContent : MonoBehaviour
                         "thumbnail_" + ItemManager.GetInst().GetItemData( m_pCharacterOwn.m_lEquipItem[i].m_iId ).m_strResName;
                 }
             }
-            else if ( ItemManager.GetInst().GetItemData( m_pCharacterOwn.m_lEquipItem[i].m_iId ).m_iType == (int)EItemType.Mask )
+            else if ( ItemManager.GetInst().GetItemData( m_pCharacterOwn.m_lEquipItem[i].m_iId ).m_iType == (int)ItemManager.ItemType.MASK )
             {
                 transform.Find( "CitizenImg/Mask" ).gameObject.SetActive( true );
                 transform.Find( "CitizenImg/Mask" ).GetComponent<UISprite>().spriteName =

@@ -28,11 +28,11 @@ public class LobbyScene_ProductItemResultPanel : MonoBehaviour
         // The default frame is set first so a reused panel does not keep a rare or unique frame
         // from an earlier item; any other grade keeps this default.
         transform.Find("ItemImg").GetComponent<UISprite>().spriteName = "lobby_content_profilebox";
-        if(id.m_iGrade == (int)enm_item_grade.RARE)
+        if(id.m_iGrade == (int)ItemManager.Grade.Rare)
         {
             transform.Find("ItemImg").GetComponent<UISprite>().spriteName = "lobby_content_profilebox_rare";
         }
-        else if(id.m_iGrade == (int)enm_item_grade.UNIQ)
+        else if(id.m_iGrade == (int)ItemManager.Grade.Unique)
         {
             transform.Find("ItemImg").GetComponent<UISprite>().spriteName = "lobby_content_profilebox_uniq";
         }
@@ -40,7 +40,7 @@ public class LobbyScene_ProductItemResultPanel : MonoBehaviour
         // Plain items take their icon from the item atlas; every other type uses the inventory
         // atlas with a type-specific prefix, e.g. a mask with resource name "x" becomes
         // "inven_mask_x".
-        if (id.m_iType == (int)enm_item_type.ITEM)
+        if (id.m_iType == (int)ItemManager.ItemType.MATERIAL)
         {
             transform.Find("ItemImg/Img").GetComponent<UISprite>().atlas = m_pLobbyScene.m_pItemAtlas;
             transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "item_" + id.m_strResName;
@@ -48,15 +48,15 @@ public class LobbyScene_ProductItemResultPanel : MonoBehaviour
         else
         {
             transform.Find("ItemImg/Img").GetComponent<UISprite>().atlas = m_pLobbyScene.m_pInvenAtlas;
-            if(id.m_iType == (int)enm_item_type.CLOTHES)
+            if(id.m_iType == (int)ItemManager.ItemType.CLOTHING)
             {
                 transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "inven_" + id.m_strResName;
             }
-            else if(id.m_iType == (int)enm_item_type.MASK)
+            else if(id.m_iType == (int)ItemManager.ItemType.MASK)
             {
                 transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "inven_mask_" + id.m_strResName;
             }
-            else if(id.m_iType == (int)enm_item_type.PET)
+            else if(id.m_iType == (int)ItemManager.ItemType.PET)
             {
                 transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "inven_pet_" + id.m_strResName;
             }
@@ -68,7 +68,7 @@ public class LobbyScene_ProductItemResultPanel : MonoBehaviour
         // stat branch leave both empty.
         string abilityName = string.Empty;
         string abilityValue = string.Empty;
-        if(id.m_iType == (int)enm_item_type.CLOTHES)
+        if(id.m_iType == (int)ItemManager.ItemType.CLOTHING)
         {
             ItemManager.ItemSuitData itemSuitData = ItemManager.GetInst().GetSuitItemDataByItemId(id.m_iId);
             if(itemSuitData.m_iCon != 0)
@@ -102,7 +102,7 @@ public class LobbyScene_ProductItemResultPanel : MonoBehaviour
                 abilityValue += ": " + itemSuitData.m_iPlusRp + "\n";
             }
         }
-        else if(id.m_iType == (int)enm_item_type.MASK)
+        else if(id.m_iType == (int)ItemManager.ItemType.MASK)
         {
             ItemManager.ItemMaskData itemMaskData = ItemManager.GetInst().GetMaskItemDataByItemId(id.m_iId);
             if(itemMaskData.m_iCon != 0)
@@ -136,7 +136,7 @@ public class LobbyScene_ProductItemResultPanel : MonoBehaviour
                 abilityValue += ": " + itemMaskData.m_iPlusRp + "\n";
             }
         }
-        else if (id.m_iType == (int)enm_item_type.PET)
+        else if (id.m_iType == (int)ItemManager.ItemType.PET)
         {
             // Pet stats use localized labels instead of fixed English names, and the float stats
             // are skipped only when exactly zero.

@@ -664,7 +664,7 @@ public class LobbyScene_RewardResultPanel : MonoBehaviour
                 // Materials use the item atlas with the item_ prefix. Suits, masks and bots use
                 // the inventory atlas with the inven_, inven_mask_ or inven_pet_ prefix
                 // respectively.
-                if( itemData.m_iType == (int)ItemManager.Type.MATERIAL )
+                if( itemData.m_iType == (int)ItemManager.ItemType.MATERIAL )
                 {
                     m_pRewardContent.transform.Find("Item/Img").GetComponent<UISprite>().atlas = m_pItemAtlas;
                 }
@@ -673,12 +673,12 @@ public class LobbyScene_RewardResultPanel : MonoBehaviour
                     m_pRewardContent.transform.Find("Item/Img").GetComponent<UISprite>().atlas = m_pInvenAtlas;
                 }
                 
-                if( itemData.m_iType == (int)ItemManager.Type.MATERIAL )
+                if( itemData.m_iType == (int)ItemManager.ItemType.MATERIAL )
                 {
                 	m_pRewardContent.transform.Find("Item/Img").GetComponent<UISprite>().spriteName = "item_" + itemData.m_strResName;
                 	m_pRewardContent.transform.Find("RewardTypeName").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("MATERIAL");
                 }
-                else if( itemData.m_iType == (int)ItemManager.Type.SUIT )
+                else if( itemData.m_iType == (int)ItemManager.ItemType.CLOTHING )
                 {
                 	m_pRewardContent.transform.Find("Item/Img").GetComponent<UISprite>().spriteName = "inven_" + itemData.m_strResName;
                     m_pRewardContent.transform.Find("RewardTypeName").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("SUIT");
@@ -718,7 +718,7 @@ public class LobbyScene_RewardResultPanel : MonoBehaviour
                         itemValue += ": " + itemSuitData.m_iPlusRp + "\n";
                     }
                 }
-                else if( itemData.m_iType == (int)ItemManager.Type.MASK )
+                else if( itemData.m_iType == (int)ItemManager.ItemType.MASK )
                 {
                 	m_pRewardContent.transform.Find("Item/Img").GetComponent<UISprite>().spriteName = "inven_mask_" + itemData.m_strResName;
                     m_pRewardContent.transform.Find("RewardTypeName").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("MASK");
@@ -757,7 +757,7 @@ public class LobbyScene_RewardResultPanel : MonoBehaviour
                         itemValue += ": " + itemMaskData.m_iPlusRp + "\n";
                     }
                 }
-                else if( itemData.m_iType == (int)ItemManager.Type.BOT )
+                else if( itemData.m_iType == (int)ItemManager.ItemType.PET )
                 {
                 	m_pRewardContent.transform.Find("Item/Img").GetComponent<UISprite>().spriteName = "inven_pet_" + itemData.m_strResName;
                     m_pRewardContent.transform.Find("RewardTypeName").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("BOT");

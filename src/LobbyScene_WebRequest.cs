@@ -158,7 +158,7 @@ public class LobbyScene_WebRequest : MonoBehaviour
             int _iId = (int)itemInfo[0];
             int _iReminder = (int)itemInfo[1];
             ItemManager.ItemData _pData = ItemManager.GetInst().GetItemData( _iId );
-            ItemManager.ItemGradeData _pGradeData = ItemManager.GetInst().GetItemGrade( _pData.m_iType, _pData.m_iGrade, _pData.m_iGradeLevel );
+            ItemManager.ItemGrade _pGradeData = ItemManager.GetInst().GetItemGrade( _pData.m_iType, _pData.m_iGrade, _pData.m_iGradeLevel );
             _iSellGold += _pGradeData.m_iSellGold * _iReminder;
         }
 
@@ -179,7 +179,7 @@ public class LobbyScene_WebRequest : MonoBehaviour
             int _iId = (int)itemInfo[0];
             int _iReminder = (int)itemInfo[1];
             ItemManager.ItemData _pData = ItemManager.GetInst().GetItemData( _iId );
-            ItemManager.ItemGradeData _pGradeData = ItemManager.GetInst().GetItemGrade( _pData.m_iType, _pData.m_iGrade, _pData.m_iGradeLevel );
+            ItemManager.ItemGrade _pGradeData = ItemManager.GetInst().GetItemGrade( _pData.m_iType, _pData.m_iGrade, _pData.m_iGradeLevel );
             _iSellGold += _pGradeData.m_iSellGold * _iReminder;
         }
 

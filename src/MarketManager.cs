@@ -5,6 +5,25 @@ using GameDataEditor;
 using IgaworksUnityAOS;
 
 public class MarketManager {//싱글톤
+    /// <summary>
+    /// How a sale is limited in time (MarketSaleData.m_iTimeType): Cnt only by buy count, All
+    /// until m_iTimeValue, Day again m_iTimeValue seconds after the last refresh.
+    /// </summary>
+    public enum TimeType
+    {
+        Cnt = 1,
+        All = 2,
+        Day = 3,
+    }
+
+    /// <summary>
+    /// How a sale is paid (MarketSaleData.m_iBuyType); 2 is ruby and 3 gold.
+    /// </summary>
+    public enum BuyType
+    {
+        InApp = 1,
+    }
+
     public class MarketSaleData{
         public int m_iId; //상품 id
         public int m_iGrade; //등장 등급

@@ -15,6 +15,18 @@ public class PlayerManager//플레이어 정보(재화수 등)를 가지고 있�
 
     private static PlayerManager m_pInst;
 
+    /// <summary>
+    /// Citizen abilities, the values of RoomManager.RoomsData.m_iRelationAbilityType, as ints since
+    /// callers compare that field directly.
+    /// </summary>
+    public static class ABILITY_TYPE
+    {
+        public const int CON = 1;
+        public const int DEX = 2;
+        public const int STR = 3;
+        public const int LUCK = 4;
+    }
+
     //싱글톤으로 생성
     public PlayerManager()
     {

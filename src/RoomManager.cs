@@ -44,6 +44,17 @@ public class RoomManager
     /// </summary>
     public List<CreateGoldData> m_lCreateGoldDataList;
     
+    /// <summary>
+    /// Room kinds, the values of RoomsData.m_iType, as ints since callers compare m_iType directly.
+    /// </summary>
+    public static class ROOM_TYPE
+    {
+        public const int BASIC = 1;      // living quarters
+        public const int FACILITIES = 2; // production
+        public const int BUNKER = 4;     // bunker gate
+        public const int WORKSHOP = 5;   // workshop
+    }
+
     public class RoomsData
     {
         public int m_iId;

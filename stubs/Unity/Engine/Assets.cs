@@ -77,12 +77,24 @@ namespace UnityEngine
             if (o != null) s_dLoaded[path] = o;
             return o;
         }
+        /// <summary>A table, a prefab or its component, or for any other asset type a blank placeholder of that type.</summary>
         public static T Load<T>(string path) where T : Object
         {
-            Object o = Load(path);
-            if (o is T) return (T)o;
-            GameObject go = o as GameObject;
-            return go != null && typeof(Component).IsAssignableFrom(typeof(T)) ? (T)(Object)go.GetComponent(typeof(T)) : null;
+            if (typeof(T) == typeof(GameObject) || typeof(T) == typeof(TextAsset) || typeof(T) == typeof(Object)) return Load(path) as T;
+            if (typeof(Component).IsAssignableFrom(typeof(T)))
+            {
+                GameObject go = Load(path) as GameObject;
+                return go != null ? (T)(Object)go.GetComponent(typeof(T)) : null;
+            }
+            Object o;
+            string key = typeof(T).Name + ":" + path;
+            if (!s_dLoaded.TryGetValue(key, out o))
+            {
+                o = (Object)Activator.CreateInstance(typeof(T), true);
+                o.name = path.Substring(path.LastIndexOf('/') + 1);
+                s_dLoaded[key] = o;
+            }
+            return (T)o;
         }
         public static Object[] LoadAll(string path)
         {

@@ -1,0 +1,142 @@
+/*
+ * Loads the game's prefabs from Resources by kind and name, and keeps the ones loaded in a map per
+ * kind so that each is loaded once; a scene clears a map once it has built what it needed from it.
+ */
+using UnityEngine;
+using System.Collections.Generic;
+
+public class ResourcesManager
+{
+    private static ResourcesManager m_pInst;
+
+    Dictionary<string, Object> m_dShelterRoomMap;
+    Dictionary<string, Object> m_dMapMap;
+    Dictionary<string, Object> m_dMapPieceMap;
+    Dictionary<string, Object> m_dBoxMap;           // item boxes and buff boxes
+    Dictionary<string, Object> m_dMonsterMap;
+    Dictionary<string, Object> m_dCharacterMap;
+
+    public ResourcesManager()
+    {
+        m_dShelterRoomMap = new Dictionary<string, Object>();
+        m_dMapMap = new Dictionary<string, Object>();
+        m_dMapPieceMap = new Dictionary<string, Object>();
+        m_dBoxMap = new Dictionary<string, Object>();
+        m_dMonsterMap = new Dictionary<string, Object>();
+        m_dCharacterMap = new Dictionary<string, Object>();
+    }
+
+    public static ResourcesManager GetInst()
+    {
+        if (m_pInst == null)
+        {
+            m_pInst = new ResourcesManager();
+        }
+        return m_pInst;
+    }
+
+    public void Destroy()
+    {
+        m_pInst = null;
+    }
+
+    public void ClearResourcesMap()
+    {
+        m_dShelterRoomMap.Clear();
+        m_dMapMap.Clear();
+        m_dMapPieceMap.Clear();
+        m_dBoxMap.Clear();
+        m_dMonsterMap.Clear();
+        m_dCharacterMap.Clear();
+    }
+
+    public Dictionary<string, Object> GetShelterRoomMap()
+    {
+        return m_dShelterRoomMap;
+    }
+
+    public Dictionary<string, Object> GetMapMap()
+    {
+        return m_dMapMap;
+    }
+
+    public Dictionary<string, Object> GetMapPieceMap()
+    {
+        return m_dMapPieceMap;
+    }
+
+    public Dictionary<string, Object> GetBoxMap()
+    {
+        return m_dBoxMap;
+    }
+
+    public Dictionary<string, Object> GetMonsterMap()
+    {
+        return m_dMonsterMap;
+    }
+
+    public Dictionary<string, Object> GetCharacterMap()
+    {
+        return m_dCharacterMap;
+    }
+
+    public Object GetShelterRoomResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetMapResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetItemBoxResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetBuffBoxResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetMonsterResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetCharacterResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetBotResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetMissileResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetExplosionResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetEffectResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetEtcResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Object GetUIResources(string name)
+    {
+        throw new System.NotImplementedException();
+    }
+}

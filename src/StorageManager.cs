@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using ChemiJson;
+
+/// <summary>The player's storage (mail box): the messages and rewards waiting to be taken.</summary>
+public class StorageManager{
+    public class StorageData{
+        public int m_iId;
+        public int m_iStorageType; //1,2:메시지, 3:PvP 결과, 4:일일 보상
+        public string m_strMemo;
+        public string m_strSendUserName;
+        public JsonObjectCollection m_jRef;
+        public JsonObjectCollection m_jReward; // 보상, 없으면 null
+    }
+
+    private static StorageManager m_pInst;
+
+    public List<StorageData> m_lStorageDataList;
+    public List<int> m_lDeleteStorageIdList; // 지울 보관함 id
+    public int m_iNowStorageCount;
+    public int m_iOldStorageCount;
+
+    public StorageManager()
+    {
+        this.m_lStorageDataList = new List<StorageData>();
+        this.m_lDeleteStorageIdList = new List<int>();
+    }
+
+    public static StorageManager GetInst()
+    {
+        if(m_pInst == null) m_pInst = new StorageManager();
+        return m_pInst;
+    }
+
+    public void Destroy()
+    {
+        m_pInst = null;
+    }
+}
