@@ -78,24 +78,61 @@ public class CharacterManager{
             m_iExp = exp;
         }
 
+        // The abilities with the bonuses of the equipped suit and mask.
         public int GetCon()
         {
-            throw new System.NotImplementedException();
+            int con = m_iCon;
+            if(GetEquipItemData(2) != null)
+            {
+                con += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData(2).m_iId).m_iCon;
+            }
+            if(GetEquipItemData(3) != null)
+            {
+                con += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData(3).m_iId).m_iCon;
+            }
+            return con;
         }
 
         public int GetDex()
         {
-            throw new System.NotImplementedException();
+            int dex = m_iDex;
+            if(GetEquipItemData(2) != null)
+            {
+                dex += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData(2).m_iId).m_iDex;
+            }
+            if(GetEquipItemData(3) != null)
+            {
+                dex += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData(3).m_iId).m_iDex;
+            }
+            return dex;
         }
 
         public int GetStr()
         {
-            throw new System.NotImplementedException();
+            int str = m_iStr;
+            if(GetEquipItemData(2) != null)
+            {
+                str += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData(2).m_iId).m_iStr;
+            }
+            if(GetEquipItemData(3) != null)
+            {
+                str += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData(3).m_iId).m_iStr;
+            }
+            return str;
         }
 
         public int GetLuck()
         {
-            throw new System.NotImplementedException();
+            int luck = m_iLuck;
+            if(GetEquipItemData(2) != null)
+            {
+                luck += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData(2).m_iId).m_iLuck;
+            }
+            if(GetEquipItemData(3) != null)
+            {
+                luck += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData(3).m_iId).m_iLuck;
+            }
+            return luck;
         }
 
         /// <summary>The data of the equipped item of that item type (2:옷, 3:마스크, 4:로봇), or null.</summary>
@@ -134,9 +171,27 @@ public class CharacterManager{
             m_lHaveItem.Add(addItem);
         }
 
+        /// <summary>Counts one step of the character's desire of that type; when the count reaches
+        /// the desire's desireRef, the desire is met and goes away.</summary>
         public void IncreaseDesireCondition(DesireType type)
         {
-            throw new System.NotImplementedException();
+            if(m_iDesireId == 0)
+            {
+                return;
+            }
+
+            HappinessDesire desire = CharacterManager.GetInst().GetDesire(m_iDesireId);
+            if(desire.m_eDesireType != type)
+            {
+                return;
+            }
+
+            m_iDesireCnt++;
+            if(m_iDesireCnt >= desire.m_iDesireRef)
+            {
+                m_iDesireId = 0;
+                m_iDesireCnt = 0;
+            }
         }
     }
 
@@ -527,206 +582,604 @@ public class CharacterManager{
     /// <summary>A random look and name from the default generation row id.</summary>
     public CharacterBase CreateCharacterBase(int defaultGenId)
     {
-        throw new System.NotImplementedException();
+        CharacterGenData genData = GetDefaultGenData(defaultGenId);
+
+        CharacterBase data = new CharacterBase();
+        data.m_iSexType = genData.m_aSexType[Random.Range(0, genData.m_aSexType.Length)];
+        data.m_iSkinColorId = genData.m_aSkinColor[Random.Range(0, genData.m_aSkinColor.Length)];
+        data.m_iJobId = genData.m_aJobId[Random.Range(0, genData.m_aJobId.Length)];
+
+        // 성별에 맞는 헤어와 얼굴
+        List<int> hairIds = new List<int>();
+        for(int i=0; i<m_lHairDataList.Count; i++)
+        {
+            if(m_lHairDataList[i].m_iSexType == data.m_iSexType)
+            {
+                hairIds.Add(m_lHairDataList[i].m_iId);
+            }
+        }
+        data.m_iHairId = hairIds[Random.Range(0, hairIds.Count)];
+
+        List<int> faceIds = new List<int>();
+        for(int i=0; i<m_lFaceDataList.Count; i++)
+        {
+            if(m_lFaceDataList[i].m_iSexType == data.m_iSexType)
+            {
+                faceIds.Add(m_lFaceDataList[i].m_iId);
+            }
+        }
+        data.m_iFaceId = faceIds[Random.Range(0, faceIds.Count)];
+
+        data.m_strName = m_lFirstNameList[Random.Range(0, m_lFirstNameList.Count)] + " " + m_lLastNameList[Random.Range(0, m_lLastNameList.Count)];
+        return data;
     }
 
     /// <summary>Applies the citizen generation row id (rare type, abilities, equipment) to the character.</summary>
     public void CreateCitizenGen(CharacterOwn characterOwn, int citizenGenId)
     {
-        throw new System.NotImplementedException();
+        CitizenGenData genData = GetCitizenGenData(citizenGenId);
+
+        characterOwn.m_pData.m_iGrade = 2;
+        characterOwn.m_pData.m_iRareType = genData.m_iRareType;
+
+        // 능력치는 [최소, 최대] 범위에서
+        characterOwn.m_iCon = Random.Range(genData.m_aConPotentialRange[0], genData.m_aConPotentialRange[genData.m_aConPotentialRange.Length - 1] + 1);
+        characterOwn.m_iDex = Random.Range(genData.m_aDexPotentialRange[0], genData.m_aDexPotentialRange[genData.m_aDexPotentialRange.Length - 1] + 1);
+        characterOwn.m_iStr = Random.Range(genData.m_aStrPotentialRange[0], genData.m_aStrPotentialRange[genData.m_aStrPotentialRange.Length - 1] + 1);
+        characterOwn.m_iLuck = Random.Range(genData.m_aLuckPotentialRange[0], genData.m_aLuckPotentialRange[genData.m_aLuckPotentialRange.Length - 1] + 1);
+
+        characterOwn.m_lEquipItem = new List<ItemManager.Item>();
+        AddRandomEquipItem(characterOwn.m_lEquipItem, genData.m_aMaskId);
+        AddRandomEquipItem(characterOwn.m_lEquipItem, genData.m_aSuitId);
+        AddRandomEquipItem(characterOwn.m_lEquipItem, genData.m_aBotId);
+    }
+
+    // One of the ids, 0 being none.
+    private void AddRandomEquipItem(List<ItemManager.Item> equipItems, int[] itemIds)
+    {
+        if(itemIds.Length == 0)
+        {
+            return;
+        }
+
+        int itemId = itemIds[Random.Range(0, itemIds.Length)];
+        if(itemId != 0)
+        {
+            ItemManager.Item item = new ItemManager.Item();
+            item.m_iId = itemId;
+            item.m_iCount = 1;
+            equipItems.Add(item);
+        }
     }
 
     /// <summary>A character from one character object of a server answer.</summary>
     public CharacterOwn CreateCharacterOwn(JsonObjectCollection character)
     {
-        throw new System.NotImplementedException();
+        CharacterOwn characterOwn = new CharacterOwn();
+        characterOwn.m_iId = ParseInt(character, "srl");
+
+        characterOwn.m_pData = new CharacterBase();
+        characterOwn.m_pData.m_strName = character["name"].GetValue().ToString();
+        characterOwn.m_pData.m_iGrade = ParseInt(character, "grade");
+        characterOwn.m_pData.m_iRareType = ParseInt(character, "rareType");
+        characterOwn.m_pData.m_iSexType = ParseInt(character, "sexType");
+        characterOwn.m_pData.m_iSkinColorId = ParseInt(character, "skinColorId");
+        characterOwn.m_pData.m_iHairId = ParseInt(character, "hairId");
+        characterOwn.m_pData.m_iFaceId = ParseInt(character, "faceId");
+        characterOwn.m_pData.m_iJobId = ParseInt(character, "jobId");
+        characterOwn.m_pData.m_iStartPollutionLevel = ParseInt(character, "pollutionLevel");
+
+        characterOwn.m_iHp = ParseInt(character, "hp");
+        characterOwn.m_iRp = ParseInt(character, "rp");
+        characterOwn.m_iExp = ParseInt(character, "exp");
+        characterOwn.m_iCon = ParseInt(character, "con");
+        characterOwn.m_iDex = ParseInt(character, "dex");
+        characterOwn.m_iStr = ParseInt(character, "str");
+        characterOwn.m_iLuck = ParseInt(character, "luck");
+        characterOwn.m_lEquipItem = CreateEquipItems(character);
+
+        characterOwn.m_iNamedId = ParseInt(character, "namedId");
+        characterOwn.m_iDesireId = ParseInt(character, "desireId");
+        characterOwn.m_iDesireCnt = ParseInt(character, "desireCnt");
+        characterOwn.m_iCureCount = ParseInt(character, "cureCnt");
+        return characterOwn;
+    }
+
+    // The equipped items of a character object: itemSuitId, itemMaskId, itemBotId (0: none).
+    private List<ItemManager.Item> CreateEquipItems(JsonObjectCollection character)
+    {
+        List<ItemManager.Item> equipItems = new List<ItemManager.Item>();
+        string[] keys = { "itemSuitId", "itemMaskId", "itemBotId" };
+        for(int i=0; i<keys.Length; i++)
+        {
+            if(ParseInt(character, keys[i]) != 0)
+            {
+                ItemManager.Item item = new ItemManager.Item();
+                item.m_iId = ParseInt(character, keys[i]);
+                item.m_iCount = 1;
+                equipItems.Add(item);
+            }
+        }
+        return equipItems;
+    }
+
+    private static int ParseInt(JsonObjectCollection json, string key)
+    {
+        return int.Parse(json[key].GetValue().ToString());
     }
 
     public TempCharacterOwn CreateTempCharacterOwn(int defaultGenId)
     {
-        throw new System.NotImplementedException();
+        TempCharacterOwn tempCharacterOwn = new TempCharacterOwn();
+        tempCharacterOwn.m_pData = CreateCharacterBase(defaultGenId);
+        return tempCharacterOwn;
     }
 
     // ----- level, exp, hp, rp -----
 
+    /// <summary>A level's nextExp is the total exp that ends it; past the last level's, the level
+    /// stays the last one.</summary>
     public int GetCitizenLevelByExp(int exp)
     {
-        throw new System.NotImplementedException();
+        for(int i=0; i<m_lCitizenLevelDataList.Count; i++)
+        {
+            if(exp < m_lCitizenLevelDataList[i].m_iNextExp)
+            {
+                return m_lCitizenLevelDataList[i].m_iLevel;
+            }
+        }
+        return m_lCitizenLevelDataList[m_lCitizenLevelDataList.Count - 1].m_iLevel;
     }
 
+    /// <summary>The exp has filled the last level: no more exp is earned.</summary>
     public bool IsMaxLevel(int exp)
     {
-        throw new System.NotImplementedException();
+        return exp >= m_lCitizenLevelDataList[m_lCitizenLevelDataList.Count - 1].m_iNextExp;
     }
 
+    /// <summary>The level is the last one: there is no next level to buy with gold.</summary>
     public bool IsLastLevel(int exp)
     {
-        throw new System.NotImplementedException();
+        return GetCitizenLevelData(GetCitizenLevelByExp(exp) + 1) == null;
     }
 
+    /// <summary>The exp with what the room (인사부) has added since the slot started, up to the end of
+    /// the level: the rest waits for the level-up.</summary>
     public int GetNowExp(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        return Mathf.Min(characterOwn.GetExp() + characterOwn.m_iPlusExp, GetCitizenLevelData(GetCitizenLevelByExp(characterOwn.GetExp())).m_iNextExp);
     }
 
     public int GetMaxHp(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        return int.Parse(GlobalManager.GetInst().GetConstValue("DEFAULT_MAX_HP"))
+            + GetCitizenLevelData(GetCitizenLevelByExp(characterOwn.GetExp())).m_iPlusHp
+            + GetConData(characterOwn.GetCon()).m_iPlusHp;
     }
 
+    /// <summary>The hp with what the room (치료실) has cured since the slot started, up to the max.</summary>
     public int GetNowHp(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        return Mathf.Min(characterOwn.m_iHp + characterOwn.m_iPlusHp, GetMaxHp(characterOwn));
     }
 
     public int GetMaxRp(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        int plusRp = 0;
+        if(characterOwn.GetEquipItemData(2) != null)
+        {
+            plusRp += ItemManager.GetInst().GetSuitItemDataByItemId(characterOwn.GetEquipItemData(2).m_iId).m_iPlusRp;
+        }
+        if(characterOwn.GetEquipItemData(3) != null)
+        {
+            plusRp += ItemManager.GetInst().GetMaskItemDataByItemId(characterOwn.GetEquipItemData(3).m_iId).m_iPlusRp;
+        }
+
+        return int.Parse(GlobalManager.GetInst().GetConstValue("DEFAULT_MAX_RP"))
+            + GetCitizenLevelData(GetCitizenLevelByExp(characterOwn.GetExp())).m_iPlusRp
+            + plusRp;
     }
 
     public int GetNowRp(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        return Mathf.Min(characterOwn.m_iRp, GetMaxRp(characterOwn));
     }
 
+    /// <summary>Attack points (침략): the strength and the equipped bot's attack.</summary>
     public int GetCharacterAp(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        int ap = characterOwn.GetStr();
+        if(characterOwn.GetEquipItemData(4) != null)
+        {
+            ap += ItemManager.GetInst().GetBotItemDataByItemId(characterOwn.GetEquipItemData(4).m_iId).m_iAttackDamage;
+        }
+        return ap;
     }
 
+    /// <summary>Defence points (침략): hp and rp together.</summary>
     public int GetCharacterMaxDp(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        return GetMaxHp(characterOwn) + GetMaxRp(characterOwn);
     }
 
     public int GetCharacterNowDp(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        return GetNowHp(characterOwn) + GetNowRp(characterOwn);
     }
 
     /// <summary>How many items the character can carry out of an exploration.</summary>
     public int GetItemMaxCount(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        return GetStrData(characterOwn.GetStr()).m_iPlusGetItemMaxCnt;
     }
 
     // ----- happiness and desire -----
 
+    /// <summary>BASIC_HAPPINESS, plus the room's bonus for its job and its level's bonus while the
+    /// character works there, plus the hp bonus, less the desire's happiness.</summary>
     public int GetNowHappinessRate(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        int rate = int.Parse(GlobalManager.GetInst().GetConstValue("BASIC_HAPPINESS"));
+
+        RoomManager.RoomFloorData floorData = GetWorkFloorData(characterOwn);
+        if(floorData != null)
+        {
+            RoomManager.RoomsData roomData = RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId);
+            if(roomData.m_iRelationJobId == characterOwn.m_pData.m_iJobId)
+            {
+                rate += roomData.m_iPlusHappiness;
+            }
+            rate += RoomManager.GetInst().GetRoomNowLevelData(floorData).m_iPlusHappiness;
+        }
+
+        rate += GetPlusHappinessByHp(characterOwn);
+
+        if(characterOwn.m_iDesireId != 0)
+        {
+            rate -= Mathf.Abs(GetDesire(characterOwn.m_iDesireId).m_iPlusHappiness);
+        }
+        return rate;
     }
 
+    // The floor whose work slot holds the character, or null.
+    private RoomManager.RoomFloorData GetWorkFloorData(CharacterOwn characterOwn)
+    {
+        List<RoomManager.RoomFloorData> floorDataList = RoomManager.GetInst().m_lRoomFloorData;
+        for(int i=0; i<floorDataList.Count; i++)
+        {
+            if(floorDataList[i].m_dWorkSlotList.ContainsValue(characterOwn))
+            {
+                return floorDataList[i];
+            }
+        }
+        return null;
+    }
+
+    /// <summary>The bonus of the last row (hp rates ascending) whose hp rate the character's now
+    /// hp rate reaches; 0 below the first.</summary>
     public int GetPlusHappinessByHp(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        int hpRate = GetNowHp(characterOwn) * 100 / GetMaxHp(characterOwn);
+        int plusHappiness = 0;
+        for(int i=0; i<m_lCitizenHpPlusHappiness.Count; i++)
+        {
+            if(m_lCitizenHpPlusHappiness[i].m_iHp <= hpRate)
+            {
+                plusHappiness = m_lCitizenHpPlusHappiness[i].m_iHappinessBonus;
+            }
+        }
+        return plusHappiness;
     }
 
+    /// <summary>The gold of the last row (rates ascending) whose rate the happiness rate reaches; 0
+    /// below the first.</summary>
     public int GetCreateGoldByHappinessRate(int happinessRate)
     {
-        throw new System.NotImplementedException();
+        int gold = 0;
+        for(int i=0; i<m_lHappinessCreate.Count; i++)
+        {
+            if(m_lHappinessCreate[i].m_iHappinessRate <= happinessRate)
+            {
+                gold = m_lHappinessCreate[i].m_iGold;
+            }
+        }
+        return gold;
     }
 
+    /// <summary>DESIRE_TITLE_(desire type).</summary>
     public string GetDesireTitleText(int desireId)
     {
-        throw new System.NotImplementedException();
+        return LanguageManager.GetInst().GetText("DESIRE_TITLE_" + (int)GetDesire(desireId).m_eDesireType);
     }
 
+    /// <summary>DESIRE_BODY_(desire type), #1 being the desireRef to reach.</summary>
     public string GetDesireBodyText(int desireId)
     {
-        throw new System.NotImplementedException();
+        HappinessDesire desire = GetDesire(desireId);
+        return LanguageManager.GetInst().GetText("DESIRE_BODY_" + (int)desire.m_eDesireType, desire.m_iDesireRef.ToString());
     }
 
     // ----- state -----
 
+    /// <summary>CHARACTER_STATE_EXPLORE_WAIT, CHARACTER_STATE_ROOM_(room type) or CHARACTER_STATE_WALK.</summary>
     public string GetNowCharacterState(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        if(characterOwn.m_iExploreWaitType != 0)
+        {
+            return LanguageManager.GetInst().GetText("CHARACTER_STATE_EXPLORE_WAIT");
+        }
+
+        RoomManager.RoomFloorData floorData = GetWorkFloorData(characterOwn);
+        if(floorData != null)
+        {
+            return LanguageManager.GetInst().GetText("CHARACTER_STATE_ROOM_" + RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType);
+        }
+        return LanguageManager.GetInst().GetText("CHARACTER_STATE_WALK");
     }
 
-    /// <summary>The sort rank of the character's state in the citizen list.</summary>
+    /// <summary>The sort rank of the character's state in the citizen list: 0 explore wait, 1
+    /// walking, 1 + room type in a room.</summary>
     public int GetNowCharacterStateRank(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        if(characterOwn.m_iExploreWaitType != 0)
+        {
+            return 0;
+        }
+
+        RoomManager.RoomFloorData floorData = GetWorkFloorData(characterOwn);
+        if(floorData != null)
+        {
+            return 1 + RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType;
+        }
+        return 1;
     }
 
+    /// <summary>IN: the citizens (grade 2) living in the shelter.</summary>
     public int GetNowCharacterCount(int state)
     {
-        throw new System.NotImplementedException();
+        int count = 0;
+        if(state == (int)STATE.IN)
+        {
+            for(int i=0; i<PlayerManager.GetInst().m_lCharacterList.Count; i++)
+            {
+                if(PlayerManager.GetInst().m_lCharacterList[i].m_pData.m_iGrade == 2)
+                {
+                    count++;
+                }
+            }
+        }
+        return count;
     }
 
+    /// <summary>The present cure step (cureCnt + 1) has run its time in the cure room.</summary>
     public bool GetIsCure(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        return characterOwn.m_iSlotStartTime != 0
+            && SubUtill.GetServerTime() - characterOwn.m_iSlotStartTime >= GetMutationCureData(characterOwn.m_iCureCount + 1).m_iCureTime;
     }
 
+    /// <summary>One cure per pollution level: all of them are done.</summary>
     public bool GetIsCureComplete(CharacterOwn characterOwn)
     {
-        throw new System.NotImplementedException();
+        return characterOwn.m_iCureCount == characterOwn.m_pData.m_iStartPollutionLevel;
     }
 
+    // The lock (kept from being sent away) is a setting of this device.
     public bool isLockCitizen(int srl)
     {
-        throw new System.NotImplementedException();
+        return PlayerPrefs.GetInt("LockCitizen_" + srl, 0) == 1;
     }
 
     public void LockCitizen(int srl)
     {
-        throw new System.NotImplementedException();
+        PlayerPrefs.SetInt("LockCitizen_" + srl, 1);
     }
 
     public void UnLockCitizen(int srl)
     {
-        throw new System.NotImplementedException();
+        PlayerPrefs.DeleteKey("LockCitizen_" + srl);
     }
 
     // ----- costume -----
 
+    // Skins by skin colour id 1..3, as the thumbnails name them; women's end in "_w".
+    private static readonly string[] m_aSkinColorName = { "caucasian", "asian", "african" };
+
+    private static string GetSexSuffix(int sexType)
+    {
+        return sexType == 2 ? "_w" : string.Empty;
+    }
+
+    /// <summary>The skin (skin colour and sex) and the hair (the mutation's or the citizen's look).</summary>
     public void SetBaseCostume(SkeletonAnimation skeletonAnimation, CharacterBase data)
     {
-        throw new System.NotImplementedException();
+        skeletonAnimation.Skeleton.SetSkin(m_aSkinColorName[data.m_iSkinColorId - 1] + GetSexSuffix(data.m_iSexType));
+
+        string hair = null;
+        if(data.m_iHairId != 0)
+        {
+            hair = data.m_iGrade == 1 ? GetHairData(data.m_iHairId).m_strMutationResName : GetHairData(data.m_iHairId).m_strCitizenResName;
+        }
+        skeletonAnimation.Skeleton.SetAttachment("hair", hair);
     }
 
+    /// <summary>The face with an expression: happy, sad or angry.</summary>
     public void SetFaceCostume(SkeletonAnimation skeletonAnimation, CharacterBase data, string face)
     {
-        throw new System.NotImplementedException();
+        FaceData faceData = GetFaceData(data.m_iFaceId);
+        string resName = data.m_iGrade == 1 ? faceData.m_strMutationResName : faceData.m_strCitizenResName;
+        skeletonAnimation.Skeleton.SetAttachment("face", resName + "_" + face);
     }
 
+    /// <summary>The suit and the mask; a slot without its item is emptied. Bots are objects of their own.</summary>
     public void SetEquipItemCostume(SkeletonAnimation skeletonAnimation, CharacterBase data, List<ItemManager.Item> equipItems)
     {
-        throw new System.NotImplementedException();
+        string suit = null;
+        string mask = null;
+        for(int i=0; i<equipItems.Count; i++)
+        {
+            ItemManager.ItemData itemData = ItemManager.GetInst().GetItemData(equipItems[i].m_iId);
+            if(itemData.m_iType == 2)
+            {
+                suit = itemData.m_strResName;
+                if(!ItemManager.GetInst().GetSuitItemDataByItemId(itemData.m_iId).m_isSexSharing)
+                {
+                    suit += GetSexSuffix(data.m_iSexType);
+                }
+            }
+            else if(itemData.m_iType == 3)
+            {
+                mask = "mask_" + itemData.m_strResName;
+            }
+        }
+        skeletonAnimation.Skeleton.SetAttachment("suit", suit);
+        skeletonAnimation.Skeleton.SetAttachment("mask", mask);
     }
 
     // ----- server answers -----
 
     /// <summary>The login answer's characters, sorted into the owned, explore-wait and wait lists and seated on their floors.</summary>
+    /// <remarks>A character object holds what CreateCharacterOwn reads and where it is: isInside
+    /// (false: waiting outside, the wait list), isExplore (back from an exploration, not yet
+    /// reported), shelterFloorId (0: no room), shelterRoomSlot, shelterRoomTaskStartTs, and
+    /// itemRecipeId (the workshop's item in production, 0: none).</remarks>
     public void ParseCharacterData(JsonArrayCollection characters, List<CharacterOwn> characterList, List<CharacterOwn> exploreWaitList, List<CharacterOwn> waitCharacterList, List<RoomManager.RoomFloorData> roomFloorData)
     {
-        throw new System.NotImplementedException();
+        for(int i=0; i<characters.Count; i++)
+        {
+            JsonObjectCollection character = (JsonObjectCollection)characters[i];
+            CharacterOwn characterOwn = CreateCharacterOwn(character);
+            characterOwn.m_iSlotStartTime = ParseInt(character, "shelterRoomTaskStartTs");
+            characterOwn.m_iProductItemRecipeId = ParseInt(character, "itemRecipeId");
+
+            if(!bool.Parse(character["isInside"].GetValue().ToString()))
+            {
+                waitCharacterList.Add(characterOwn);
+                continue;
+            }
+
+            characterList.Add(characterOwn);
+
+            if(bool.Parse(character["isExplore"].GetValue().ToString()))
+            {
+                characterOwn.m_iExploreWaitType = 1;
+                exploreWaitList.Add(characterOwn);
+            }
+
+            int floorId = ParseInt(character, "shelterFloorId");
+            if(floorId != 0)
+            {
+                RoomManager.RoomFloorData floorData = RoomManager.GetInst().GetRoomFloorData(roomFloorData, floorId);
+                floorData.m_dWorkSlotList.Add(ParseInt(character, "shelterRoomSlot"), characterOwn);
+                // 작업장은 아이템 제작 중일 때만 시작된 상태
+                characterOwn.m_isSlotStart = RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType != 5 || characterOwn.m_iProductItemRecipeId != 0;
+            }
+        }
     }
 
+    // The character of that srl in the list, or null.
+    private CharacterOwn FindCharacter(List<CharacterOwn> characterList, object srl)
+    {
+        for(int i=0; i<characterList.Count; i++)
+        {
+            if(characterList[i].m_iId == int.Parse(srl.ToString()))
+            {
+                return characterList[i];
+            }
+        }
+        return null;
+    }
+
+    /// <summary>The character leaves its room with the hp the server counted, goes out exploring
+    /// (explore wait, coming back) and is the one the exploration plays.</summary>
     public void ParseExploreStart(JsonObjectCollection data, Dictionary<string, object> request)
     {
-        throw new System.NotImplementedException();
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lCharacterList, request["characterSrl"]);
+        JsonObjectCollection character = (JsonObjectCollection)data["character"];
+
+        RoomManager.GetInst().RemoveCitizenFromRoom(characterOwn);
+        characterOwn.m_iHp = ParseInt(character, "hp");
+        characterOwn.m_iPlusHp = 0;
+        characterOwn.m_iPlusExp = 0;
+
+        characterOwn.m_iExploreWaitType = 2;
+        PlayerManager.GetInst().m_lExploreWaitList.Add(characterOwn);
+        PlayerManager.GetInst().m_pSelectCharacter = characterOwn;
     }
 
+    /// <summary>The character reports back: its items go to the inventory (a quest item opens its
+    /// recipes instead), the characters it rescued wait outside.</summary>
     public void ParseReportExploreData(JsonObjectCollection data, Dictionary<string, object> request)
     {
-        throw new System.NotImplementedException();
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lExploreWaitList, request["srl"]);
+        PlayerManager.GetInst().m_lExploreWaitList.Remove(characterOwn);
+        characterOwn.m_iExploreWaitType = 0;
+
+        for(int i=0; i<characterOwn.m_lHaveItem.Count; i++)
+        {
+            ItemManager.Item item = characterOwn.m_lHaveItem[i];
+            if(ItemManager.GetInst().GetItemData(item.m_iId).m_iType == (int)ItemManager.ItemType.Quest)
+            {
+                for(int j=0; j<ItemManager.GetInst().m_lItemRecipeDataList.Count; j++)
+                {
+                    ItemManager.ItemRecipeData recipeData = ItemManager.GetInst().m_lItemRecipeDataList[j];
+                    if(recipeData.m_iRecipeIemId == item.m_iId && recipeData.m_isLock)
+                    {
+                        recipeData.m_isLock = false;
+                        ItemManager.GetInst().m_lNewItemRecipeDataList.Add(recipeData);
+                    }
+                }
+            }
+            else
+            {
+                InventoryManager.GetInst().AddItems(item.m_iId, item.m_iCount);
+            }
+        }
+        characterOwn.m_lHaveItem.Clear();
+
+        PlayerManager.GetInst().m_lWaitCharacterList.AddRange(characterOwn.m_lRescueCharacter);
+        characterOwn.m_lRescueCharacter.Clear();
     }
 
+    /// <summary>A cure step starts: the cure count and the start of its time.</summary>
     public void ParseCureData(JsonObjectCollection data, Dictionary<string, object> request)
     {
-        throw new System.NotImplementedException();
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lCharacterList, request["characterSrl"]);
+        JsonObjectCollection character = (JsonObjectCollection)data["character"];
+
+        characterOwn.m_iCureCount = ParseInt(character, "cureCnt");
+        characterOwn.m_iSlotStartTime = ParseInt(character, "shelterRoomTaskStartTs");
     }
 
+    /// <summary>The cured mutant leaves the cure room as the citizen the server made of it, and
+    /// waits outside to be let in.</summary>
     public void ParseCitizenChanageData(JsonObjectCollection data, Dictionary<string, object> request)
     {
-        throw new System.NotImplementedException();
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lCharacterList, request["characterSrl"]);
+        JsonObjectCollection character = (JsonObjectCollection)data["character"];
+
+        RoomManager.GetInst().RemoveCitizenFromRoom(characterOwn);
+        PlayerManager.GetInst().m_lCharacterList.Remove(characterOwn);
+
+        characterOwn.m_pData.m_iGrade = ParseInt(character, "grade");
+        characterOwn.m_pData.m_iRareType = ParseInt(character, "rareType");
+        characterOwn.m_iCon = ParseInt(character, "con");
+        characterOwn.m_iDex = ParseInt(character, "dex");
+        characterOwn.m_iStr = ParseInt(character, "str");
+        characterOwn.m_iLuck = ParseInt(character, "luck");
+        characterOwn.m_lEquipItem = CreateEquipItems(character);
+        characterOwn.m_iHp = ParseInt(character, "hp");
+        characterOwn.m_iRp = ParseInt(character, "rp");
+        characterOwn.m_iSlotStartTime = 0;
+
+        PlayerManager.GetInst().m_lWaitCharacterList.Add(characterOwn);
     }
 
+    /// <summary>The waiting citizen is let into the shelter.</summary>
     public void ParseConvertInside(Dictionary<string, object> request)
     {
-        throw new System.NotImplementedException();
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lWaitCharacterList, request["srl"]);
+        PlayerManager.GetInst().m_lWaitCharacterList.Remove(characterOwn);
+        PlayerManager.GetInst().m_lCharacterList.Add(characterOwn);
     }
 }

@@ -14,9 +14,14 @@ public class PvPManager{
     public JsonObjectCollection m_pPrevSeasonRankData; // 지난 시즌 랭크, 없으면 null
     public bool m_isWin;
 
+    private int m_iSeed;
+    private System.Random m_pRandom; // m_iSeed에서 시작하는 난수
+
     public PvPManager()
     {
         this.m_lBattleUnitList = new List<CharacterManager.CharacterOwn>();
+        this.m_iSeed = UnityEngine.Random.Range(0, int.MaxValue);
+        this.m_pRandom = new System.Random(this.m_iSeed);
     }
 
     public static PvPManager GetInst()
@@ -30,18 +35,20 @@ public class PvPManager{
         m_pInst = null;
     }
 
+    /// <summary>The seed of the battle's random numbers: sent with the battle report, it replays the battle.</summary>
     public int GetSeed()
     {
-        throw new System.NotImplementedException();
+        return m_iSeed;
     }
 
+    /// <summary>The next number from the seed, min and max both included (the attack pick takes 0 to 2 for three attacks).</summary>
     public int RandomRange(int min, int max)
     {
-        throw new System.NotImplementedException();
+        return m_pRandom.Next(min, max + 1);
     }
 
     public float RandomRange(float min, float max)
     {
-        throw new System.NotImplementedException();
+        return min + (float)m_pRandom.NextDouble() * (max - min);
     }
 }

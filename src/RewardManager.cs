@@ -95,13 +95,70 @@ public class RewardManager
         m_pInst = null;
     }
 
+    /// <summary>
+    /// Queues the answer's rewards ({"type", "refId", "ref"}; a character's ref is its object) for
+    /// the reveal and hands over what the reveal does not: gold and ruby are added when
+    /// LobbyScene_RewardResultPanel shows them.
+    /// </summary>
     public void ParseRewardData(JsonArrayCollection data)
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < data.Count; i++)
+        {
+            JsonObjectCollection reward = (JsonObjectCollection)data[i];
+
+            RewardData rewardData = new RewardData();
+            rewardData.m_eType = (Type)int.Parse(reward["type"].GetValue().ToString());
+            rewardData.m_iRefId = int.Parse(reward["refId"].GetValue().ToString());
+            rewardData.m_strRef = reward["ref"].GetValue().ToString();
+
+            switch (rewardData.m_eType)
+            {
+                case Type.PrepareBuff:
+                    BuffManager.GetInst().AddPrepareBuff(rewardData.m_iRefId, int.Parse(rewardData.m_strRef));
+                    break;
+                case Type.Character:
+                    PlayerManager.GetInst().m_lWaitCharacterList.Add(CharacterManager.GetInst().CreateCharacterOwn((JsonObjectCollection)reward["ref"]));
+                    break;
+                case Type.Item:
+                    InventoryManager.GetInst().AddItems(rewardData.m_iRefId, int.Parse(rewardData.m_strRef));
+                    ItemManager.GetInst().GetItemData(rewardData.m_iRefId).m_isCollect = true;
+                    break;
+                case Type.Entity:
+                    if (rewardData.m_iRefId == (int)BaseEntity.Type.NORMAL_AD_BLOCK)
+                    {
+                        PlayerManager.GetInst().m_isSkipAdFront = true;
+                    }
+                    else if (rewardData.m_iRefId == (int)BaseEntity.Type.VIDEO_AD_BLOCK)
+                    {
+                        PlayerManager.GetInst().m_isSkipAdVideo = true;
+                    }
+                    else
+                    {
+                        // a PvP shield of ref seconds, from now or from the end of the running one
+                        PlayerManager.GetInst().m_iProtectTime = System.Math.Max(PlayerManager.GetInst().m_iProtectTime, SubUtill.GetServerTime()) + int.Parse(rewardData.m_strRef);
+                    }
+                    break;
+                case Type.Fuel:
+                    PlayerManager.GetInst().SetFuel(PlayerManager.GetInst().GetFuel() + int.Parse(rewardData.m_strRef));
+                    break;
+            }
+
+            m_lParseRewardDataList.Add(rewardData);
+        }
     }
 
+    /// <summary>
+    /// The rewards of the package, or null for an unknown id.
+    /// </summary>
     public List<RewardData> GetRewardPackgeComponent(int iPackageId)
     {
-        throw new System.NotImplementedException();
+        foreach (KeyValuePair<int, List<RewardData>> pair in m_dPackageRewardDataList)
+        {
+            if (pair.Key == iPackageId)
+            {
+                return pair.Value;
+            }
+        }
+        return null;
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the Spine runtime (namespaces Spine and Spine.Unity): nothing is drawn or animated.
 // A SkeletonAnimation holds what the code sets and reads back: the animation on each track (track
-// 0's is AnimationName), loop, timeScale, the skeleton's flip, alpha and skin. There is no
-// skeleton data, so FindAnimation finds any name, and every animation lasts 1 second.
+// 0's is AnimationName), loop, timeScale, the skeleton's flip, alpha, skin and the attachment of
+// each slot. There is no skeleton data, so FindAnimation finds any name, every animation lasts 1
+// second, and every slot and attachment name exists.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -18,6 +19,8 @@ namespace Spine.Unity
         internal bool m_isFlipX;
         internal float m_fAlpha = 1f;
         internal string m_strSkin;
+        internal List<string> m_lSlotNames = new List<string>();
+        internal List<string> m_lSlotAttachments = new List<string>();
 
         /// <summary>The animation on track 0; setting another name starts it with loop.</summary>
         public string AnimationName
@@ -77,5 +80,48 @@ namespace Spine
         public SkeletonData Data { get { return new SkeletonData(); } }
         /// <summary>Any name is a skin (there is no data to check it against).</summary>
         public void SetSkin(string skinName) { m_pOwner.m_strSkin = skinName; }
+
+        /// <summary>Puts the named attachment on the slot; a null name empties the slot.</summary>
+        public void SetAttachment(string slotName, string attachmentName)
+        {
+            int index = m_pOwner.m_lSlotNames.IndexOf(slotName);
+            if (index < 0)
+            {
+                m_pOwner.m_lSlotNames.Add(slotName);
+                m_pOwner.m_lSlotAttachments.Add(attachmentName);
+            }
+            else
+            {
+                m_pOwner.m_lSlotAttachments[index] = attachmentName;
+            }
+        }
+
+        /// <summary>The slot of that name (every name is a slot), to read its attachment back.</summary>
+        public Slot FindSlot(string slotName) { return new Slot(m_pOwner, slotName); }
+    }
+
+    /// <summary>A slot of a skeleton: the attachment it shows, null when empty.</summary>
+    public class Slot
+    {
+        readonly SkeletonAnimation m_pOwner;
+        readonly string m_strName;
+        internal Slot(SkeletonAnimation owner, string name) { m_pOwner = owner; m_strName = name; }
+
+        public Attachment Attachment
+        {
+            get
+            {
+                int index = m_pOwner.m_lSlotNames.IndexOf(m_strName);
+                if (index < 0 || m_pOwner.m_lSlotAttachments[index] == null) return null;
+                return new Attachment(m_pOwner.m_lSlotAttachments[index]);
+            }
+        }
+    }
+
+    /// <summary>An attachment (an image of the skeleton's data), known by its name.</summary>
+    public class Attachment
+    {
+        public string Name { get; private set; }
+        internal Attachment(string name) { Name = name; }
     }
 }
