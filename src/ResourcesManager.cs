@@ -80,63 +80,75 @@ public class ResourcesManager
         return m_dCharacterMap;
     }
 
+    // The map keeps each prefab by its path, so item and buff boxes of the same name stay apart.
+    Object LoadToMap(Dictionary<string, Object> map, string path)
+    {
+        Object obj;
+        if (!map.TryGetValue(path, out obj))
+        {
+            obj = Resources.Load(path);
+            map.Add(path, obj);
+        }
+        return obj;
+    }
+
     public Object GetShelterRoomResources(string name)
     {
-        throw new System.NotImplementedException();
+        return LoadToMap(m_dShelterRoomMap, "ShelterRoom/" + name);
     }
 
     public Object GetMapResources(string name)
     {
-        throw new System.NotImplementedException();
+        return LoadToMap(m_dMapMap, "Map/" + name);
     }
 
     public Object GetItemBoxResources(string name)
     {
-        throw new System.NotImplementedException();
+        return LoadToMap(m_dBoxMap, "ItemBox/" + name);
     }
 
     public Object GetBuffBoxResources(string name)
     {
-        throw new System.NotImplementedException();
+        return LoadToMap(m_dBoxMap, "BuffBox/" + name);
     }
 
     public Object GetMonsterResources(string name)
     {
-        throw new System.NotImplementedException();
+        return LoadToMap(m_dMonsterMap, "Monster/" + name);
     }
 
     public Object GetCharacterResources(string name)
     {
-        throw new System.NotImplementedException();
+        return LoadToMap(m_dCharacterMap, "Character/" + name);
     }
 
     public Object GetBotResources(string name)
     {
-        throw new System.NotImplementedException();
+        return Resources.Load("Bot/" + name);
     }
 
     public Object GetMissileResources(string name)
     {
-        throw new System.NotImplementedException();
+        return Resources.Load("Missile/" + name);
     }
 
     public Object GetExplosionResources(string name)
     {
-        throw new System.NotImplementedException();
+        return Resources.Load("Explosion/" + name);
     }
 
     public Object GetEffectResources(string name)
     {
-        throw new System.NotImplementedException();
+        return Resources.Load("Effect/" + name);
     }
 
     public Object GetEtcResources(string name)
     {
-        throw new System.NotImplementedException();
+        return Resources.Load("Etc/" + name);
     }
 
     public Object GetUIResources(string name)
     {
-        throw new System.NotImplementedException();
+        return Resources.Load("UI/" + name);
     }
 }

@@ -55,7 +55,20 @@ public class UI_OkCancel : MonoBehaviour
 	public void OkBtn()
 	{
 		ClosePanel();
-		throw new System.NotImplementedException();
+
+		// A state not listed here only closes the panel.
+		switch(m_eState)
+		{
+			case State.Exit:
+			Application.Quit();
+			break;
+
+			case State.GuestLoginWarning:
+			LoginScene_Controller loginScene = GameObject.Find("SceneController").GetComponent<LoginScene_Controller>();
+			loginScene.m_pSelectLoginTypePanel.SetActive(false);
+			loginScene.GuestLogin();
+			break;
+		}
 	}	
 	
 	public void CancelBtn()

@@ -4,7 +4,10 @@
  * the managers' Parse methods and then to the scene's ...Complete or ...Fail(failType) method.
  */
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
+using System.Text;
+using ChemiJson;
 
 public class WebServer : MonoBehaviour
 {
@@ -28,6 +31,7 @@ public class WebServer : MonoBehaviour
 
     string m_strServerDomain = string.Empty;
     bool m_isRequesting;
+    List<RequestData> m_lRequestQueue = new List<RequestData>();
 
     public static WebServer Instance
     {
@@ -62,6 +66,225 @@ public class WebServer : MonoBehaviour
 
     public void StartWebRequest(string api, Dictionary<string, object> data, bool isLoading, RequestData.Type type = RequestData.Type.Play)
     {
-        throw new System.NotImplementedException();
+        RequestData request = new RequestData();
+        request.m_strApi = api;
+        request.m_dRequest = data;
+        request.m_isLoading = isLoading;
+        request.m_eType = type;
+
+        m_lRequestQueue.Add(request);
+        SendNextRequest();
+    }
+
+    void SendNextRequest()
+    {
+        if (m_isRequesting || m_lRequestQueue.Count == 0)
+        {
+            return;
+        }
+
+        RequestData request = m_lRequestQueue[0];
+        m_lRequestQueue.RemoveAt(0);
+        m_isRequesting = true;
+        StartCoroutine(SendRequest(request));
+    }
+
+    IEnumerator SendRequest(RequestData request)
+    {
+        // The body is a copy, so the dictionary that the Complete methods get back stays as the scene made it.
+        Dictionary<string, object> body = new Dictionary<string, object>(request.m_dRequest);
+        if (request.m_eType == RequestData.Type.Play)
+        {
+            body["sessId"] = PlayerManager.GetInst().m_strSessionId;
+        }
+
+        Dictionary<string, string> headers = new Dictionary<string, string>();
+        headers.Add("Content-Type", "application/json");
+
+        if (request.m_isLoading)
+        {
+            OpenLoadingPanel();
+        }
+
+        WWW www = new WWW(m_strServerDomain + "/" + request.m_strApi, Encoding.UTF8.GetBytes(MiniJson.Serialize(body)), headers);
+        yield return www;
+
+        if (request.m_isLoading)
+        {
+            CloseLoadingPanel();
+        }
+        m_isRequesting = false;
+
+        JsonObjectCollection data = ReadAnswer(www);
+        if (data == null)
+        {
+            // No usable answer: the HTTP status names the error text, 0 when nothing answered.
+            int iStatusCode = www.responseHeaders.ContainsKey("STATUS") ? SubUtill.ParseResponseCode(www.responseHeaders["STATUS"]) : 0;
+            OpenOkPanel(LanguageManager.GetInst().GetText("WEB_SERVER_ERROR_" + iStatusCode));
+        }
+        else
+        {
+            int iResult = int.Parse(data["result"].GetValue().ToString());
+            if (iResult == 0)
+            {
+                Complete(request, data);
+            }
+            else
+            {
+                Fail(request, iResult);
+            }
+        }
+
+        SendNextRequest();
+    }
+
+    /// <summary>The answer as a JSON object holding "result", or null when the server gave none.</summary>
+    JsonObjectCollection ReadAnswer(WWW www)
+    {
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            return null;
+        }
+
+        JsonObjectCollection data = null;
+        try
+        {
+            data = new JsonTextParser().Parse(www.text) as JsonObjectCollection;
+        }
+        catch (System.Exception)
+        {
+            return null;
+        }
+
+        if (data == null || data["result"] == null)
+        {
+            return null;
+        }
+        return data;
+    }
+
+    /// <summary>Result 0: the managers parse the answer, then the scene's Complete method goes on.</summary>
+    void Complete(RequestData request, JsonObjectCollection data)
+    {
+        switch (request.m_strApi)
+        {
+            // LoginScene
+            case "getClientSync":
+                PlayerManager.GetInst().ParseAssetBundleVer(data);
+                GetLoginWebRequest().GetAssetBundleVerComplete();
+                break;
+            case "downAssetBundle":
+                CsvManager.GetInst().m_pCsvs = Resources.LoadAll("Csv");
+                CsvManager.GetInst().CsvFileRead();
+                GetLoginWebRequest().DownAssetBundleComplete();
+                break;
+            case "login":
+                PlayerManager.GetInst().ParseLoginData(data, false);
+                GetLoginWebRequest().LoginComplete();
+                break;
+            case "regist":
+                PlayerManager.GetInst().ParseLoginData(data, true, request.m_dRequest);
+                GetLoginWebRequest().RegistComplete();
+                break;
+            case "getCountryCode":
+                PlayerManager.GetInst().ParseNationData(data);
+                GetLoginWebRequest().GetNationCodeComplete();
+                break;
+            case "user/updateCountryCode":
+                GetLoginWebRequest().SetNationCodeComplete();
+                break;
+        }
+    }
+
+    /// <summary>Any other result is the fail type, handed to the scene's Fail method for the api.</summary>
+    void Fail(RequestData request, int failType)
+    {
+        switch (request.m_strApi)
+        {
+            // LoginScene
+            case "getClientSync":
+                GetLoginWebRequest().GetAssetBundleVerFail(failType);
+                break;
+            case "login":
+                GetLoginWebRequest().LoginFail(failType);
+                break;
+            case "regist":
+                GetLoginWebRequest().RegistFail(failType);
+                break;
+            case "getCountryCode":
+                GetLoginWebRequest().GetNationCodeFail(failType);
+                break;
+            case "user/updateCountryCode":
+                GetLoginWebRequest().SetNationCodeFail(failType);
+                break;
+            // An api whose scene has no Fail method shows its code and the fail type, as the Fail methods do.
+            default:
+                OpenOkPanel(SubUtill.GetApiCode(request.m_strApi) + "\n" + failType);
+                break;
+        }
+    }
+
+    LoginScene_WebRequest GetLoginWebRequest()
+    {
+        return GameObject.Find("SceneController").GetComponent<LoginScene_Controller>().m_pLoginWebRequest;
+    }
+
+    void OpenLoadingPanel()
+    {
+        GameObject pSceneController = GameObject.Find("SceneController");
+        if (pSceneController.GetComponent<LoginScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<LoginScene_Controller>().OpenLoadingPanel(string.Empty);
+        }
+        else if (pSceneController.GetComponent<LobbyScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<LobbyScene_Controller>().OpenLoadingPanel(string.Empty);
+        }
+        else if (pSceneController.GetComponent<PlayScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<PlayScene_Controller>().OpenLoadingPanel(string.Empty);
+        }
+    }
+
+    void CloseLoadingPanel()
+    {
+        GameObject pSceneController = GameObject.Find("SceneController");
+        if (pSceneController.GetComponent<LoginScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<LoginScene_Controller>().CloseLoadingPanel();
+        }
+        else if (pSceneController.GetComponent<LobbyScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<LobbyScene_Controller>().CloseLoadingPanel();
+        }
+        else if (pSceneController.GetComponent<PlayScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<PlayScene_Controller>().CloseLoadingPanel();
+        }
+        else if (pSceneController.GetComponent<InvasionScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<InvasionScene_Controller>().CloseLoadingPanel();
+        }
+    }
+
+    void OpenOkPanel(string str)
+    {
+        GameObject pSceneController = GameObject.Find("SceneController");
+        if (pSceneController.GetComponent<LoginScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<LoginScene_Controller>().OpenOkPanel(str, UI_Ok.State.Normal);
+        }
+        else if (pSceneController.GetComponent<LobbyScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<LobbyScene_Controller>().OpenOkPanel(str, UI_Ok.State.Normal);
+        }
+        else if (pSceneController.GetComponent<PlayScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<PlayScene_Controller>().OpenOkPanel(str, UI_Ok.State.Normal);
+        }
+        else if (pSceneController.GetComponent<InvasionScene_Controller>() != null)
+        {
+            pSceneController.GetComponent<InvasionScene_Controller>().OpenOkPanel(str, UI_Ok.State.Normal);
+        }
     }
 }

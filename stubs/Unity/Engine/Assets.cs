@@ -118,6 +118,8 @@ namespace UnityEngine
         public string text { get; private set; }
         public byte[] bytes { get; private set; }
         public string error { get; private set; }
+        /// <summary>The answer's headers: as in Unity, "STATUS" holds the status line ("HTTP/1.1 200 OK"); empty when nothing answered.</summary>
+        public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
         public bool isDone { get { return Time.frameCount > m_iFrame; } }
         public override bool keepWaiting { get { return !isDone; } }
 
@@ -142,6 +144,7 @@ namespace UnityEngine
                             req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                         }
                 HttpResponseMessage res = s_pClient.Send(req);
+                responseHeaders["STATUS"] = "HTTP/" + res.Version + " " + (int)res.StatusCode + " " + res.ReasonPhrase;
                 bytes = res.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 text = Encoding.UTF8.GetString(bytes);
                 if (!res.IsSuccessStatusCode) error = (int)res.StatusCode + " " + res.ReasonPhrase;

@@ -61,10 +61,11 @@ public class UIInput : MonoBehaviour, StandIn.IShown
 {
     string m_strValue = string.Empty;
     public UILabel label;
+    /// <summary>What is typed; the label shows it, and keeps its own text (the hint) while it is empty.</summary>
     public string value
     {
         get { return m_strValue; }
-        set { m_strValue = value ?? string.Empty; if (label != null) label.text = m_strValue; }
+        set { m_strValue = value ?? string.Empty; if (label != null && m_strValue.Length > 0) label.text = m_strValue; }
     }
     string StandIn.IShown.Shown { get { return "input \"" + m_strValue + "\""; } }
 }
