@@ -20,19 +20,14 @@ namespace UnityEngine
             s_dValues.Clear();
             if (!File.Exists(path)) return;
             foreach (JsonProperty p in JsonDocument.Parse(File.ReadAllText(path)).RootElement.EnumerateObject())
-                s_dValues[p.Name] = p.Value.ValueKind == JsonValueKind.String ? (object)p.Value.GetString()
-                    : p.Value.TryGetInt32(out int i) ? (object)i : (object)p.Value.GetSingle();
+                s_dValues[p.Name] = p.Value.ValueKind == JsonValueKind.String ? (object)p.Value.GetString() : (object)p.Value.GetInt32();
         }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { object v; return s_dValues.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { object v; return s_dValues.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
         public static string GetString(string key) { return GetString(key, string.Empty); }
         public static string GetString(string key, string defaultValue) { object v; return s_dValues.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-        public static bool HasKey(string key) { return s_dValues.ContainsKey(key); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
         public static void DeleteKey(string key) { s_dValues.Remove(key); Save(); }
         public static void DeleteAll() { s_dValues.Clear(); Save(); }
@@ -48,7 +43,6 @@ namespace UnityEngine
         readonly string m_strText;
         public TextAsset(string text) { m_strText = text; }
         public string text { get { return m_strText; } }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(m_strText); } }
     }
 
     public static class Resources

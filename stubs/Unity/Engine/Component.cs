@@ -19,11 +19,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return m_pGameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_pGameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return m_pGameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return m_pGameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return m_pGameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return m_pGameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_pGameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_pGameObject.GetComponentInParent<T>(); }
         public void SendMessage(string methodName) { m_pGameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_pGameObject.SendMessage(methodName, value); }
     }

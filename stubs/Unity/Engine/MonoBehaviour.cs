@@ -25,15 +25,8 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { StandIn.Player.StopCoroutine(this, routine, null, null); }
         public void StopCoroutine(IEnumerator routine) { StandIn.Player.StopCoroutine(this, null, routine, null); }
         public void StopCoroutine(string methodName) { StandIn.Player.StopCoroutine(this, null, null, methodName); }
-        public void StopAllCoroutines() { StandIn.Player.StopAllCoroutines(this); }
 
-        public void Invoke(string methodName, float time) { StandIn.Player.Invoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { StandIn.Player.Invoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { StandIn.Player.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { StandIn.Player.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return StandIn.Player.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
+        public void Invoke(string methodName, float time) { StandIn.Player.Invoke(this, methodName, time); }
     }
 
     public class YieldInstruction { }
@@ -49,7 +42,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {

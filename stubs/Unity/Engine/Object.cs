@@ -49,13 +49,6 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.m_isDontDestroy = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (Component c in StandIn.Player.LiveComponents())
-                if (c is T && c.gameObject.activeInHierarchy) return (T)(Object)c;
-            return null;
-        }
-
         public static Object Instantiate(Object original) { return Clone(original, null, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, Vector3.zero, Quaternion.identity); }

@@ -8,8 +8,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -21,10 +19,9 @@ namespace UnityEngine
             frameCount++;
             unscaledDeltaTime = StandIn.Player.FrameTime;
             deltaTime = StandIn.Player.FrameTime * timeScale;
-            unscaledTime += unscaledDeltaTime;
             time += deltaTime;
         }
-        internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; }
+        internal static void Reset() { time = deltaTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; }
     }
 
     public enum KeyCode { None = 0, Escape = 27 }

@@ -64,24 +64,6 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() { return m_pParent == null ? 0 : m_pParent.m_lChildren.IndexOf(this); }
-        public void SetSiblingIndex(int index)
-        {
-            if (m_pParent == null) return;
-            m_pParent.m_lChildren.Remove(this);
-            m_pParent.m_lChildren.Insert(Math.Max(0, Math.Min(index, m_pParent.m_lChildren.Count)), this);
-        }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.m_pParent) if (t == other) return true;
-            return false;
-        }
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_lChildren.ToArray()) c.SetParent(null, true);
-        }
         public IEnumerator GetEnumerator() { return m_lChildren.ToArray().GetEnumerator(); }
 
         public Vector3 localPosition { get { return m_vLocalPosition; } set { m_vLocalPosition = value; } }
@@ -99,7 +81,6 @@ namespace UnityEngine
             get { return m_pParent == null ? m_qLocalRotation : m_pParent.rotation * m_qLocalRotation; }
             set { m_qLocalRotation = m_pParent == null ? value : Quaternion.Inverse(m_pParent.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return m_pParent == null ? m_vLocalScale : Vector3.Scale(m_pParent.lossyScale, m_vLocalScale); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
@@ -112,9 +93,6 @@ namespace UnityEngine
             Vector3 s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-        public void Translate(Vector3 translation) { position += rotation * translation; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 eulers) { m_qLocalRotation = m_qLocalRotation * Quaternion.Euler(eulers); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
     }
 }

@@ -128,7 +128,6 @@ public class UICamera : MonoBehaviour
 /// <summary>Lays its active children out in a column of cells.</summary>
 public class UIGrid : MonoBehaviour
 {
-    public float cellWidth = 200f;
     public float cellHeight = 200f;
 
     public List<Transform> GetChildList()

@@ -40,7 +40,7 @@ namespace StandIn
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        sealed class InvokeEntry { public MonoBehaviour Owner; public string Method; public float Time; public float Repeat; }
+        sealed class InvokeEntry { public MonoBehaviour Owner; public string Method; public float Time; }
 
         // ---- scenes ----
 
@@ -452,9 +452,9 @@ namespace StandIn
                 if (c.m_pOwner == (object)owner) Finish(c);
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void Invoke(MonoBehaviour owner, string method, float time)
         {
-            s_lInvokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.time + time, Repeat = repeat });
+            s_lInvokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.time + time });
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
@@ -462,17 +462,12 @@ namespace StandIn
             s_lInvokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_lInvokes.Exists(i => i.Owner == (object)owner && i.Method == method);
-        }
-
         static void StepInvokes()
         {
             foreach (InvokeEntry e in s_lInvokes.ToArray())
             {
                 if (e.Time > Time.time + 1e-5f || !s_lInvokes.Contains(e)) continue;
-                if (e.Repeat > 0) e.Time += e.Repeat; else s_lInvokes.Remove(e);
+                s_lInvokes.Remove(e);
                 if (IsRunning(e.Owner)) Call(e.Owner, e.Method, null);
             }
         }
