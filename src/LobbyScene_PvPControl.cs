@@ -7,8 +7,13 @@ using ChemiJson;
 
 public class LobbyScene_PvPControl : MonoBehaviour
 {
+    /// <summary>Sets up the battle that an attacker's or defender's view of the lobby shows; the player's own view has none.</summary>
     public void BattleCreation()
     {
+        if (SceneTransManager.GetInst().GetLobbyViewPoint() == SceneTransManager.ViewPoint.ePlayerView)
+        {
+            return;
+        }
         throw new System.NotImplementedException();
     }
 

@@ -74,6 +74,12 @@ public class UI_OkCancel : MonoBehaviour
 	public void CancelBtn()
 	{
 		ClosePanel();
+
+		// Declining the tutorial clears it as skipped.
+		if(m_eState == State.StartTutorial)
+		{
+			GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_pLobbyWebRequest.ClearTutorial(true, false);
+		}
 	}	
 	
 	public void ClosePanel()

@@ -193,6 +193,18 @@ public class WebServer : MonoBehaviour
             case "user/updateCountryCode":
                 GetLoginWebRequest().SetNationCodeComplete();
                 break;
+            // LobbyScene and PlayScene
+            case "user/updateTutorialProcType":
+                PlayerManager.GetInst().m_isClearTutorial = true;
+                if (GetLobbyWebRequest() != null)
+                {
+                    GetLobbyWebRequest().ClearTutorialComplete((bool)request.m_dRequest["isOnGoing"]);
+                }
+                else
+                {
+                    GetPlayWebRequest().ClearTutorialComplete();
+                }
+                break;
         }
     }
 
@@ -217,6 +229,17 @@ public class WebServer : MonoBehaviour
             case "user/updateCountryCode":
                 GetLoginWebRequest().SetNationCodeFail(failType);
                 break;
+            // LobbyScene and PlayScene
+            case "user/updateTutorialProcType":
+                if (GetLobbyWebRequest() != null)
+                {
+                    GetLobbyWebRequest().ClearTutorialFail(failType);
+                }
+                else
+                {
+                    GetPlayWebRequest().ClearTutorialFail(failType);
+                }
+                break;
             // An api whose scene has no Fail method shows its code and the fail type, as the Fail methods do.
             default:
                 OpenOkPanel(SubUtill.GetApiCode(request.m_strApi) + "\n" + failType);
@@ -227,6 +250,18 @@ public class WebServer : MonoBehaviour
     LoginScene_WebRequest GetLoginWebRequest()
     {
         return GameObject.Find("SceneController").GetComponent<LoginScene_Controller>().m_pLoginWebRequest;
+    }
+
+    /// <summary>The lobby's WebRequest, or null in another scene.</summary>
+    LobbyScene_WebRequest GetLobbyWebRequest()
+    {
+        LobbyScene_Controller pLobbyScene = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
+        return pLobbyScene != null ? pLobbyScene.m_pLobbyWebRequest : null;
+    }
+
+    PlayScene_WebRequest GetPlayWebRequest()
+    {
+        return GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().m_pPlayWebRequest;
     }
 
     void OpenLoadingPanel()

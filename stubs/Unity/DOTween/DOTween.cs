@@ -55,7 +55,7 @@ namespace DG.Tweening
         public bool IsPlaying() { return !m_isKilled && !m_isComplete && (m_pParent != null || m_isActive); }
 
         /// <summary>Stops the tween where it is; with complete, it first goes to its end (callbacks included).</summary>
-        public void Kill(bool complete = false)
+        internal void KillTween(bool complete)
         {
             if (m_isKilled) return;
             if (complete && m_pParent == null && !m_isComplete && m_iLoops >= 0)
@@ -541,6 +541,12 @@ namespace DG.Tweening
             value.m_pOwner = t;
             return t;
         }
+    }
+
+    /// <summary>Calls on a tween that may be null (a tween field not yet made): nothing happens then.</summary>
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.KillTween(complete); }
     }
 
     /// <summary>The chained settings; each returns the tween it was called on.</summary>
