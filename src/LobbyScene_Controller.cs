@@ -1112,6 +1112,7 @@ public class LobbyScene_Controller : MonoBehaviour {
   public void OpenTotalRankPanel(int type)
   {
     OpenPanelAnimation(m_pTotalRankPanel);
+    m_pTotalRankPanel.SetActive(true);
     m_pTotalRankPanel.GetComponent<LobbyScene_TotalRankPanel>().OpenPanel(type);
   }
 

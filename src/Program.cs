@@ -5,6 +5,7 @@
  */
 using System;
 using StandIn;
+using UnityEngine;
 
 public static class Program
 {
@@ -13,10 +14,43 @@ public static class Program
     public static void RegisterScenes()
     {
         Player.RegisterScene("LoginScene", new SceneRoot("SceneController", typeof(LoginScene_Controller)));
-        Player.RegisterScene("LobbyScene", new SceneRoot("SceneController", typeof(LobbyScene_Controller)));
+        Player.RegisterScene("LobbyScene", new SceneRoot("SceneController", typeof(LobbyScene_Controller)) { Content = LobbyContent });
         Player.RegisterScene("PlayScene", new SceneRoot("SceneController", typeof(PlayScene_Controller)));
         Player.RegisterScene("InvasionScene", new SceneRoot("SceneController", typeof(InvasionScene_Controller)));
         Player.RegisterScene("EndingScene");
+    }
+
+    /// <summary>What the lobby scene's author set: the citizen prefab's speeds; a mission row for each mission the player
+    /// holds at once, and in the map select a theme row (with its "Maps") for each map theme, holding
+    /// a row for each active map whose first stage is of that theme.</summary>
+    static void LobbyContent(GameObject root)
+    {
+        LobbyScene_Controller pLobbyScene = root.GetComponent<LobbyScene_Controller>();
+        Transform pMissionGrid = pLobbyScene.m_pMissionPanel.GetComponent<LobbyScene_MissionPanel>().m_pMissionGrid.transform;
+        for (int i = 0; i < PlayerManager.GetInst().m_pMissionList.Count; i++)
+        {
+            Player.CreateBlank("MissionContent", pMissionGrid).AddComponent<LobbyScene_MissionContent>();
+        }
+
+        // The citizen prefab walks and climbs one unit a second.
+        LobbyScene_CharacterUnit pUnitRes = pLobbyScene.m_pCharacterUnitRes.AddComponent<LobbyScene_CharacterUnit>();
+        pUnitRes.m_fMoveXBaseSpeed = 1f;
+        pUnitRes.m_fMoveYBaseSpeed = 1f;
+
+        Transform pMapListTable = pLobbyScene.m_pMapSelectPanel.GetComponent<LobbyScene_MapSelectPanel>().m_pMapListTable.transform;
+        foreach (MapManager.ThemaData thema in MapManager.GetInst().m_lThemaDataList)
+        {
+            GameObject pThema = Player.CreateBlank("MapThemaContent", pMapListTable);
+            pThema.AddComponent<LobbyScene_MapThemaContent>().m_iMapThemaId = thema.m_iId;
+            Transform pMaps = Player.CreateBlank("Maps", pThema.transform).transform;
+            foreach (MapManager.MapData map in MapManager.GetInst().m_lMapDataList)
+            {
+                if (map.m_isActive && StageManager.GetInst().GetStageById(map.m_aStageData[0]).m_iThemaId == thema.m_iId)
+                {
+                    Player.CreateBlank("MapSelectContent", pMaps).AddComponent<LobbyScene_MapSelectContent>().m_iMapId = map.m_iId;
+                }
+            }
+        }
     }
 
     public static void Main(string[] args)

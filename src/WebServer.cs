@@ -127,6 +127,11 @@ public class WebServer : MonoBehaviour
             int iResult = int.Parse(data["result"].GetValue().ToString());
             if (iResult == 0)
             {
+                // Each answer to the player's session counts the mails waiting in the storage.
+                if (data["postCnt"] != null)
+                {
+                    StorageManager.GetInst().m_iNowStorageCount = int.Parse(data["postCnt"].GetValue().ToString());
+                }
                 Complete(request, data);
             }
             else

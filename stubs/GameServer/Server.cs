@@ -70,7 +70,7 @@ namespace GameServer
                 try
                 {
                     JsonObject request = JsonNode.Parse(new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd()).AsObject();
-                    lock (m_pUsers) text = handler(request).ToJsonString();
+                    lock (m_pUsers) text = WithPostCount(SessionUser(request), handler(request)).ToJsonString();
                 }
                 catch (Exception e)
                 {
@@ -87,6 +87,13 @@ namespace GameServer
         }
 
         static JsonObject Result(int result) { return new JsonObject { ["result"] = result }; }
+
+        /// <summary>Every answer to a user's session says how many mails wait in its storage.</summary>
+        static JsonObject WithPostCount(User user, JsonObject answer)
+        {
+            if (user != null) answer["postCnt"] = user.m_pData["posts"].AsArray().Count;
+            return answer;
+        }
 
         /// <summary>The user of a Play request's session, or null.</summary>
         User SessionUser(JsonObject request)

@@ -10,7 +10,7 @@ namespace GameServer
 {
     /// <summary>A user: the session of its last login, and its data in the login answer's own shape
     /// (user, shelterFloors, characters, items, missions, maps, itemRecipeIds, collections,
-    /// occupations, onceMarketSales).</summary>
+    /// occupations, onceMarketSales), and its storage's mails (posts).</summary>
     public class User
     {
         public string m_strSession;
@@ -75,6 +75,7 @@ namespace GameServer
             answer["result"] = 0;
             answer["sessId"] = user.m_strSession;
             answer["serverTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            answer["postCnt"] = user.m_pData["posts"].AsArray().Count;
             return answer;
         }
 
@@ -115,7 +116,7 @@ namespace GameServer
             {
                 ["user"] = info, ["shelterFloors"] = floors, ["characters"] = characters, ["items"] = new JsonArray(),
                 ["missions"] = missions, ["maps"] = maps, ["itemRecipeIds"] = new JsonArray(), ["collections"] = new JsonArray(),
-                ["occupations"] = new JsonArray(), ["onceMarketSales"] = new JsonArray(),
+                ["occupations"] = new JsonArray(), ["onceMarketSales"] = new JsonArray(), ["posts"] = new JsonArray(),
             };
             m_lUsers.Add(user);
             return user;

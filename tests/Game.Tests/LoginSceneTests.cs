@@ -1,84 +1,13 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using StandIn;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The login scene's jobs, run through the start's scene registration and the shell against
 /// the game server stand-in, started in-process on a free port for each test.</summary>
-public class LoginSceneTests : IDisposable
+public class LoginSceneTests : GameSession
 {
-    const string FEEDBACK = "SceneController/m_pFeedBackPanel";
-    readonly GameServer.Server m_pServer;
-
-    public LoginSceneTests()
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        m_pServer = new GameServer.Server(port);
-        m_pServer.Start();
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", m_pServer.Url);
-    }
-
-    public void Dispose()
-    {
-        m_pServer.Stop();
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-    }
-
-    /// <summary>A first run (no PlayerPrefs), or with keepPrefs a later start of the same device.</summary>
-    static void Start(bool keepPrefs = false)
-    {
-        Player.Reset();
-        if (!keepPrefs) PlayerPrefs.DeleteAll();
-        Program.RegisterScenes();
-        Player.LoadScene("LoginScene");
-        // The scene keeps these panels closed until the code opens them; the stand-in makes them open.
-        foreach (string panel in new[] { "SceneController/m_pRegistPanel", "SceneController/m_pSelectLoginTypePanel",
-            FEEDBACK + "/m_pOkPanel", FEEDBACK + "/m_pOkCancelPanel", FEEDBACK + "/m_pLoadingPanel" })
-            Shell.Find(panel).SetActive(false);
-    }
-
-    static string Show(string path = null) { return Shell.Execute(path == null ? "show" : "show " + path); }
-
-    /// <summary>The show line of the dialog's label holding the text of the key.</summary>
-    static string Dialog(string panel, string key)
-    {
-        return FEEDBACK + "/" + panel + "/Label  label \"" + LanguageManager.GetInst().GetText(key).Replace("\n", "\\n") + "\"";
-    }
-
-    /// <summary>Through the terms (both toggles on) to the login type choice.</summary>
-    static void AcceptTerms()
-    {
-        Shell.Execute("frames 600");
-        Shell.Execute("call LoginScene_Controller.ProvisionOkBtn");
-        Shell.Execute("tap SceneController/m_pMain/ProvisionBack/Provision1");
-        Shell.Execute("call LoginScene_Controller.ProvisionOkBtn");
-        Shell.Execute("tap SceneController/m_pMain/ProvisionBack/Provision2");
-        Shell.Execute("call LoginScene_Controller.ProvisionOkBtn");
-    }
-
-    /// <summary>A first run's guest login up to the register panel.</summary>
-    static void GuestToRegister()
-    {
-        Start();
-        AcceptTerms();
-        Shell.Execute("call LoginScene_Controller.SelectLoginTypeGuest");
-        Shell.Execute("call UI_OkCancel.OkBtn");
-        Shell.Execute("frames 2");
-    }
-
-    static void Register(string name)
-    {
-        Shell.Execute("input SceneController/m_pNickNameInput " + name);
-        Shell.Execute("call LoginScene_Controller.RegistUser");
-        Shell.Execute("frames 2");
-    }
-
     [Fact]
     public void TheMainPanelFollowsTheLogoThenTheVersionCheckAndTablesLeadToTheTerms()
     {

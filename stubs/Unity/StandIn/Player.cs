@@ -15,6 +15,9 @@ namespace StandIn
     {
         public readonly string Name;
         public readonly Type[] Components;
+        /// <summary>What the scene's author set in the inspector that no rule can make up (the rows a list
+        /// holds and the ids set on them): run on the root once the fields are filled, before Awake.</summary>
+        public Action<GameObject> Content;
         public SceneRoot(string name, params Type[] components) { Name = name; Components = components; }
     }
 
@@ -58,14 +61,18 @@ namespace StandIn
             List<Component> prev = s_lPendingAwake;
             s_lPendingAwake = awake;
             List<Component> added = new List<Component>();
+            List<GameObject> roots = new List<GameObject>();
             try
             {
                 foreach (SceneRoot r in s_dScenes[name])
                 {
                     GameObject go = new GameObject(r.Name);
+                    roots.Add(go);
                     foreach (Type t in r.Components) added.Add(Register(go, t));
                 }
                 foreach (Component c in added) FillFields(c);
+                for (int i = 0; i < roots.Count; i++)
+                    if (s_dScenes[name][i].Content != null) s_dScenes[name][i].Content(roots[i]);
             }
             finally { s_lPendingAwake = prev; }
             RunAwake(awake);

@@ -1,0 +1,103 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using StandIn;
+using UnityEngine;
+
+/// <summary>The base of the scenes' job tests: the game server stand-in, started in-process on a free
+/// port for each test, the start's scene registration, and the way from a first run to the lobby.</summary>
+public abstract class GameSession : IDisposable
+{
+    protected const string FEEDBACK = "SceneController/m_pFeedBackPanel";
+    protected readonly GameServer.Server m_pServer;
+
+    protected GameSession()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        m_pServer = new GameServer.Server(port);
+        m_pServer.Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", m_pServer.Url);
+    }
+
+    public void Dispose()
+    {
+        m_pServer.Stop();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+    }
+
+    /// <summary>A first run (no PlayerPrefs), or with keepPrefs a later start of the same device.</summary>
+    protected static void Start(bool keepPrefs = false)
+    {
+        Player.Reset();
+        if (!keepPrefs) PlayerPrefs.DeleteAll();
+        Program.RegisterScenes();
+        Player.LoadScene("LoginScene");
+        // The scene keeps these panels closed until the code opens them; the stand-in makes them open.
+        foreach (string panel in new[] { "SceneController/m_pRegistPanel", "SceneController/m_pSelectLoginTypePanel",
+            FEEDBACK + "/m_pOkPanel", FEEDBACK + "/m_pOkCancelPanel", FEEDBACK + "/m_pLoadingPanel" })
+            Shell.Find(panel).SetActive(false);
+    }
+
+    protected static string Show(string path = null) { return Shell.Execute(path == null ? "show" : "show " + path); }
+
+    /// <summary>The show line of the dialog's label holding the text of the key.</summary>
+    protected static string Dialog(string panel, string key)
+    {
+        return FEEDBACK + "/" + panel + "/Label  label \"" + LanguageManager.GetInst().GetText(key).Replace("\n", "\\n") + "\"";
+    }
+
+    /// <summary>Through the terms (both toggles on) to the login type choice.</summary>
+    protected static void AcceptTerms()
+    {
+        Shell.Execute("frames 600");
+        Shell.Execute("call LoginScene_Controller.ProvisionOkBtn");
+        Shell.Execute("tap SceneController/m_pMain/ProvisionBack/Provision1");
+        Shell.Execute("call LoginScene_Controller.ProvisionOkBtn");
+        Shell.Execute("tap SceneController/m_pMain/ProvisionBack/Provision2");
+        Shell.Execute("call LoginScene_Controller.ProvisionOkBtn");
+    }
+
+    /// <summary>A first run's guest login up to the register panel.</summary>
+    protected static void GuestToRegister()
+    {
+        Start();
+        AcceptTerms();
+        Shell.Execute("call LoginScene_Controller.SelectLoginTypeGuest");
+        Shell.Execute("call UI_OkCancel.OkBtn");
+        Shell.Execute("frames 2");
+    }
+
+    protected static void Register(string name)
+    {
+        Shell.Execute("input SceneController/m_pNickNameInput " + name);
+        Shell.Execute("call LoginScene_Controller.RegistUser");
+        Shell.Execute("frames 2");
+    }
+
+    /// <summary>A new guest registered and in the lobby, the tutorial's offer declined and its answer closed;
+    /// with keepPrefs, the same guest's next start into the lobby.</summary>
+    protected static void ToLobby(bool keepPrefs = false)
+    {
+        if (keepPrefs)
+        {
+            Start(true);
+            Shell.Execute("frames 600");
+        }
+        else
+        {
+            GuestToRegister();
+            Register("Hana");
+        }
+        Shell.Execute("call LoginScene_Controller.GameStart");
+        Shell.Execute("frames 60");
+        if (!PlayerManager.GetInst().m_isClearTutorial)
+        {
+            Shell.Execute("call UI_OkCancel.CancelBtn");
+            Shell.Execute("frames 2");
+            Shell.Execute("call UI_Ok.OkBtn");
+        }
+    }
+}
