@@ -367,8 +367,6 @@ public class CharacterManager{
     public List<string> m_lFirstNameList;
     public List<string> m_lLastNameList;
 
-    public int m_iRandomEventGold; // 랜덤 이벤트로 얻는 골드
-
     public CharacterManager()
     {
         this.m_lAbilityConDataList = new List<AbilityConData>();
@@ -1181,5 +1179,91 @@ public class CharacterManager{
         CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lWaitCharacterList, request["srl"]);
         PlayerManager.GetInst().m_lWaitCharacterList.Remove(characterOwn);
         PlayerManager.GetInst().m_lCharacterList.Add(characterOwn);
+    }
+    /// <summary>A workshop craft starts: its recipe, its start, and the items it takes from the inventory.</summary>
+    public void ParseProductItemStart(JsonObjectCollection data, Dictionary<string, object> request)
+    {
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lCharacterList, request["characterSrl"]);
+        JsonObjectCollection character = (JsonObjectCollection)data["character"];
+
+        characterOwn.m_iProductItemRecipeId = ParseInt(character, "itemRecipeId");
+        characterOwn.m_iSlotStartTime = ParseInt(character, "shelterRoomTaskStartTs");
+        characterOwn.m_isSlotStart = true;
+
+        ItemManager.ItemRecipeData recipeData = ItemManager.GetInst().GetItemRecipeData(characterOwn.m_iProductItemRecipeId);
+        for(int i=0; i<recipeData.m_aNeedItems.GetLength(0); i++)
+        {
+            InventoryManager.GetInst().MinusItem(recipeData.m_aNeedItems[i, 0], recipeData.m_aNeedItems[i, 1]);
+        }
+    }
+
+    /// <summary>The exp room's worker takes the exp it earned (a level up) and starts earning again.</summary>
+    public void ParseExpUp(JsonObjectCollection data, Dictionary<string, object> request)
+    {
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lCharacterList, request["characterSrl"]);
+        JsonObjectCollection character = (JsonObjectCollection)data["character"];
+
+        characterOwn.SetExp(ParseInt(character, "exp"));
+        characterOwn.m_iPlusExp = 0;
+        characterOwn.m_iSlotStartTime = ParseInt(character, "shelterRoomTaskStartTs");
+    }
+
+    /// <summary>The rp of the cured characters: one ("character") or all ("characters").</summary>
+    public void ParseCureRp(JsonObjectCollection data)
+    {
+        List<JsonObjectCollection> characters = new List<JsonObjectCollection>();
+        if(data["character"] != null)
+        {
+            characters.Add((JsonObjectCollection)data["character"]);
+        }
+        else
+        {
+            JsonArrayCollection array = (JsonArrayCollection)data["characters"];
+            for(int i=0; i<array.Count; i++)
+            {
+                characters.Add((JsonObjectCollection)array[i]);
+            }
+        }
+        for(int i=0; i<characters.Count; i++)
+        {
+            FindCharacter(PlayerManager.GetInst().m_lCharacterList, ParseInt(characters[i], "srl")).m_iRp = ParseInt(characters[i], "rp");
+        }
+    }
+
+    public void ParseUpdateName(Dictionary<string, object> request)
+    {
+        FindCharacter(PlayerManager.GetInst().m_lCharacterList, request["srl"]).m_pData.m_strName = request["name"].ToString().Trim();
+    }
+
+    /// <summary>The desire was met for ruby: the citizen has none.</summary>
+    public void ParseDesireReset(Dictionary<string, object> request)
+    {
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lCharacterList, request["srl"]);
+        characterOwn.m_iDesireId = 0;
+        characterOwn.m_iDesireCnt = 0;
+    }
+
+    /// <summary>A level bought with gold: the exp the try left, and the count of failed tries.</summary>
+    public void ParseLvUpByGold(JsonObjectCollection data, Dictionary<string, object> request)
+    {
+        JsonObjectCollection character = (JsonObjectCollection)data["character"];
+        FindCharacter(PlayerManager.GetInst().m_lCharacterList, request["characterSrl"]).SetExp(ParseInt(character, "exp"));
+        PlayerManager.GetInst().m_iLevelUpFailCount = ParseInt(data, "failCount");
+    }
+
+    /// <summary>The characters sent away leave the lists: inside, waiting, or rescued by an explorer.</summary>
+    public void ParseRemoveCharacter(Dictionary<string, object> request)
+    {
+        List<int> srls = (List<int>)request["srls"];
+        for(int i=0; i<srls.Count; i++)
+        {
+            PlayerManager.GetInst().m_lCharacterList.Remove(FindCharacter(PlayerManager.GetInst().m_lCharacterList, srls[i]));
+            PlayerManager.GetInst().m_lWaitCharacterList.Remove(FindCharacter(PlayerManager.GetInst().m_lWaitCharacterList, srls[i]));
+            for(int j=0; j<PlayerManager.GetInst().m_lExploreWaitList.Count; j++)
+            {
+                List<CharacterOwn> rescueList = PlayerManager.GetInst().m_lExploreWaitList[j].m_lRescueCharacter;
+                rescueList.Remove(FindCharacter(rescueList, srls[i]));
+            }
+        }
     }
 }

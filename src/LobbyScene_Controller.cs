@@ -2036,7 +2036,7 @@ public class LobbyScene_Controller : MonoBehaviour {
         Vector3 vTemp = Camera.main.WorldToViewportPoint(m_lCharacterUnitList[i].transform.position);
         vTemp = UICamera.mainCamera.ViewportToWorldPoint(vTemp);
 
-        int iGoldIconCnt = RoomManager.GetInst().GetGoldIconCnt(CharacterManager.GetInst().m_iRandomEventGold);
+        int iGoldIconCnt = RoomManager.GetInst().GetGoldIconCnt(PlayerManager.GetInst().m_iRandomEventGold);
 
         CreateGoldEffect(iGoldIconCnt, vTemp, 50);
 

@@ -370,7 +370,7 @@ public class LobbyScene_MutationListContent : UIReuseScrollViewCell
             RoomManager.RoomFloorData _pFloorData = RoomManager.GetInst().m_lRoomFloorData[i];
             if(!_pFloorData.m_isLock)
             {
-                if(RoomManager.GetInst().GetRoomData(_pFloorData.m_iShelterRoomId).m_iType == RoomManager.ROOM_TYPE.BASIC)
+                if(RoomManager.GetInst().GetRoomData(_pFloorData.m_iShelterRoomId).m_iType == RoomManager.ROOM_TYPE.SHELTER)
                 {
                     RoomManager.RoomLevelData _pLevelData = RoomManager.GetInst().GetRoomNowLevelData(_pFloorData);
 
@@ -380,18 +380,17 @@ public class LobbyScene_MutationListContent : UIReuseScrollViewCell
                         // it.
                         if(!RoomManager.GetInst().m_lRoomFloorData[i].m_dWorkSlotList.ContainsKey(_pLevelData.m_aSlot[j]))
                         {
-                            for(int k=0; k<RoomManager.GetInst().GetRoomSlotData(_pFloorData.m_iId).Count; k++)
+                            for(int k=0; k<RoomManager.GetInst().GetRoomSlotData(_pFloorData.m_iShelterRoomId).Count; k++)
                             {
-                                if(RoomManager.GetInst().GetRoomSlotData(_pFloorData.m_iId)[k].m_iSlot == _pLevelData.m_aSlot[j])
+                                if(RoomManager.GetInst().GetRoomSlotData(_pFloorData.m_iShelterRoomId)[k].m_iSlot == _pLevelData.m_aSlot[j])
                                 {
                                     _isFind = true;
                                     _pSceneController.m_pSelectRoom = _pSceneController.GetRoomById(_pFloorData.m_iId);
-                                    _pSceneController.m_pSelectSlot = RoomManager.GetInst().GetRoomSlotData(_pFloorData.m_iId)[k];
+                                    _pSceneController.m_pSelectSlot = RoomManager.GetInst().GetRoomSlotData(_pFloorData.m_iShelterRoomId)[k];
                                     break;
                                 }
                             }
-                            // Only the first free slot of each floor is tried; if it has no
-                            // matching slot data, the search moves on to the next floor.
+                            // Only the first free slot of each floor is tried.
                             break;
                         }
                     }
@@ -419,7 +418,7 @@ public class LobbyScene_MutationListContent : UIReuseScrollViewCell
             {
                 if(!RoomManager.GetInst().m_lRoomFloorData[i].m_isLock)
                 {
-                    if(RoomManager.GetInst().GetRoomData(RoomManager.GetInst().m_lRoomFloorData[i].m_iShelterRoomId).m_iType == RoomManager.ROOM_TYPE.BASIC)
+                    if(RoomManager.GetInst().GetRoomData(RoomManager.GetInst().m_lRoomFloorData[i].m_iShelterRoomId).m_iType == RoomManager.ROOM_TYPE.SHELTER)
                     {
                         _isHasShelter = true;
                         break;

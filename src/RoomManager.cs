@@ -51,6 +51,7 @@ public class RoomManager
     {
         public const int BASIC = 1;      // living quarters
         public const int FACILITIES = 2; // production
+        public const int SHELTER = 3;    // cure room, the mutants' shelter
         public const int BUNKER = 4;     // bunker gate
         public const int WORKSHOP = 5;   // workshop
     }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 using ChemiJson;
 
 public class UI_OkCancel : MonoBehaviour 
@@ -68,9 +69,89 @@ public class UI_OkCancel : MonoBehaviour
 			loginScene.m_pSelectLoginTypePanel.SetActive(false);
 			loginScene.GuestLogin();
 			break;
+
+			// LobbyScene: shelter floors, citizens, events
+			case State.AccelProductItem:
+			Lobby().m_pLobbyWebRequest.ProductItem(true, Lobby().m_pSelectCharacter.m_iProductItemRecipeId);
+			break;
+
+			case State.ProductCancel:
+			case State.CureMutationKick:
+			Lobby().m_pLobbyWebRequest.RoomSlotExit(false, false);
+			break;
+
+			case State.CitizenHpAccelCure:
+			Lobby().m_pLobbyWebRequest.RoomSlotExit(false, true);
+			break;
+
+			case State.MutationPollutionLevelAccelCure:
+			Lobby().m_pLobbyWebRequest.CureMutation(true, false);
+			break;
+
+			// character/remove's type: 1 the citizen list, 2 a citizen's info, 3 the waiting citizens,
+			// 5 a waiting citizen's info, 6 the waiting mutants.
+			case State.CitizenKick:
+			Lobby().m_pLobbyWebRequest.RemoveCharacter(new List<int> { Lobby().m_pSelectCharacter.m_iId }, IsListKick() ? 1 : 2);
+			break;
+
+			case State.WaitCitizenKick:
+			Lobby().m_pLobbyWebRequest.RemoveCharacter(new List<int> { Lobby().m_pSelectCharacter.m_iId }, IsListKick() ? 3 : 5);
+			break;
+
+			case State.WaitMutationKick:
+			Lobby().m_pLobbyWebRequest.RemoveCharacter(new List<int> { Lobby().m_pSelectCharacter.m_iId }, 6);
+			break;
+
+			// Every waiting citizen (grade 2) but the locked ones; every waiting mutant (grade 1).
+			case State.CitizenAllRemove:
+			case State.MutationAllRemove:
+			List<int> srls = new List<int>();
+			int iGrade = m_eState == State.CitizenAllRemove ? 2 : 1;
+			foreach(CharacterManager.CharacterOwn pCharacter in PlayerManager.GetInst().m_lWaitCharacterList)
+			{
+				if(pCharacter.m_pData.m_iGrade == iGrade && !CharacterManager.GetInst().isLockCitizen(pCharacter.m_iId))
+				{
+					srls.Add(pCharacter.m_iId);
+				}
+			}
+			Lobby().m_pLobbyWebRequest.RemoveCharacter(srls, iGrade == 2 ? 3 : 6);
+			break;
+
+			case State.RpCureInfo:
+			Lobby().m_pLobbyWebRequest.RpCure(Lobby().m_pSelectCharacter.m_iId, 1);
+			break;
+
+			case State.RpCureList:
+			Lobby().m_pLobbyWebRequest.RpCure(Lobby().m_pSelectCharacter.m_iId, 2);
+			break;
+
+			case State.DesireClear:
+			Lobby().m_pLobbyWebRequest.DesireClear(Lobby().m_pSelectCharacter.m_iId);
+			break;
+
+			// Closing the level up gives up the failed tries' bonus.
+			case State.LevelUpClose:
+			PlayerManager.GetInst().m_iLevelUpFailCount = 0;
+			Lobby().m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().CloseLevelUp();
+			break;
+
+			case State.GateRepair:
+			Lobby().m_pLobbyWebRequest.RepairGateReq();
+			break;
 		}
 	}	
 	
+	LobbyScene_Controller Lobby()
+	{
+		return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
+	}
+
+	// The kick was asked from a list (the caller's isListKick), not from the info panel.
+	bool IsListKick()
+	{
+		return m_jData != null && m_jData["isListKick"] != null && (bool)m_jData["isListKick"].GetValue();
+	}
+
 	public void CancelBtn()
 	{
 		ClosePanel();

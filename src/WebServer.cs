@@ -132,6 +132,13 @@ public class WebServer : MonoBehaviour
                 {
                     StorageManager.GetInst().m_iNowStorageCount = int.Parse(data["postCnt"].GetValue().ToString());
                 }
+                // An answer that changed the player's goods carries them.
+                if (data["gold"] != null)
+                {
+                    PlayerManager.GetInst().SetGold(int.Parse(data["gold"].GetValue().ToString()));
+                    PlayerManager.GetInst().SetRuby(int.Parse(data["ruby"].GetValue().ToString()));
+                    PlayerManager.GetInst().SetPayRuby(int.Parse(data["pay_ruby"].GetValue().ToString()));
+                }
                 Complete(request, data);
             }
             else
@@ -210,6 +217,101 @@ public class WebServer : MonoBehaviour
                     GetPlayWebRequest().ClearTutorialComplete();
                 }
                 break;
+            // LobbyScene: shelter floors, citizens, events
+            case "shelterFloor/procProduction":
+                RoomManager.GetInst().ParseProcProduction();
+                PlayerManager.GetInst().SetLastCreateTime(int.Parse(data["lastProductTs"].GetValue().ToString()));
+                PlayerManager.GetInst().m_iCreateGoldCount = int.Parse(data["productCnt"].GetValue().ToString());
+                GetLobbyWebRequest().CreateGoldComplete();
+                break;
+            case "shelterFloor/unlock":
+                RoomManager.GetInst().ParseUnlockFloorData(data);
+                GetLobbyWebRequest().UnlockFloorComplete();
+                break;
+            case "shelterFloor/upgrade":
+                RoomManager.GetInst().ParseUpgradeFloorData(data, request.m_dRequest);
+                GetLobbyWebRequest().UpgradeFloorComplete();
+                break;
+            case "shelterFloor/entry":
+                RoomManager.GetInst().ParseFloorSlotEntry(data);
+                GetLobbyWebRequest().RoomSlotEntryComplete((bool)request.m_dRequest["isSelectSlot"]);
+                break;
+            case "shelterFloor/exit":
+                RoomManager.GetInst().ParseFloorSlotExit(data, request.m_dRequest);
+                GetLobbyWebRequest().RoomSlotExitComplete((bool)request.m_dRequest["isDirect"]);
+                break;
+            case "shelterFloor/procFactorySetItemRecipe":
+                CharacterManager.GetInst().ParseProductItemStart(data, request.m_dRequest);
+                GetLobbyWebRequest().ProductItemStartComplete();
+                break;
+            case "shelterFloor/procFactoryCreateItem":
+                InventoryManager.GetInst().ParseProductItem(data, request.m_dRequest);
+                GetLobbyWebRequest().ProductItemComplete((int)request.m_dRequest["itemRecipeId"]);
+                break;
+            case "shelterFloor/procCure":
+                CharacterManager.GetInst().ParseCureData(data, request.m_dRequest);
+                GetLobbyWebRequest().CureMutationComplete((bool)request.m_dRequest["isDirect"]);
+                break;
+            case "shelterFloor/procCureOkAndExit":
+                CharacterManager.GetInst().ParseCitizenChanageData(data, request.m_dRequest);
+                GetLobbyWebRequest().ChangeMutationComplete((bool)request.m_dRequest["isDirect"]);
+                break;
+            case "shelterFloor/procExpUp":
+                CharacterManager.GetInst().ParseExpUp(data, request.m_dRequest);
+                GetLobbyWebRequest().UpdateExpComplete(request.m_dRequest);
+                break;
+            case "shelterFloor/repairGateHp":
+                PlayerManager.GetInst().m_iGateHP = int.Parse(data["gateHp"].GetValue().ToString());
+                SceneTransManager.GetInst().SetGateHp(PlayerManager.GetInst().m_iGateHP);
+                GetLobbyWebRequest().RepairGateHpComplete();
+                break;
+            case "character/convertInside":
+                CharacterManager.GetInst().ParseConvertInside(request.m_dRequest);
+                GetLobbyWebRequest().CitizenConvertInsideComplete(request.m_dRequest);
+                break;
+            case "character/remove":
+                CharacterManager.GetInst().ParseRemoveCharacter(request.m_dRequest);
+                CompleteRemoveCharacter(request.m_dRequest);
+                break;
+            case "character/reportExplore":
+                CharacterManager.GetInst().ParseReportExploreData(data, request.m_dRequest);
+                GetLobbyWebRequest().ExploreReturnComplete(request.m_dRequest);
+                break;
+            case "character/cureRp":
+                CharacterManager.GetInst().ParseCureRp(data);
+                GetLobbyWebRequest().RpCureComplete(request.m_dRequest);
+                break;
+            case "character/cureAllRp":
+                CharacterManager.GetInst().ParseCureRp(data);
+                GetLobbyWebRequest().AllCitizenRpCureComplete(request.m_dRequest);
+                break;
+            case "character/updateName":
+                CharacterManager.GetInst().ParseUpdateName(request.m_dRequest);
+                GetLobbyWebRequest().ChangeCharacterNameComplete();
+                break;
+            case "character/desireReset":
+                CharacterManager.GetInst().ParseDesireReset(request.m_dRequest);
+                GetLobbyWebRequest().DesireClearComplete();
+                break;
+            case "character/desireSets":
+                // The lobby gave the citizens their desires before it sent them.
+                break;
+            case "character/lvUpByGold":
+                CharacterManager.GetInst().ParseLvUpByGold(data, request.m_dRequest);
+                GetLobbyWebRequest().GoldLevelUpComplete(request.m_dRequest);
+                break;
+            case "lobby/rewardRandomEvent":
+                PlayerManager.GetInst().m_iRandomEventGold = int.Parse(data["randomEventGold"].GetValue().ToString());
+                GetLobbyWebRequest().RandomEventComplete();
+                break;
+            case "lobby/rewardAd":
+                RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
+                GetLobbyWebRequest().RewardAdExploreEndComplete((int)request.m_dRequest["adType"]);
+                break;
+            case "lobby/refreshRandomAdTs":
+                PlayerManager.GetInst().m_iLastLobbyRandomAdBoxTs = int.Parse(data["lastLobbyRandomAdTs"].GetValue().ToString());
+                GetLobbyWebRequest().LobbyRandomAdReNewComplete();
+                break;
         }
     }
 
@@ -245,9 +347,100 @@ public class WebServer : MonoBehaviour
                     GetPlayWebRequest().ClearTutorialFail(failType);
                 }
                 break;
+            // LobbyScene: shelter floors, citizens, events
+            case "shelterFloor/procProduction":
+                GetLobbyWebRequest().CreateGoldFail(failType);
+                break;
+            case "shelterFloor/unlock":
+                GetLobbyWebRequest().UnlockFloorFail(failType);
+                break;
+            case "shelterFloor/upgrade":
+                GetLobbyWebRequest().UpgradeFloorFail(failType);
+                break;
+            case "shelterFloor/entry":
+                GetLobbyWebRequest().RoomSlotEntryFail(failType);
+                break;
+            case "shelterFloor/exit":
+                GetLobbyWebRequest().RoomSlotExitFail(failType);
+                break;
+            case "shelterFloor/procFactorySetItemRecipe":
+                GetLobbyWebRequest().ProductItemStartFail(failType);
+                break;
+            case "shelterFloor/procFactoryCreateItem":
+                GetLobbyWebRequest().ProductItemFail(failType);
+                break;
+            case "shelterFloor/procCure":
+                GetLobbyWebRequest().CureMutationFail(failType);
+                break;
+            case "shelterFloor/procCureOkAndExit":
+                GetLobbyWebRequest().ChangeMutationFail(failType);
+                break;
+            case "shelterFloor/procExpUp":
+                GetLobbyWebRequest().UpdateExpFail(failType);
+                break;
+            case "character/convertInside":
+                GetLobbyWebRequest().CitizenConvertInsideFail(failType);
+                break;
+            case "character/remove":
+                GetLobbyWebRequest().RemoveCharacterFail(failType);
+                break;
+            case "character/reportExplore":
+                GetLobbyWebRequest().ExploreReturnFail(failType);
+                break;
+            case "character/cureRp":
+                GetLobbyWebRequest().RpCureFail(failType);
+                break;
+            case "character/cureAllRp":
+                GetLobbyWebRequest().AllCitizenRpCureFail(failType);
+                break;
+            case "character/updateName":
+                GetLobbyWebRequest().ChangeCharacterNameFail(failType);
+                break;
+            case "character/desireReset":
+                GetLobbyWebRequest().DesireClearFail(failType);
+                break;
+            case "character/lvUpByGold":
+                GetLobbyWebRequest().GoldLevelUpFail(failType);
+                break;
+            case "lobby/rewardRandomEvent":
+                GetLobbyWebRequest().RandomEventFail(failType);
+                break;
+            case "lobby/rewardAd":
+                GetLobbyWebRequest().RewardAdFail(failType);
+                break;
+            case "lobby/refreshRandomAdTs":
+                GetLobbyWebRequest().LobbyRandomAdReNewFail(failType);
+                break;
             // An api whose scene has no Fail method shows its code and the fail type, as the Fail methods do.
             default:
                 OpenOkPanel(SubUtill.GetApiCode(request.m_strApi) + "\n" + failType);
+                break;
+        }
+    }
+
+    /// <summary>character/remove's type names the list the characters were sent away from (see the server's
+    /// character/remove); the lobby answers each so.</summary>
+    void CompleteRemoveCharacter(Dictionary<string, object> request)
+    {
+        switch ((int)request["type"])
+        {
+            case 1:
+                GetLobbyWebRequest().RemoveInsideCitizenListComplete(request);
+                break;
+            case 2:
+                GetLobbyWebRequest().RemoveInsideCitizenInfoComplete(request);
+                break;
+            case 3:
+                GetLobbyWebRequest().RemoveWaitCitizenListComplete(request);
+                break;
+            case 4:
+                GetLobbyWebRequest().RemoveRescueMutationComplete();
+                break;
+            case 5:
+                GetLobbyWebRequest().RemoveWaitCitizenInfoComplete();
+                break;
+            case 6:
+                GetLobbyWebRequest().RemoveWaitMutationListComplete(request);
                 break;
         }
     }

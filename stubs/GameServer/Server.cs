@@ -30,6 +30,8 @@ namespace GameServer
             m_pListener.Prefixes.Add(Url + "/");
             AddLoginApis();
             AddLobbyApis();
+            AddShelterApis();
+            AddCitizenApis();
         }
 
         public void Start()
