@@ -37,6 +37,17 @@ public static class Program
         pUnitRes.m_fMoveXBaseSpeed = 1f;
         pUnitRes.m_fMoveYBaseSpeed = 1f;
 
+        // What is touched in the shelter: a room prefab is its floor's height (the gate room 3.8, others 2.28)
+        // down from its top (its own, not the room above's), the citizen prefab a body standing on its feet, the ad box a box.
+        foreach (RoomManager.RoomsData room in RoomManager.GetInst().m_lRoomsData)
+        {
+            GameObject pRoomRes = ResourcesManager.GetInst().GetShelterRoomResources("Shelter_Room_" + room.m_iType + "_" + room.m_iTypeKind) as GameObject;
+            float fHeight = room.m_iType == RoomManager.ROOM_TYPE.BUNKER ? 3.8f : 2.28f;
+            Touched(pRoomRes, "Room", new Vector2(9f, fHeight), new Vector2(0f, 0.01f - fHeight / 2f));
+        }
+        Touched(pLobbyScene.m_pCharacterUnitRes, "Character", new Vector2(0.8f, 1.2f), new Vector2(0f, 0.6f));
+        Touched(pLobbyScene.m_pLobbyRandomAdBox, "AdBox", new Vector2(1f, 1f), Vector2.zero);
+
         Transform pMapListTable = pLobbyScene.m_pMapSelectPanel.GetComponent<LobbyScene_MapSelectPanel>().m_pMapListTable.transform;
         foreach (MapManager.ThemaData thema in MapManager.GetInst().m_lThemaDataList)
         {
@@ -51,6 +62,14 @@ public static class Program
                 }
             }
         }
+    }
+
+    static void Touched(GameObject pObj, string strTag, Vector2 vSize, Vector2 vOffset)
+    {
+        pObj.tag = strTag;
+        BoxCollider2D pCollider = pObj.AddComponent<BoxCollider2D>();
+        pCollider.size = vSize;
+        pCollider.offset = vOffset;
     }
 
     public static void Main(string[] args)

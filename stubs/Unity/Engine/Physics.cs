@@ -106,7 +106,8 @@ namespace UnityEngine
             return hits.Length > 0 ? hits[0] : new RaycastHit2D();
         }
 
-        /// <summary>The colliders the segment from origin along direction for distance meets, nearest first.</summary>
+        /// <summary>The colliders the segment from origin along direction for distance meets, nearest first; of
+        /// colliders met as near, the one drawn in front (the lower z, nearer the camera) first.</summary>
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
         {
             Vector2 d = direction.normalized;
@@ -119,7 +120,7 @@ namespace UnityEngine
                 if (Slab(origin.x, d.x, min.x, max.x, ref t0, ref t1) && Slab(origin.y, d.y, min.y, max.y, ref t0, ref t1))
                     hits.Add(new RaycastHit2D { collider = c, distance = t0, point = origin + d * t0 });
             }
-            return hits.OrderBy(h => h.distance).ToArray();
+            return hits.OrderBy(h => h.distance).ThenBy(h => h.collider.transform.position.z).ToArray();
         }
 
         static bool Slab(float o, float d, float min, float max, ref float t0, ref float t1)

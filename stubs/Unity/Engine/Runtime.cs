@@ -36,11 +36,17 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> s_hKeysDown = new HashSet<KeyCode>();
-        static bool s_isMouseHeld, s_isMouseDown, s_isMouseUp;
+        static bool s_isMouseHeld, s_isMouseDown, s_isMouseUp, s_isMouseMoved;
 
         public static Vector3 mousePosition { get; private set; }
-        public static int touchCount { get { return 0; } }
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+        /// <summary>The device's screen: the shell's pointer is the one finger, touching while held and in the frame it lifts.</summary>
+        public static int touchCount { get { return s_isMouseHeld || s_isMouseUp ? 1 : 0; } }
+        public static Touch GetTouch(int index)
+        {
+            if (index >= touchCount) throw new ArgumentException("Index out of bounds.");
+            TouchPhase phase = s_isMouseDown ? TouchPhase.Began : s_isMouseUp ? TouchPhase.Ended : s_isMouseMoved ? TouchPhase.Moved : TouchPhase.Stationary;
+            return new Touch { phase = phase, position = mousePosition };
+        }
         public static bool GetKeyDown(KeyCode key) { return s_hKeysDown.Contains(key); }
         public static bool GetMouseButton(int button) { return button == 0 && s_isMouseHeld; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_isMouseDown; }
@@ -51,11 +57,12 @@ namespace UnityEngine
         /// <summary>The shell's pointer: down, move or up at a screen position, felt during the next frame.</summary>
         public static void Mouse(string action, float x, float y)
         {
+            s_isMouseMoved = action == "move" && (x != mousePosition.x || y != mousePosition.y);
             mousePosition = new Vector3(x, y, 0);
             if (action == "down") { s_isMouseDown = !s_isMouseHeld; s_isMouseHeld = true; }
             else if (action == "up") { s_isMouseUp = s_isMouseHeld; s_isMouseHeld = false; }
         }
-        internal static void EndFrame() { s_hKeysDown.Clear(); s_isMouseDown = s_isMouseUp = false; }
+        internal static void EndFrame() { s_hKeysDown.Clear(); s_isMouseDown = s_isMouseUp = s_isMouseMoved = false; }
         internal static void Reset() { EndFrame(); s_isMouseHeld = false; mousePosition = Vector3.zero; }
     }
 
