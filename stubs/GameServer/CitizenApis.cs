@@ -74,7 +74,7 @@ namespace GameServer
                 {
                     if (Table.Int(recipe, "recipeItemId") != itemId) continue;
                     isRecipe = true;
-                    if (!user.m_pData["itemRecipeIds"].AsArray().Contains(Table.Int(recipe, "id"))) user.m_pData["itemRecipeIds"].AsArray().Add(Table.Int(recipe, "id"));
+                    if (!Holds(user.m_pData["itemRecipeIds"].AsArray(), Table.Int(recipe, "id"))) user.m_pData["itemRecipeIds"].AsArray().Add(Table.Int(recipe, "id"));
                 }
                 if (!isRecipe) AddItem(user, itemId, cnt);
             }

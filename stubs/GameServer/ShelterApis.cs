@@ -154,7 +154,7 @@ namespace GameServer
             JsonNode floor = FindFloor(user, (int)request["id"]);
             JsonObject character = FindCharacter(user, (int)request["characterSrl"]);
             int slot = (int)request["slot"];
-            if (floor == null || character == null || !Table.Array(LevelRow(floor), "slots").Contains(slot)) return Result(1);
+            if (floor == null || character == null || !Holds(Table.Array(LevelRow(floor), "slots"), slot)) return Result(1);
             foreach (JsonNode c in user.m_pData["characters"].AsArray())
                 if ((int)c["shelterFloorId"] == (int)floor["shelterFloorId"] && (int)c["shelterRoomSlot"] == slot) return Result(2);
             bool isCure = RoomType(floor) == ROOM_CURE;
@@ -228,7 +228,7 @@ namespace GameServer
             if (WorkshopFloor(user, character) == null || (int)character["itemRecipeId"] != 0) return Result(1);
             int recipeId = (int)request["itemRecipeId"];
             Dictionary<string, string> recipe = s_pRecipes.Find("id", recipeId);
-            if (recipe == null || !user.m_pData["itemRecipeIds"].AsArray().Contains(recipeId)) return Result(2);
+            if (recipe == null || !Holds(user.m_pData["itemRecipeIds"].AsArray(), recipeId)) return Result(2);
             JsonArray needItems = Table.Array(recipe, "needItems");
             foreach (JsonNode need in needItems)
                 if (FindStack(user, (int)need[0], (int)need[1]) == null) return Result(3);
@@ -412,6 +412,13 @@ namespace GameServer
             user.Info["ruby"] = Math.Max(0, free - price);
             user.Info["pay_ruby"] = paid - Math.Max(0, price - free);
             return true;
+        }
+
+        static bool Holds(JsonArray values, int value)
+        {
+            foreach (JsonNode v in values)
+                if ((int)v == value) return true;
+            return false;
         }
 
         static int Const(string key) { return int.Parse(s_pGlobal.Find("key", key)["value"]); }
