@@ -13,6 +13,7 @@ public class PvPManager{
     public JsonObjectCollection m_pEnemyData;
     public JsonObjectCollection m_pPrevSeasonRankData; // 지난 시즌 랭크, 없으면 null
     public bool m_isWin;
+    public int m_iWeeklyRank; // 이번 주 순위
 
     private int m_iSeed;
     private System.Random m_pRandom; // m_iSeed에서 시작하는 난수
@@ -39,6 +40,29 @@ public class PvPManager{
     public int GetSeed()
     {
         return m_iSeed;
+    }
+
+    /// <summary>Starts the random numbers again from the seed: a new battle's, or a recorded one's to replay it.</summary>
+    public void SetSeed(int seed)
+    {
+        m_iSeed = seed;
+        m_pRandom = new System.Random(m_iSeed);
+    }
+
+    /// <summary>The pvp/getWeeklyRank answer: this week's rank and, once after a season ends, the last season's ({rank, rewards}).</summary>
+    public void ParseWeeklyRankData(JsonObjectCollection data)
+    {
+        m_iWeeklyRank = int.Parse(data["rank"].GetValue().ToString());
+        m_pPrevSeasonRankData = data["prevSeasonRank"] as JsonObjectCollection;
+    }
+
+    /// <summary>The pvp/battleEnd answer: the player's BP and battle counts after the battle, and its rewards.</summary>
+    public void ParseBattleEndData(JsonObjectCollection data)
+    {
+        PlayerManager.GetInst().m_iPvPBP = int.Parse(data["bp"].GetValue().ToString());
+        PlayerManager.GetInst().m_iPvPWin = int.Parse(data["pvpWinCnt"].GetValue().ToString());
+        PlayerManager.GetInst().m_iPvPLose = int.Parse(data["pvpLoseCnt"].GetValue().ToString());
+        RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
     }
 
     /// <summary>The next number from the seed, min and max both included (the attack pick takes 0 to 2 for three attacks).</summary>

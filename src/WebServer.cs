@@ -205,6 +205,31 @@ public class WebServer : MonoBehaviour
                     GetPlayWebRequest().ClearTutorialComplete();
                 }
                 break;
+            // LobbyScene: occupation and PvP
+            case "occupation/captureStart":
+                InvasionManager.GetInst().ParseOccupationStartData();
+                GetLobbyWebRequest().InvasionStartComplete();
+                break;
+            case "pvp/getWeeklyRank":
+                // GetTotalRank sends this api with a type; GetPvPRank without one.
+                if (!request.m_dRequest.ContainsKey("type"))
+                {
+                    PvPManager.GetInst().ParseWeeklyRankData(data);
+                    GetLobbyWebRequest().GetPvPRankComplete();
+                }
+                break;
+            case "pvp/match":
+                PvPManager.GetInst().m_pEnemyData = (JsonObjectCollection)data["enemy"];
+                GetLobbyPvP().MatchComplete();
+                break;
+            case "pvp/battleStart":
+                PvPManager.GetInst().m_pMyStrikers = (JsonObjectCollection)data["strikers"];
+                GetLobbyPvP().BattleStartComplete();
+                break;
+            case "pvp/battleEnd":
+                PvPManager.GetInst().ParseBattleEndData(data);
+                GetLobbyPvP().BattleEndComplete();
+                break;
         }
     }
 
@@ -240,6 +265,16 @@ public class WebServer : MonoBehaviour
                     GetPlayWebRequest().ClearTutorialFail(failType);
                 }
                 break;
+            // LobbyScene: occupation and PvP
+            case "occupation/captureStart":
+                GetLobbyWebRequest().InvasionStartFail(failType);
+                break;
+            case "pvp/getWeeklyRank":
+                if (!request.m_dRequest.ContainsKey("type"))
+                {
+                    GetLobbyWebRequest().GetPvPRankFail(failType);
+                }
+                break;
             // An api whose scene has no Fail method shows its code and the fail type, as the Fail methods do.
             default:
                 OpenOkPanel(SubUtill.GetApiCode(request.m_strApi) + "\n" + failType);
@@ -257,6 +292,11 @@ public class WebServer : MonoBehaviour
     {
         LobbyScene_Controller pLobbyScene = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
         return pLobbyScene != null ? pLobbyScene.m_pLobbyWebRequest : null;
+    }
+
+    LobbyScene_PvPControl GetLobbyPvP()
+    {
+        return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_pLobbyPvP;
     }
 
     PlayScene_WebRequest GetPlayWebRequest()

@@ -30,6 +30,7 @@ namespace GameServer
             m_pListener.Prefixes.Add(Url + "/");
             AddLoginApis();
             AddLobbyApis();
+            AddPvPApis();
         }
 
         public void Start()

@@ -44,6 +44,9 @@ namespace GameServer
         readonly Table m_pSuits = Table.Load("item_suits");
         readonly Table m_pMasks = Table.Load("item_masks");
 
+        /// <summary>Every user, in the order they were made.</summary>
+        public List<User> All { get { return m_lUsers; } }
+
         public static int Now() { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 
         public User FindByChannel(int channelType, string channelId)
