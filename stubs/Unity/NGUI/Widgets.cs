@@ -10,7 +10,8 @@ public class UIWidget : MonoBehaviour
 
     public Color color = Color.white;
     public int depth;
-    public int width = 100;
+    int m_iWidth = 100;
+    public virtual int width { get { return m_iWidth; } set { m_iWidth = value; } }
     public int height = 100;
     public Pivot pivot = Pivot.Center;
 
@@ -23,6 +24,8 @@ public class UILabel : UIWidget, StandIn.IShown
 {
     string m_strText = string.Empty;
     public Color effectColor = Color.black;
+    /// <summary>The printed text's width, as a label that resizes freely has it: 10 a character.</summary>
+    public override int width { get { return m_strText.Length * 10; } set { } }
     public string text { get { return m_strText; } set { m_strText = value ?? string.Empty; } }
     string StandIn.IShown.Shown { get { return "label \"" + m_strText.Replace("\n", "\\n") + "\""; } }
 }
