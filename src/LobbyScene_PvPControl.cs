@@ -18,7 +18,7 @@ public class LobbyScene_PvPControl : MonoBehaviour
     public GameObject m_pRankRewardContent;  // 순위 보상 항목 프리팹
 
     private LobbyScene_Controller m_pLobbyScene;
-    private bool m_isBattleEnd;
+    private bool m_isBattle;  // BattleCreation에서 전투 끝까지
 
     /// <summary>Sets up the battle that an attacker's or defender's view of the lobby shows; the player's own view has none.</summary>
     public void BattleCreation()
@@ -27,7 +27,18 @@ public class LobbyScene_PvPControl : MonoBehaviour
         {
             return;
         }
-        throw new System.NotImplementedException();
+
+        // 전투 유닛: 게이트로 달려가 공격한다
+        m_pLobbyScene = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
+        m_isBattle = true;
+        List<CharacterManager.CharacterOwn> lBattleUnitList = SceneTransManager.GetInst().GetBattleUnitList();
+        for (int i = 0; i < lBattleUnitList.Count; i++)
+        {
+            LobbyScene_CharacterUnit pUnit = Instantiate(m_pLobbyScene.m_pCharacterUnitRes).GetComponent<LobbyScene_CharacterUnit>();
+            pUnit.Init(lBattleUnitList[i], m_pLobbyScene);
+            pUnit.SetStartState();
+            m_pLobbyScene.m_lCharacterUnitList.Add(pUnit);
+        }
     }
 
     /// <summary>Closes the open PvP panels; false when none was open.</summary>
@@ -63,7 +74,7 @@ public class LobbyScene_PvPControl : MonoBehaviour
 
         m_pPvPPanel.transform.Find("Bp").GetComponent<UILabel>().text = "BP " + PlayerManager.GetInst().m_iPvPBP;
         m_pPvPPanel.transform.Find("Record").GetComponent<UILabel>().text = PlayerManager.GetInst().m_iPvPWin + "W " + PlayerManager.GetInst().m_iPvPLose + "L";
-        m_pPvPPanel.transform.Find("Rank").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("PVP_WEEKLY_RANK", PvPManager.GetInst().m_iWeeklyRank.ToString());
+        m_pPvPPanel.transform.Find("Rank").GetComponent<UILabel>().text = PvPManager.GetInst().m_iWeeklyRank.ToString();
         m_pPvPPanel.transform.Find("Enemy").gameObject.SetActive(false);
         m_pPvPPanel.transform.Find("BattleBtn").gameObject.SetActive(false);
 
@@ -200,11 +211,10 @@ public class LobbyScene_PvPControl : MonoBehaviour
     /// </summary>
     void Update()
     {
-        if (SceneTransManager.GetInst().GetLobbyViewPoint() == SceneTransManager.ViewPoint.ePlayerView || m_isBattleEnd)
+        if (!m_isBattle)
         {
             return;
         }
-        m_pLobbyScene = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
 
         bool isStrikerLeft = false;
         for (int i = 0; i < m_pLobbyScene.m_lCharacterUnitList.Count; i++)
@@ -252,7 +262,7 @@ public class LobbyScene_PvPControl : MonoBehaviour
             }
         }
 
-        if (!isStrikerLeft && m_pLobbyScene.m_lCharacterUnitList.Count > 0)
+        if (!isStrikerLeft)
         {
             EndBattle(false);
         }
@@ -260,7 +270,7 @@ public class LobbyScene_PvPControl : MonoBehaviour
 
     void EndBattle(bool isWin)
     {
-        m_isBattleEnd = true;
+        m_isBattle = false;
         PvPManager.GetInst().m_isWin = isWin;
         if (SceneTransManager.GetInst().GetLobbyViewPoint() == SceneTransManager.ViewPoint.eAttackerView)
         {
