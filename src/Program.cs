@@ -32,6 +32,13 @@ public static class Program
             Player.CreateBlank("MissionContent", pMissionGrid).AddComponent<LobbyScene_MissionContent>();
         }
 
+        // The occupation map's reward preview has five reward slots.
+        Transform pRewards = pLobbyScene.m_pOccupationRewardBack.transform.Find("Rewards");
+        for (int i = 0; i < 5; i++)
+        {
+            Player.CreateBlank("Reward", pRewards);
+        }
+
         // The citizen prefab walks and climbs one unit a second.
         LobbyScene_CharacterUnit pUnitRes = pLobbyScene.m_pCharacterUnitRes.AddComponent<LobbyScene_CharacterUnit>();
         pUnitRes.m_fMoveXBaseSpeed = 1f;
