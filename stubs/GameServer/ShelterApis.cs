@@ -423,13 +423,6 @@ namespace GameServer
 
         static int Const(string key) { return int.Parse(s_pGlobal.Find("key", key)["value"]); }
 
-        static JsonObject FindCharacter(User user, int srl)
-        {
-            foreach (JsonNode c in user.m_pData["characters"].AsArray())
-                if ((int)c["srl"] == srl) return c.AsObject();
-            return null;
-        }
-
         /// <summary>The character and what it carries leave the user.</summary>
         static void RemoveCharacter(User user, JsonObject character)
         {
