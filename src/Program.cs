@@ -54,6 +54,8 @@ public static class Program
         }
         Touched(pLobbyScene.m_pCharacterUnitRes, "Character", new Vector2(0.8f, 1.2f), new Vector2(0f, 0.6f));
         Touched(pLobbyScene.m_pLobbyRandomAdBox, "AdBox", new Vector2(1f, 1f), Vector2.zero);
+        // The recipe list's table lies in its panel's scroll view.
+        pLobbyScene.m_pItemRecipeListTable.transform.SetParent(Player.CreateBlank("Scroll View", pLobbyScene.m_pItemRecipeListPanel.transform).transform);
 
         Transform pMapListTable = pLobbyScene.m_pMapSelectPanel.GetComponent<LobbyScene_MapSelectPanel>().m_pMapListTable.transform;
         foreach (MapManager.ThemaData thema in MapManager.GetInst().m_lThemaDataList)

@@ -142,4 +142,165 @@ public class ShelterTests : GameSession
         Assert.Contains(Line(Room(1) + "/m_pLevelText", "text", "Lv.2"), Show(Room(1)));
         Assert.Equal(0, (int)Me().Info["gold"]);
     }
+
+    static T Row<T>(string path) where T : Component { return Shell.Find(path).GetComponent<T>(); }
+
+    static string Slot(int n) { return ROOM_PANEL + "/m_pCitizenReuseGrid/LobbyScene_CitizenListContent" + (n > 1 ? "#" + n : ""); }
+
+    [Fact]
+    public void ARoomShowsItsInfoTakesACitizenInAndOutAndTheExpRoomLevelsUp()
+    {
+        JsonObject kai = null, mio = null, rin = null;
+        Lobby(user =>
+        {
+            Floors(user, 3, 4);
+            kai = Citizen(user, "Kai");
+            kai["hp"] = 40;
+            mio = Citizen(user, "Mio");
+            mio["hp"] = 50;
+            Seat(mio, 2, 2, Now() - 60);
+            rin = Citizen(user, "Rin");
+            rin["exp"] = 90;
+            Seat(rin, 4, 1, Now() - 200);
+        });
+        Shell.Execute("touch " + Room(2));
+        string panel = Show(ROOM_PANEL);
+        Assert.Contains(Line(ROOM_PANEL + "/m_pNowLevelGrid/m_pRoomInfoContent(Clone)/Label", "label", "SLOT : 2"), panel);
+        Assert.Contains(Line(ROOM_PANEL + "/m_pNextLevelGrid/m_pRoomInfoContent(Clone)#2/Label", "label", "PLUS_POPULATION : 6"), panel);
+        Assert.Contains(Line(Slot(2) + "/Name", "label", "Mio"), panel);
+
+        // Kai, hurt, takes the free slot 1 of the treatment room.
+        Shell.Execute("tap " + Slot(1));
+        Assert.Contains(Line(LIST + "/LobbyScene_CitizenListContent/Name", "label", "Kai"), Show(LIST));
+        Shell.Execute("tap " + LIST + "/LobbyScene_CitizenListContent");
+        Shell.Execute("frames 3");
+        Assert.Equal(2, (int)Me().m_pData["characters"].AsArray().First(c => (string)c["name"] == "Kai")["shelterFloorId"]);
+        Assert.True(Own((int)kai["srl"]).m_isSlotStart);
+
+        // Mio leaves at once for the ruby the slot shows; Kai leaves with the hp healed so far.
+        Shell.Execute("touch " + Room(2));
+        int price = int.Parse(Row<UILabel>(Slot(2) + "/SlotState/Live/RubyCureBtn/Label").text);
+        int ruby = PlayerManager.GetInst().GetRuby();
+        Row<LobbyScene_CitizenListContent>(Slot(2)).RubyHpCure();
+        Ok();
+        Assert.Equal(ruby - price, PlayerManager.GetInst().GetRuby());
+        Assert.Equal(CharacterManager.GetInst().GetMaxHp(Own((int)mio["srl"])), Own((int)mio["srl"]).m_iHp);
+        Assert.Null(RoomManager.GetInst().GetIsCharacterFloorData((int)mio["srl"]));
+        Row<LobbyScene_CitizenListContent>(Slot(1)).SlotCancel();
+        Shell.Execute("frames 3");
+        Assert.Equal(40, Own((int)kai["srl"]).m_iHp);
+        Assert.Null(RoomManager.GetInst().GetIsCharacterFloorData((int)kai["srl"]));
+        Assert.Contains(Line(Slot(1) + "/SlotState/EmptySlot/Label", "label", "LIVE_EMPTY_SLOT"), Show(ROOM_PANEL));
+
+        // Rin's exp filled level 1 in the production room: touching her takes her to level 2.
+        Shell.Execute("touch " + Room(4) + "/m_pCharacterUnitRes(Clone)");
+        Shell.Execute("frames 3");
+        Assert.Equal(100, Own((int)rin["srl"]).GetExp());
+        Assert.Equal(2, CharacterManager.GetInst().GetCitizenLevelByExp(Own((int)rin["srl"]).GetExp()));
+        Assert.Contains(Line(Room(4) + "/m_pCharacterUnitRes(Clone)/m_pTextMesh", "text", "Lv.2"), Show(Room(4)));
+    }
+
+    [Fact]
+    public void TheWorkshopCraftsWhenTheTimeIsUpOrForRubyAndACraftCanBeCancelled()
+    {
+        JsonObject sam = null;
+        Lobby(user =>
+        {
+            Floors(user, 3, 4, 5, 6);
+            user.Info["gold"] = 1000;
+            user.m_pData["itemRecipeIds"].AsArray().Add(1);
+            Item(user, 1001, 9);
+            Item(user, 1002, 3);
+            sam = Citizen(user, "Sam");
+            Seat(sam, 6, 1, 0);
+        });
+        CharacterManager.CharacterOwn own = Own((int)sam["srl"]);
+        for (int craft = 1; craft <= 3; craft++)
+        {
+            Shell.Execute("touch " + Room(6));
+            Row<LobbyScene_CitizenListContent>(Slot(1)).SelectItemRecipe();
+            Shell.Execute("call LobbyScene_ItemRecipeListContent.SelectRecipe");
+            Shell.Execute("frames 3");
+            Assert.Equal(1, own.m_iProductItemRecipeId);
+            Assert.Equal(1000 - 100 * craft, PlayerManager.GetInst().GetGold());
+            Assert.Equal(9 - 3 * craft, InventoryManager.GetInst().m_lItemInventory.Where(i => i.m_iId == 1001).Sum(i => i.m_iCount));
+            Shell.Execute("touch " + Room(6));
+            if (craft == 1)
+            {
+                // The time is up (a minute passed on both sides): the item is made.
+                JsonObject onServer = Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == own.m_iId).AsObject();
+                onServer["shelterRoomTaskStartTs"] = Now() - 61;
+                own.m_iSlotStartTime = Now() - 61;
+                Shell.Execute("frames 70");
+                Assert.Contains(Line(Slot(1) + "/SlotState/Product/Item/RemainTime/Label", "label", LanguageManager.GetInst().GetText("COMPLETE")), Show(ROOM_PANEL));
+                Row<LobbyScene_CitizenListContent>(Slot(1)).ProductComplete();
+            }
+            else if (craft == 2)
+            {
+                Shell.Execute("frames 70");
+                int price = int.Parse(Row<UILabel>(Slot(1) + "/SlotState/Product/Item/RubyProductBtn/RubyCount").text);
+                int ruby = PlayerManager.GetInst().GetRuby();
+                Row<LobbyScene_CitizenListContent>(Slot(1)).RubyProduct();
+                Ok();
+                Assert.Equal(ruby - price, PlayerManager.GetInst().GetRuby());
+            }
+            else
+            {
+                Row<LobbyScene_CitizenListContent>(Slot(1)).SlotCancel();
+                Ok();
+                Assert.Null(RoomManager.GetInst().GetIsCharacterFloorData(own.m_iId));
+                Assert.Equal(0, (int)Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == own.m_iId)["itemRecipeId"]);
+                break;
+            }
+            Shell.Execute("frames 3");
+            Assert.Equal(craft, InventoryManager.GetInst().m_lItemInventory.Where(i => i.m_iId == 2002).Sum(i => i.m_iCount));
+            Assert.Equal(0, own.m_iProductItemRecipeId);
+        }
+        Assert.Equal(2, Me().m_pData["items"].AsArray().Where(i => (int)i["itemId"] == 2002).Sum(i => (int)i["cnt"]));
+    }
+
+    [Fact]
+    public void AMutantIsCuredStepByStepIntoACitizenAndAnotherIsKicked()
+    {
+        JsonObject zed = null, yui = null;
+        Lobby(user => { Floors(user, 3); zed = Mutant(user, "Zed", 2); yui = Mutant(user, "Yui", 1); });
+        Shell.Execute("call LobbyScene_Controller.OpenMutationListPanel InComeWait true");
+        string mutants = "SceneController/m_pMutationListPanel/m_pReuseGrid/LobbyScene_MutationListContent";
+        string list = Show("SceneController/m_pMutationListPanel/m_pReuseGrid");
+        Assert.Contains("Zed", list);
+        Assert.Contains("Yui", list);
+        LobbyScene_MutationListContent row = Shell.Find(mutants).GetComponent<LobbyScene_MutationListContent>().GetCellData().m_pCharacterOwn.m_iId == (int)zed["srl"]
+            ? Row<LobbyScene_MutationListContent>(mutants) : Row<LobbyScene_MutationListContent>(mutants + "#2");
+        row.InRoom();
+        Shell.Execute("wait 4");     // the camera shows the first mutant to be cured
+        CharacterManager.CharacterOwn own = Own((int)zed["srl"]);
+        Assert.Same(own, RoomManager.GetInst().GetRoomFloorData(3).m_dWorkSlotList[1]);
+
+        // The first step is bought with ruby, the second waits its time out.
+        Shell.Execute("touch " + Room(3));
+        string cure = ROOM_PANEL + "/m_pMutationReuseGrid/LobbyScene_MutationListContent";
+        int price = int.Parse(Row<UILabel>(cure + "/SlotState/RubyCureBtn/RubyCount").text);
+        int ruby = PlayerManager.GetInst().GetRuby();
+        Row<LobbyScene_MutationListContent>(cure).RubyCure();
+        Ok();
+        Assert.Equal(ruby - price, PlayerManager.GetInst().GetRuby());
+        Assert.Equal(1, own.m_iCureCount);
+        Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == own.m_iId)["shelterRoomTaskStartTs"] = Now() - 121;
+        own.m_iSlotStartTime = Now() - 121;
+        Row<LobbyScene_MutationListContent>(cure).Cure();
+        Shell.Execute("frames 3");
+        Assert.Equal(2, own.m_iCureCount);
+        Row<LobbyScene_MutationListContent>(cure).Cure();
+        Shell.Execute("frames 3");
+        Assert.Equal(2, own.m_pData.m_iGrade);
+        Assert.Contains(own, PlayerManager.GetInst().m_lWaitCharacterList);
+        Assert.True(Lobby().m_pCitizenInfoPanel.activeSelf);
+
+        // Yui is sent away from the waiting mutants.
+        Shell.Execute("call LobbyScene_Controller.OpenMutationListPanel InComeWait true");
+        Row<LobbyScene_MutationListContent>(mutants).RemoveWaitCharacter();
+        Ok();
+        Assert.DoesNotContain(PlayerManager.GetInst().m_lWaitCharacterList, c => c.m_iId == (int)yui["srl"]);
+        Assert.Null(m_pServer.Users.FindBySession(PlayerManager.GetInst().m_strSessionId).m_pData["characters"].AsArray().FirstOrDefault(c => (int)c["srl"] == (int)yui["srl"]));
+    }
 }
