@@ -1040,15 +1040,23 @@ public class CharacterManager{
     /// <remarks>A character object holds what CreateCharacterOwn reads and where it is: isInside
     /// (false: waiting outside, the wait list), isExplore (back from an exploration, not yet
     /// reported), shelterFloorId (0: no room), shelterRoomSlot, shelterRoomTaskStartTs, and
-    /// itemRecipeId (the workshop's item in production, 0: none).</remarks>
+    /// itemRecipeId (the workshop's item in production, 0: none). A character rescued by an explorer that has not
+    /// reported yet names it (rescueSrl) and stays with it.</remarks>
     public void ParseCharacterData(JsonArrayCollection characters, List<CharacterOwn> characterList, List<CharacterOwn> exploreWaitList, List<CharacterOwn> waitCharacterList, List<RoomManager.RoomFloorData> roomFloorData)
     {
+        Dictionary<CharacterOwn, int> rescuedList = new Dictionary<CharacterOwn, int>();
         for(int i=0; i<characters.Count; i++)
         {
             JsonObjectCollection character = (JsonObjectCollection)characters[i];
             CharacterOwn characterOwn = CreateCharacterOwn(character);
             characterOwn.m_iSlotStartTime = ParseInt(character, "shelterRoomTaskStartTs");
             characterOwn.m_iProductItemRecipeId = ParseInt(character, "itemRecipeId");
+
+            if(character["rescueSrl"] != null)
+            {
+                rescuedList.Add(characterOwn, ParseInt(character, "rescueSrl"));
+                continue;
+            }
 
             if(!bool.Parse(character["isInside"].GetValue().ToString()))
             {
@@ -1072,6 +1080,10 @@ public class CharacterManager{
                 // 작업장은 아이템 제작 중일 때만 시작된 상태
                 characterOwn.m_isSlotStart = RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType != 5 || characterOwn.m_iProductItemRecipeId != 0;
             }
+        }
+        foreach(KeyValuePair<CharacterOwn, int> rescued in rescuedList)
+        {
+            FindCharacter(exploreWaitList, rescued.Value).m_lRescueCharacter.Add(rescued.Key);
         }
     }
 

@@ -193,11 +193,12 @@ public class ShelterTests : GameSession
         Assert.Contains(Line(Slot(1) + "/SlotState/EmptySlot/Label", "label", "LIVE_EMPTY_SLOT"), Show(ROOM_PANEL));
 
         // Rin's exp filled level 1 in the production room: touching her takes her to level 2.
-        Shell.Execute("touch " + Room(4) + "/m_pCharacterUnitRes(Clone)");
+        string unit = Shell.PathOf(Lobby().m_lCharacterUnitList.First(u => u.m_pCharacterOwn.m_iId == (int)rin["srl"]).gameObject);
+        Shell.Execute("touch " + unit);
         Shell.Execute("frames 3");
         Assert.Equal(100, Own((int)rin["srl"]).GetExp());
         Assert.Equal(2, CharacterManager.GetInst().GetCitizenLevelByExp(Own((int)rin["srl"]).GetExp()));
-        Assert.Contains(Line(Room(4) + "/m_pCharacterUnitRes(Clone)/m_pTextMesh", "text", "Lv.2"), Show(Room(4)));
+        Assert.Contains(Line(unit + "/m_pTextMesh", "text", "Lv.2"), Show(unit));
     }
 
     [Fact]
@@ -302,5 +303,199 @@ public class ShelterTests : GameSession
         Ok();
         Assert.DoesNotContain(PlayerManager.GetInst().m_lWaitCharacterList, c => c.m_iId == (int)yui["srl"]);
         Assert.Null(m_pServer.Users.FindBySession(PlayerManager.GetInst().m_strSessionId).m_pData["characters"].AsArray().FirstOrDefault(c => (int)c["srl"] == (int)yui["srl"]));
+    }
+
+    static List<string> Names(string grid)
+    {
+        Transform t = Shell.Find(grid).transform;
+        List<string> names = new List<string>();
+        for (int i = 0; i < t.childCount; i++)
+            if (t.GetChild(i).gameObject.activeSelf) names.Add(t.GetChild(i).Find("Name").GetComponent<UILabel>().text);
+        return names;
+    }
+
+    [Fact]
+    public void TheCitizenListSortsByEachFieldBothWays()
+    {
+        Lobby(user =>
+        {
+            // Bea walks, wishing for something; Cal, hurt, lies in the treatment room; Ann guards the gate.
+            JsonObject bea = user.m_pData["characters"][0].AsObject();
+            JsonObject ann = Citizen(user, "Ann", 3), cal = Citizen(user, "Cal", 2);
+            bea["name"] = "Bea";
+            bea["jobId"] = 1;
+            bea["desireId"] = 1;
+            ann["exp"] = 350;
+            ann["hp"] = 999;    // whole, whatever their con
+            bea["hp"] = 999;
+            cal["exp"] = 120;
+            cal["hp"] = 10;
+            Seat(cal, 2, 1, Now());
+            Seat(ann, 1, 1, Now());
+            int con = 9;
+            foreach (JsonObject c in new[] { ann, bea, cal })
+            {
+                c["con"] = con;
+                c["dex"] = 1;
+                c["str"] = 1;
+                c["luck"] = 1;
+                con -= 4;
+            }
+        });
+        Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
+        List<CharacterManager.CharacterOwn> all = PlayerManager.GetInst().m_lCharacterList;
+        Dictionary<string, Func<CharacterManager.CharacterOwn, IComparable>> fields = new Dictionary<string, Func<CharacterManager.CharacterOwn, IComparable>>
+        {
+            ["Level"] = c => c.GetExp(),
+            ["Name"] = c => c.m_pData.m_strName,
+            ["Job"] = c => c.m_pData.m_iJobId,
+            ["State"] = c => CharacterManager.GetInst().GetNowCharacterStateRank(c),
+            ["Happiness"] = c => CharacterManager.GetInst().GetNowHappinessRate(c),
+            ["Ability"] = c => c.GetCon() + c.GetDex() + c.GetStr() + c.GetLuck(),
+        };
+        foreach (KeyValuePair<string, Func<CharacterManager.CharacterOwn, IComparable>> field in fields)
+        {
+            Shell.Execute("call LobbyScene_CitizenListPanel.SetSortType " + field.Key);
+            List<string> down = all.OrderBy(field.Value).Select(c => c.m_pData.m_strName).ToList();
+            List<string> shown = Names(LIST);
+            // The panel keeps the direction it had: Up shows the larger first.
+            if (shown.SequenceEqual(down)) Shell.Execute("call LobbyScene_CitizenListPanel.UpdateSortRankBtn");
+            Assert.Equal(Enumerable.Reverse(down), Names(LIST));
+            Shell.Execute("call LobbyScene_CitizenListPanel.UpdateSortRankBtn");
+            Assert.Equal(down, Names(LIST));
+        }
+    }
+
+    [Fact]
+    public void TheInfoPanelRenamesLevelsUpResetsADesireLocksAndKicks()
+    {
+        JsonObject kai = null;
+        Lobby(user => { kai = Citizen(user, "Kai"); kai["desireId"] = 1; });
+        CharacterManager.CharacterOwn own = Own((int)kai["srl"]);
+        Select(kai);
+        Shell.Execute("call LobbyScene_Controller.OpenCitizenInfoPanel ListSelect");
+        string info = "SceneController/m_pCitizenInfoPanel";
+
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.OpenChangeName");
+        foreach (string refused in new[] { "", "badword99" })
+        {
+            Shell.Find(info + "/m_pChangeNameBack/ChangeName").GetComponent<UIInput>().value = refused;
+            Shell.Execute("call LobbyScene_CitizenInfoPanel.ChangeNameBtn");
+            Shell.Execute("frames 3");
+            Assert.Contains(LanguageManager.GetInst().GetText("CHANGE_NAME_ERROR_" + (refused == "" ? 1 : 2)), Show(FEEDBACK + "/m_pOkPanel"));
+            Assert.Equal("Kai", own.m_pData.m_strName);
+        }
+        Shell.Execute("input " + info + "/m_pChangeNameBack/ChangeName Nova");
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.ChangeNameBtn");
+        Shell.Execute("frames 3");
+        Assert.Equal("Nova", own.m_pData.m_strName);
+        Assert.Equal("Nova", (string)Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == own.m_iId)["name"]);
+        Assert.False(Shell.Find(info + "/m_pChangeNameBack").activeSelf);
+
+        // A level for the level's gold; a failed try before makes this one sure.
+        int gold = PlayerManager.GetInst().GetGold();
+        PlayerManager.GetInst().m_iLevelUpFailCount = 1;
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.OpenLevelUp");
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.LevelUpBtn");
+        Shell.Execute("frames 3");
+        Assert.Equal(2, CharacterManager.GetInst().GetCitizenLevelByExp(own.GetExp()));
+        Assert.Equal(gold - 100, PlayerManager.GetInst().GetGold());
+        Assert.Equal(0, PlayerManager.GetInst().m_iLevelUpFailCount);
+
+        int ruby = PlayerManager.GetInst().GetRuby();
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.DesireClearBtn");
+        Ok();
+        Assert.Equal(0, own.m_iDesireId);
+        Assert.Equal(ruby - CharacterManager.GetInst().GetDesire(1).m_iAccelRuby, PlayerManager.GetInst().GetRuby());
+
+        // Locked, Kai may not be kicked; unlocked, he is.
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.LockBtn");
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.KickBtn");
+        Assert.Contains(Dialog("m_pOkPanel", "LOCK_CHARACTER"), Show(FEEDBACK));
+        Shell.Execute("call UI_Ok.OkBtn");
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.LockBtn");
+        Assert.False(CharacterManager.GetInst().isLockCitizen(own.m_iId));
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.KickBtn");
+        Ok();
+        Assert.DoesNotContain(own, PlayerManager.GetInst().m_lCharacterList);
+        Assert.False(Lobby().m_pCitizenInfoPanel.activeSelf);
+        Assert.Single(Me().m_pData["characters"].AsArray());
+    }
+
+    [Fact]
+    public void ArrivalsAreLetInOrSentAwayAndRemoveAllSparesTheLocked()
+    {
+        JsonObject ava = null, bo = null, dee = null;
+        Lobby(user =>
+        {
+            ava = Citizen(user, "Ava");
+            bo = Citizen(user, "Bo");
+            dee = Citizen(user, "Dee");
+            JsonObject eve = Citizen(user, "Eve");
+            foreach (JsonObject c in new[] { ava, bo, dee, eve }) c["isInside"] = false;
+            Mutant(user, "Mu", 1);
+            Mutant(user, "Mo", 2);
+        });
+        Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel InComeWait true");
+        Assert.Equal(new[] { "Ava", "Bo", "Dee", "Eve" }, Names(LIST).OrderBy(n => n));
+        string Arrival(JsonObject c) { return LIST + "/" + Shell.PathOf(Lobby().m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid.transform.Cast<Transform>()
+            .First(t => t.gameObject.activeSelf && t.GetComponent<LobbyScene_CitizenListContent>().GetCharacterOwn().m_iId == (int)c["srl"]).gameObject).Split('/').Last(); }
+
+        Row<LobbyScene_CitizenListContent>(Arrival(ava)).InComeRoom();
+        Shell.Execute("frames 3");
+        Assert.Contains(Own((int)ava["srl"]), PlayerManager.GetInst().m_lCharacterList);
+        Assert.Contains(Lobby().m_lCharacterUnitList, u => u.m_pCharacterOwn.m_iId == (int)ava["srl"]);
+        Row<LobbyScene_CitizenListContent>(Arrival(bo)).RemoveWaitCharacter();
+        Ok();
+        Assert.DoesNotContain(PlayerManager.GetInst().m_lWaitCharacterList, c => c.m_iId == (int)bo["srl"]);
+        Assert.Equal(new[] { "Dee", "Eve" }, Names(LIST).OrderBy(n => n));
+
+        CharacterManager.GetInst().LockCitizen((int)dee["srl"]);
+        Shell.Execute("call LobbyScene_CitizenListPanel.AllRemoveBtn");
+        Ok();
+        Assert.Equal(new[] { "Dee" }, PlayerManager.GetInst().m_lWaitCharacterList.Where(c => c.m_pData.m_iGrade == 2).Select(c => c.m_pData.m_strName));
+
+        Shell.Execute("call LobbyScene_Controller.OpenMutationListPanel InComeWait true");
+        Shell.Execute("call LobbyScene_MutationListPanel.AllRemoveBtn");
+        Ok();
+        Assert.DoesNotContain(PlayerManager.GetInst().m_lWaitCharacterList, c => c.m_pData.m_iGrade == 1);
+        Assert.Equal(3, Me().m_pData["characters"].AsArray().Count);     // the first citizen, Ava and Dee
+    }
+
+    [Fact]
+    public void RpIsCuredForOneCitizenFromItsInfoOrTheListAndForAll()
+    {
+        JsonObject kai = null, mio = null;
+        Lobby(user => { user.Info["gold"] = 2000; kai = Citizen(user, "Kai"); kai["rp"] = 40; mio = Citizen(user, "Mio"); mio["rp"] = 60; });
+        int perRp = int.Parse(GlobalManager.GetInst().GetConstValue("RP_CURE_BY_GOLD"));
+        CharacterManager.CharacterOwn k = Own((int)kai["srl"]), m = Own((int)mio["srl"]);
+        int gold = PlayerManager.GetInst().GetGold(), max = CharacterManager.GetInst().GetMaxRp(k);
+
+        Select(kai);
+        Shell.Execute("call LobbyScene_Controller.OpenCitizenInfoPanel ListSelect");
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.RpCureBtn");
+        Ok();
+        Assert.Equal(max, k.m_iRp);
+        Assert.Equal(gold -= (max - 40) * perRp, PlayerManager.GetInst().GetGold());
+
+        k.m_iRp = 100;
+        Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == k.m_iId)["rp"] = 100;
+        m.m_iRp = 90;
+        Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == m.m_iId)["rp"] = 90;
+        Lobby().m_pLobbyWebRequest.AllCitizenRpCure(1);
+        Shell.Execute("frames 3");
+        Assert.Equal(max, k.m_iRp);
+        Assert.Equal(CharacterManager.GetInst().GetMaxRp(m), m.m_iRp);
+        Assert.Equal(gold -= (max - 100 + CharacterManager.GetInst().GetMaxRp(m) - 90) * perRp, PlayerManager.GetInst().GetGold());
+
+        m.m_iRp = 50;
+        Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == m.m_iId)["rp"] = 50;
+        Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
+        string row = LIST + "/" + Shell.PathOf(Lobby().m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid.transform.Cast<Transform>()
+            .First(t => t.gameObject.activeSelf && t.GetComponent<LobbyScene_CitizenListContent>().GetCharacterOwn() == m).gameObject).Split('/').Last();
+        Row<LobbyScene_CitizenListContent>(row).RpCureBtn();
+        Ok();
+        Assert.Contains(Line(row + "/Rp/Label", "label", CharacterManager.GetInst().GetMaxRp(m) + " / " + CharacterManager.GetInst().GetMaxRp(m)), Show(row));
+        Assert.Equal(gold - (CharacterManager.GetInst().GetMaxRp(m) - 50) * perRp, (int)Me().Info["gold"]);
     }
 }
