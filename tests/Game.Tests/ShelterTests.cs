@@ -498,4 +498,92 @@ public class ShelterTests : GameSession
         Assert.Contains(Line(row + "/Rp/Label", "label", CharacterManager.GetInst().GetMaxRp(m) + " / " + CharacterManager.GetInst().GetMaxRp(m)), Show(row));
         Assert.Equal(gold - (CharacterManager.GetInst().GetMaxRp(m) - 50) * perRp, (int)Me().Info["gold"]);
     }
+
+    [Fact]
+    public void AnExplorerBackShowsWhatItFoundAndCollectingBringsItIn()
+    {
+        JsonObject rex = null, mu = null, mo = null;
+        Lobby(user =>
+        {
+            rex = Citizen(user, "Rex");
+            rex["isExplore"] = true;
+            Item(user, 1001, 2, (int)rex["srl"]);
+            Item(user, 1002, 1, (int)rex["srl"]);
+            mu = Mutant(user, "Mu", 1);
+            mo = Mutant(user, "Mo", 2);
+            mu["rescueSrl"] = (int)rex["srl"];
+            mo["rescueSrl"] = (int)rex["srl"];
+        });
+        Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
+        Shell.Execute("tap " + LIST + "/" + Shell.PathOf(Lobby().m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid.transform.Cast<Transform>()
+            .First(t => t.gameObject.activeSelf && t.GetComponent<LobbyScene_CitizenListContent>().GetCharacterOwn().m_iId == (int)rex["srl"]).gameObject).Split('/').Last());
+        string panel = "SceneController/m_pExploreReturnPanel";
+        Transform table = Lobby().m_pExploreReturnPanel.GetComponent<LobbyScene_ExploreReturnPanel>().m_pExploreReturnListTable.transform;
+        Assert.Equal(new[] { 1001, 1002 }, table.Cast<Transform>().Select(t => t.GetComponent<LobbyScene_ItemListContent>()).Where(c => c != null).Select(c => c.m_pItemOwn.m_iId).OrderBy(i => i));
+        Assert.Equal(2, table.Cast<Transform>().Count(t => t.GetComponent<LobbyScene_MutationWaitListContent>() != null));
+
+        // Mo (pollution 2) is left behind; the rest is collected.
+        table.Cast<Transform>().First(t => t.GetComponent<LobbyScene_MutationWaitListContent>() != null && t.Find("PollutionLabel").GetComponent<UILabel>().text == "2 / 2")
+            .GetComponent<LobbyScene_MutationWaitListContent>().Remove();
+        Shell.Execute("frames 3");
+        Assert.Single(table.Cast<Transform>(), t => t.GetComponent<LobbyScene_MutationWaitListContent>() != null);
+        Shell.Execute("call LobbyScene_ExploreReturnPanel.ExploreReturnBtn");
+        Shell.Execute("frames 3");
+        Assert.False(Shell.Find(panel).activeSelf);
+        Assert.Empty(PlayerManager.GetInst().m_lExploreWaitList);
+        Assert.Equal(new[] { 2, 1 }, new[] { 1001, 1002 }.Select(id => InventoryManager.GetInst().m_lItemInventory.Where(i => i.m_iId == id).Sum(i => i.m_iCount)));
+        Assert.Equal(new[] { "Mu" }, PlayerManager.GetInst().m_lWaitCharacterList.Select(c => c.m_pData.m_strName));
+        Assert.Equal(new[] { 0, 0 }, Me().m_pData["items"].AsArray().Select(i => (int)i["characterSrl"]));
+        Assert.False((bool)Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == (int)rex["srl"])["isExplore"]);
+    }
+
+    [Fact]
+    public void TheGateRepairTheRandomEventAndTheLobbyAdBoxPayWhatTheyShow()
+    {
+        JsonObject rin = null;
+        Lobby(user =>
+        {
+            Floors(user, 3, 4);
+            user.Info["gateHp"] = 50;
+            rin = Citizen(user, "Rin");
+            Seat(rin, 4, 1, Now());
+        });
+
+        // A fight left the gate at 50 of its 100.
+        SceneTransManager.GetInst().SetGateHp(50);
+        int gold = PlayerManager.GetInst().GetGold();
+        Shell.Execute("touch " + Room(1));
+        Shell.Execute("call LobbyScene_RoomPanel.RepairGate");
+        int price = 50 * int.Parse(GlobalManager.GetInst().GetConstValue("GATE_REPAIR_PRICE_PER_HP"));
+        Assert.Contains(LanguageManager.GetInst().GetText("GATE_REPAIR", price.ToString()), Show(FEEDBACK + "/m_pOkCancelPanel"));
+        Ok();
+        int full = RoomManager.GetInst().m_lRoomFloorData.Where(f => !f.m_isLock).Sum(f => RoomManager.GetInst().GetRoomNowLevelData(f).m_iHp);
+        Assert.Equal(full, SceneTransManager.GetInst().GetGateHp());
+        Assert.Equal(gold -= price, PlayerManager.GetInst().GetGold());
+        Assert.Contains(Line(Room(1) + "/m_pGateHpText", "text", full + "/100"), Show(Room(1)));
+
+        // Rin found gold at work: the room's production, shown over her head.
+        LobbyScene_CharacterUnit unit = Lobby().m_lCharacterUnitList.First(u => u.m_pCharacterOwn.m_iId == (int)rin["srl"]);
+        unit.m_isRandomEvent = true;
+        int amount = RoomManager.GetInst().GetProductionAmount(RoomManager.GetInst().GetRoomFloorData(4));
+        Shell.Execute("touch " + Shell.PathOf(unit.gameObject));
+        Shell.Execute("frames 3");
+        Assert.Contains(Line(Shell.PathOf(unit.gameObject) + "/m_pTextMesh", "text", "+" + amount + "N"), Show(Shell.PathOf(unit.gameObject)));
+        Shell.Execute("wait 3");
+        Assert.Contains(Line("SceneController/m_pGoldLabel", "label", gold += amount), Show("SceneController/m_pGoldLabel"));
+
+        // The lobby's ad box falls; touched and watched, it gives what its reward shows.
+        Lobby().m_pLobbyWebRequest.LobbyRandomAdReNew();
+        Shell.Execute("wait 6");
+        Shell.Execute("touch " + Shell.PathOf(Lobby().m_pLobbyRandomAdBoxObj));
+        Assert.Contains("SceneController/m_pBoxRewardInfoPanel/Box  sprite lobby_adbox", Show("SceneController/m_pBoxRewardInfoPanel"));
+        Shell.Execute("call LobbyScene_BoxRewardInfoPanel.OkBtn");
+        Shell.Execute("frames 5");
+        Shell.Execute("call LobbyScene_RewardResultPanel.UpdateRewardResult");
+        Shell.Execute("wait 3");
+        string reward = Show(Shell.PathOf(Lobby().m_pRewardResultPanel));
+        Assert.Contains("Item/Message  label \"+" + amount + "\"", reward);
+        Assert.Equal(gold + amount, PlayerManager.GetInst().GetGold());
+        Assert.Equal(1, (int)Me().Info["lobbyAdCnt"]);
+    }
 }
