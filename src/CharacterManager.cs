@@ -685,6 +685,23 @@ public class CharacterManager{
         return characterOwn;
     }
 
+    /// <summary>character/equipItem: the worn item of the slot goes back to the inventory, the new one
+    /// leaves it, and the character wears what the answer's character object says.</summary>
+    public void ParseEquipItem(JsonObjectCollection data, Dictionary<string, object> request)
+    {
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lCharacterList, request["srl"]);
+        ItemManager.ItemData wornData = characterOwn.GetEquipItemData((int)request["itemType"]);
+        if(wornData != null)
+        {
+            InventoryManager.GetInst().AddItems(wornData.m_iId, 1);
+        }
+        if(!(bool)request["isUnequip"])
+        {
+            InventoryManager.GetInst().MinusItem((int)request["itemId"], 1);
+        }
+        characterOwn.m_lEquipItem = CreateEquipItems((JsonObjectCollection)data["character"]);
+    }
+
     // The equipped items of a character object: itemSuitId, itemMaskId, itemBotId (0: none).
     private List<ItemManager.Item> CreateEquipItems(JsonObjectCollection character)
     {

@@ -147,6 +147,12 @@ public class InventoryManager{
         }
     }
 
+    /// <summary>lobby/upgradeInventory: the level bought.</summary>
+    public void ParseUpgradeInventory(JsonObjectCollection data)
+    {
+        m_iNowInventoryLevel = int.Parse(data["inventoryLevel"].GetValue().ToString());
+    }
+
     //판매
     public void ParseSellsItem(Dictionary<string, object> request)
     {

@@ -298,6 +298,39 @@ public class MissionManager
         return SubUtill.GetServerTime() - m_iLastFreeMissionChangeTs >= 24 * 60 * 60;
     }
 
+    /// <summary>mission/change: the selected mission gives way to openId with no progress; a free change
+    /// starts the next day's wait (lastRefreshMissionTs).</summary>
+    public void ParseMissionChange(JsonObjectCollection data, Dictionary<string, object> request)
+    {
+        ReplaceMission((int)request["closeId"], (int)request["openId"]);
+        m_iLastFreeMissionChangeTs = int.Parse(data["lastRefreshMissionTs"].GetValue().ToString());
+    }
+
+    /// <summary>mission/updates: each completed mission gives way to its open one and counts as cleared.</summary>
+    public void ParseMissionComplete(Dictionary<string, object> request)
+    {
+        List<int> completeIds = (List<int>)request["completeIds"];
+        List<int> openIds = (List<int>)request["openIds"];
+        for (int i = 0; i < completeIds.Count; i++)
+        {
+            ReplaceMission(completeIds[i], openIds[i]);
+            PlayerManager.GetInst().m_iMissionClearCnt++;
+        }
+    }
+
+    private void ReplaceMission(int iCloseId, int iOpenId)
+    {
+        List<MissionData> lMission = PlayerManager.GetInst().m_pMissionList;
+        int iIndex = lMission.IndexOf(GetMissionData(iCloseId));
+        m_pMissionProgressList.Remove(lMission[iIndex]);
+        m_pMissionCompleteList.Remove(lMission[iIndex]);
+
+        MissionData pOpenData = GetMissionData(iOpenId);
+        pOpenData.m_iProgress = 0;
+        lMission[iIndex] = pOpenData;
+        SaveMissionProgress();
+    }
+
     private MissionData GetMissionData(int id)
     {
         for (int i = 0; i < m_lMissionDataList.Count; i++)

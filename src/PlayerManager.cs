@@ -234,6 +234,7 @@ public class PlayerManager//플레이어 정보(재화수 등)를 가지고 있�
         m_isTutorialFirstClear = false;
         
         m_iLastDailyRewardDay = int.Parse(user["lastProcDailyRewardDay"].GetValue().ToString());
+        m_isGetDailyReward = data["isGetDailyReward"] != null;
         
         if (user["countryCode"].GetValue() !=  null)
         {
@@ -394,6 +395,28 @@ public class PlayerManager//플레이어 정보(재화수 등)를 가지고 있�
         }
     }
     
+    /// <summary>The goods an answer carries after a change made on the server (gold, ruby, pay_ruby, fuel).</summary>
+    public void ParseGoodsData(JsonObjectCollection data)
+    {
+        if (data["gold"] != null) SetGold(int.Parse(data["gold"].GetValue().ToString()));
+        if (data["ruby"] != null) SetRuby(int.Parse(data["ruby"].GetValue().ToString()));
+        if (data["pay_ruby"] != null) SetPayRuby(int.Parse(data["pay_ruby"].GetValue().ToString()));
+        if (data["fuel"] != null) SetFuel(int.Parse(data["fuel"].GetValue().ToString()));
+    }
+
+    /// <summary>user/getNameByChannel: the name of the user already on the channel.</summary>
+    public void ParseChannelUserName(JsonObjectCollection data)
+    {
+        m_strTempNickName = data["name"].GetValue().ToString();
+    }
+
+    /// <summary>user/setIdPw: the id and password are the account's now.</summary>
+    public void ParseMappingRegist(Dictionary<string, object> request)
+    {
+        m_strMappingId = request["id"].ToString();
+        m_strMappingPw = request["pw"].ToString();
+    }
+
     public void ParseTotalRankData(JsonObjectCollection data)
     {
         m_lTopRankList.Clear();

@@ -35,4 +35,36 @@ public class StorageManager{
     {
         m_pInst = null;
     }
+
+    /// <summary>post/gets: the mails ({"srl", "type", "memo", "sendUserName", "ref", "reward"}).</summary>
+    public void ParseStorageData(JsonObjectCollection data)
+    {
+        m_lStorageDataList.Clear();
+        JsonArrayCollection posts = (JsonArrayCollection)data["posts"];
+        for (int i = 0; i < posts.Count; i++)
+        {
+            JsonObjectCollection post = (JsonObjectCollection)posts[i];
+            StorageData storageData = new StorageData();
+            storageData.m_iId = int.Parse(post["srl"].GetValue().ToString());
+            storageData.m_iStorageType = int.Parse(post["type"].GetValue().ToString());
+            storageData.m_strMemo = post["memo"].GetValue().ToString();
+            storageData.m_strSendUserName = post["sendUserName"].GetValue().ToString();
+            storageData.m_jRef = post["ref"] as JsonObjectCollection;
+            storageData.m_jReward = post["reward"] as JsonObjectCollection;
+            m_lStorageDataList.Add(storageData);
+        }
+    }
+
+    /// <summary>post/reward: the mail leaves the list; its rewards go to RewardManager's queue.</summary>
+    public void ParseStorageReward(JsonObjectCollection data, Dictionary<string, object> request)
+    {
+        m_lStorageDataList.RemoveAll(storageData => storageData.m_iId == (int)request["srl"]);
+        RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
+    }
+
+    /// <summary>post/removes: the mails marked for deletion are gone.</summary>
+    public void ParseStorageDelete()
+    {
+        m_lDeleteStorageIdList.Clear();
+    }
 }

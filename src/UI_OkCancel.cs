@@ -68,9 +68,74 @@ public class UI_OkCancel : MonoBehaviour
 			loginScene.m_pSelectLoginTypePanel.SetActive(false);
 			loginScene.GuestLogin();
 			break;
+
+			case State.Enjoy:
+			Application.OpenURL(SubUtill.GetGameMarketLink());
+			break;
+
+			case State.GoMarket:
+			if(GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>() != null)
+				GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().OpenMarketPanel();
+			else
+				GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().OpenMarketPanel();
+			break;
+
+			case State.MarketProductConfirm:
+			MarketManager.MarketSaleData saleData = MarketManager.GetInst().GetMarketSaleData(int.Parse(m_jData["id"].GetValue().ToString()));
+			if(GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>() != null)
+				GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_pMarketPanel.GetComponent<LobbyScene_MarketPanel>().BuyProduct(saleData);
+			else
+				GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().m_pMarketPanel.GetComponent<LobbyScene_MarketPanel>().BuyProduct(saleData);
+			break;
+
+			case State.InventoryUp:
+			LobbyScene().m_pLobbyWebRequest.InventoryLevelUp();
+			break;
+
+			case State.EquipItem:
+			LobbyScene().m_pLobbyWebRequest.EquipItem(LobbyScene().m_pSelectCharacter.m_iId, LobbyScene().m_pSelectItem.m_iType, LobbyScene().m_pSelectItem.m_iId, false);
+			break;
+
+			case State.ClearItem:
+			int iItemType = LobbyScene().m_pEquipItemListPanel.GetComponent<LobbyScene_EquipItemPanel>().m_iItemType;
+			LobbyScene().m_pLobbyWebRequest.EquipItem(LobbyScene().m_pSelectCharacter.m_iId, iItemType, LobbyScene().m_pSelectCharacter.GetEquipItemData(iItemType).m_iId, true);
+			break;
+
+			case State.DecomposeItem:
+			LobbyScene().m_pLobbyWebRequest.DecomposeItem(int.Parse(m_jData["id"].GetValue().ToString()));
+			break;
+
+			case State.MissionChange:
+			MissionManager.MissionData missionData = MissionManager.GetInst().m_pSelectMissionData;
+			LobbyScene().m_pLobbyWebRequest.MissionChange(missionData.m_iId, MissionManager.GetInst().PickNextMission(missionData.m_iId).m_iId, MissionManager.GetInst().IsFreeChangeMission());
+			break;
+
+			case State.DropOut:
+			LobbyScene().m_pLobbyWebRequest.DropOut();
+			break;
+
+			// The Google account's channel (already another user's, or free) becomes this user's.
+			case State.Mapping:
+			LobbyScene().m_pLobbyWebRequest.UpdateChannel(1, Social.localUser.id);
+			break;
+
+			// An id is set already: a new one replaces it.
+			case State.MappingIdAllready:
+			LobbyScene().m_pSettingPanel.GetComponent<LobbyScene_SettingPanel>().ClosePanel();
+			LobbyScene().OpenMappingRegistPanel();
+			break;
+
+			case State.MappingLogin:
+			LobbyScene().m_pLobbyWebRequest.MappingLogin(m_jData["id"].GetValue().ToString(), m_jData["pw"].GetValue().ToString());
+			break;
 		}
 	}	
 	
+	LobbyScene_Controller LobbyScene()
+	{
+		return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
+	}
+
 	public void CancelBtn()
 	{
 		ClosePanel();

@@ -210,6 +210,99 @@ public class WebServer : MonoBehaviour
                     GetPlayWebRequest().ClearTutorialComplete();
                 }
                 break;
+            // LobbyScene: items, market, missions, mail, account
+            case "character/equipItem":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                CharacterManager.GetInst().ParseEquipItem(data, request.m_dRequest);
+                GetLobbyWebRequest().EquipItemComplete();
+                break;
+            case "item/decompose":
+                InventoryManager.GetInst().ParseDecomposeItem(data, request.m_dRequest);
+                GetLobbyWebRequest().DecomposeItemComplete();
+                break;
+            case "lobby/createFuels":
+                InventoryManager.GetInst().ParseFuelItems(request.m_dRequest);
+                PlayerManager.GetInst().ParseGoodsData(data);
+                GetLobbyWebRequest().FuelItemsComplete();
+                break;
+            case "item/sells":
+                InventoryManager.GetInst().ParseSellsItem(request.m_dRequest);
+                PlayerManager.GetInst().ParseGoodsData(data);
+                if (request.m_dRequest.ContainsKey("characterSrl"))
+                {
+                    GetLobbyWebRequest().CharacterSellsItemComplete((List<object>)request.m_dRequest["items"]);
+                }
+                else
+                {
+                    GetLobbyWebRequest().InventorySellsItemComplete((List<object>)request.m_dRequest["items"]);
+                }
+                break;
+            case "lobby/upgradeInventory":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                InventoryManager.GetInst().ParseUpgradeInventory(data);
+                GetLobbyWebRequest().InventoryLevelUpComlete();
+                break;
+            case "lobby/buyMarketSale":
+                if (GetLobbyWebRequest() != null)
+                {
+                    MarketManager.GetInst().ParseMarketBuy(data, (int)request.m_dRequest["id"]);
+                    RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
+                    GetLobbyWebRequest().MarketBuyComplete((int)request.m_dRequest["id"], request.m_dRequest.ContainsKey("inAppPaidObj"));
+                }
+                break;
+            case "mission/change":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                MissionManager.GetInst().ParseMissionChange(data, request.m_dRequest);
+                GetLobbyWebRequest().MissionChangeComplete();
+                break;
+            case "mission/updates":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                MissionManager.GetInst().ParseMissionComplete(request.m_dRequest);
+                GetLobbyWebRequest().MissionCompleteComplete(request.m_dRequest);
+                break;
+            case "post/gets":
+                StorageManager.GetInst().ParseStorageData(data);
+                GetLobbyWebRequest().StorageGetComplete();
+                break;
+            case "post/reward":
+                StorageManager.GetInst().ParseStorageReward(data, request.m_dRequest);
+                GetLobbyWebRequest().StorageRewardComplete();
+                break;
+            case "post/removes":
+                StorageManager.GetInst().ParseStorageDelete();
+                GetLobbyWebRequest().StorageDeleteComplete();
+                break;
+            case "user/dropout":
+                GetLobbyWebRequest().DropOutComplete();
+                break;
+            case "event/promoUwOpenWithChemi":
+                GetLobbyWebRequest().PromoWithChemiComplete();
+                break;
+            case "user/getNameByChannel":
+                PlayerManager.GetInst().ParseChannelUserName(data);
+                GetLobbyWebRequest().GetUserComplete();
+                break;
+            case "user/updateChannel":
+                PlayerManager.GetInst().ParseUpdateChannel(request.m_dRequest);
+                GetLobbyWebRequest().UpdateChannelComplete();
+                break;
+            case "user/setIdPw":
+                PlayerManager.GetInst().ParseMappingRegist(request.m_dRequest);
+                GetLobbyWebRequest().MappingRegistComplete(request.m_dRequest);
+                break;
+            case "user/findAccount":
+                GetLobbyWebRequest().MappingGetComplete(data, request.m_dRequest);
+                break;
+            case "user/changeAccount":
+                GetLobbyWebRequest().MappingLoginComplete();
+                break;
+            case "pvp/getWeeklyRank":
+                if (request.m_dRequest.ContainsKey("type"))
+                {
+                    PlayerManager.GetInst().ParseTotalRankData(data);
+                    GetLobbyWebRequest().GetTotalRankComplete(request.m_dRequest);
+                }
+                break;
         }
     }
 
@@ -244,6 +337,64 @@ public class WebServer : MonoBehaviour
                 {
                     GetPlayWebRequest().ClearTutorialFail(failType);
                 }
+                break;
+            // LobbyScene: items, market, missions, mail, account
+            case "character/equipItem":
+                GetLobbyWebRequest().EquipItemFail(failType);
+                break;
+            case "item/decompose":
+                GetLobbyWebRequest().DecomposeItemFail(failType);
+                break;
+            case "lobby/createFuels":
+                GetLobbyWebRequest().FuelItemsFail(failType);
+                break;
+            case "item/sells":
+                GetLobbyWebRequest().SellItemsFail(failType);
+                break;
+            case "lobby/upgradeInventory":
+                GetLobbyWebRequest().InventoryLevelUpFail(failType);
+                break;
+            case "lobby/buyMarketSale" when GetLobbyWebRequest() != null:
+                GetLobbyWebRequest().MarketBuyFail(failType);
+                break;
+            case "mission/change":
+                GetLobbyWebRequest().MissionChangeFail(failType);
+                break;
+            case "mission/updates":
+                GetLobbyWebRequest().MissionCompleteFail(failType);
+                break;
+            case "post/gets":
+                GetLobbyWebRequest().StorageGetFail(failType);
+                break;
+            case "post/reward":
+                GetLobbyWebRequest().StorageRewardFail(failType);
+                break;
+            case "post/removes":
+                GetLobbyWebRequest().StorageDeleteFail(failType);
+                break;
+            case "user/dropout":
+                GetLobbyWebRequest().DropOutFail(failType);
+                break;
+            case "event/promoUwOpenWithChemi":
+                GetLobbyWebRequest().PromoWithChemiFail(failType);
+                break;
+            case "user/getNameByChannel":
+                GetLobbyWebRequest().GetUserFail(failType);
+                break;
+            case "user/updateChannel":
+                GetLobbyWebRequest().UpdateChannelFail(failType);
+                break;
+            case "user/setIdPw":
+                GetLobbyWebRequest().MappingRegistFail(failType);
+                break;
+            case "user/findAccount":
+                GetLobbyWebRequest().MappingGetFail(failType);
+                break;
+            case "user/changeAccount":
+                GetLobbyWebRequest().MappingLoginFail(failType);
+                break;
+            case "pvp/getWeeklyRank" when request.m_dRequest.ContainsKey("type"):
+                GetLobbyWebRequest().GetTotalRankFail(failType);
                 break;
             // An api whose scene has no Fail method shows its code and the fail type, as the Fail methods do.
             default:

@@ -41,7 +41,7 @@ namespace GameServer
         JsonObject Login(JsonObject request)
         {
             User user = m_pUsers.FindByChannel((int)request["channel"][0], (string)request["channel"][1]);
-            return user == null ? Result(1) : m_pUsers.Login(user);
+            return user == null ? Result(1) : DailyLogin(user);
         }
 
         /// <summary>A taken name fails with 1; otherwise the user is made on the channel and logged in.</summary>
@@ -49,7 +49,7 @@ namespace GameServer
         {
             string name = (string)request["name"];
             if (m_pUsers.IsNameTaken(name)) return Result(1);
-            return m_pUsers.Login(m_pUsers.Create((int)request["channel"][0], (string)request["channel"][1], name));
+            return DailyLogin(m_pUsers.Create((int)request["channel"][0], (string)request["channel"][1], name));
         }
 
         /// <summary>The answer of a country lookup, as PlayerManager.ParseNationData reads it.</summary>

@@ -30,6 +30,8 @@ namespace GameServer
             m_pListener.Prefixes.Add(Url + "/");
             AddLoginApis();
             AddLobbyApis();
+            AddItemApis();
+            AddAccountApis();
         }
 
         public void Start()

@@ -15,6 +15,8 @@ namespace GameServer
     {
         public string m_strSession;
         public JsonObject m_pData;
+        public int m_iLastDailyRewardDate;  // the day (since 1970) of the last daily reward
+        public string m_strPromoCode;       // the promotion code taken, or null
 
         public JsonObject Info { get { return m_pData["user"].AsObject(); } }
     }
@@ -43,6 +45,10 @@ namespace GameServer
         readonly Table m_pCons = Table.Load("character_ability_cons");
         readonly Table m_pSuits = Table.Load("item_suits");
         readonly Table m_pMasks = Table.Load("item_masks");
+
+        public List<User> All { get { return m_lUsers; } }
+
+        public int NextSrl() { return m_iNextSrl++; }
 
         public static int Now() { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 
