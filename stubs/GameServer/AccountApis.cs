@@ -33,13 +33,18 @@ namespace GameServer
             return Result(0);
         }
 
-        /// <summary>userCode: the code of the partner game; each user takes the promotion once.</summary>
+        /// <summary>userCode: the code of the partner game; each user takes the promotion once, and a message
+        /// (a mail of type 1) tells of it in the storage.</summary>
         JsonObject PromoWithChemi(JsonObject request)
         {
             User user = SessionUser(request);
             if (user == null) return Result(FAIL_NO_SESSION);
             if (user.m_strPromoCode != null) return Result(FAIL_NOT_FOUND);
             user.m_strPromoCode = (string)request["userCode"];
+            user.m_pData["posts"].AsArray().Add(new JsonObject
+            {
+                ["srl"] = m_pUsers.NextSrl(), ["type"] = 1, ["memo"] = "Chemi promotion: " + user.m_strPromoCode, ["sendUserName"] = string.Empty,
+            });
             return Result(0);
         }
 
