@@ -22,7 +22,9 @@ public static class Program
 
     /// <summary>What the lobby scene's author set: the citizen prefab's speeds; a mission row for each mission the player
     /// holds at once, and in the map select a theme row (with its "Maps") for each map theme, holding
-    /// a row for each active map whose first stage is of that theme.</summary>
+    /// a row for each active map whose first stage is of that theme; the category toggles of the
+    /// inventory and of the collection, one group each, on the "all" and the named-citizen tab; the
+    /// decomposition's list in its panel's scroll view.</summary>
     static void LobbyContent(GameObject root)
     {
         LobbyScene_Controller pLobbyScene = root.GetComponent<LobbyScene_Controller>();
@@ -36,6 +38,27 @@ public static class Program
         LobbyScene_CharacterUnit pUnitRes = pLobbyScene.m_pCharacterUnitRes.AddComponent<LobbyScene_CharacterUnit>();
         pUnitRes.m_fMoveXBaseSpeed = 1f;
         pUnitRes.m_fMoveYBaseSpeed = 1f;
+
+        // The decomposition's result list scrolls inside its panel.
+        pLobbyScene.m_pDecomposeItemListTable.transform.SetParent(Player.CreateBlank("ScrollView", pLobbyScene.m_pDecomposeItemListPanel.transform).transform, false);
+
+        Transform pItemShowGrid = pLobbyScene.m_pItemListPanel.transform.Find("ShowGrid");
+        foreach (LobbyScene_ItemListShow.ShowType eType in new[] { LobbyScene_ItemListShow.ShowType.All, LobbyScene_ItemListShow.ShowType.Material,
+            LobbyScene_ItemListShow.ShowType.Suit, LobbyScene_ItemListShow.ShowType.Mask, LobbyScene_ItemListShow.ShowType.Bot })
+        {
+            GameObject pToggle = Player.CreateBlank(eType == LobbyScene_ItemListShow.ShowType.All ? "TotalBtn" : eType + "Btn", pItemShowGrid);
+            pToggle.AddComponent<LobbyScene_ItemListShow>().m_eShowType = eType;
+            pToggle.AddComponent<UIToggle>().group = 1;
+            pToggle.GetComponent<UIToggle>().value = eType == LobbyScene_ItemListShow.ShowType.All;
+        }
+        Transform pCollectionShowGrid = pLobbyScene.m_pCollectionPanel.transform.Find("ShowGrid");
+        foreach (LobbyScene_CollectionShow.ShowType eType in System.Enum.GetValues(typeof(LobbyScene_CollectionShow.ShowType)))
+        {
+            GameObject pToggle = Player.CreateBlank(eType + "Btn", pCollectionShowGrid);
+            pToggle.AddComponent<LobbyScene_CollectionShow>().m_eShowType = eType;
+            pToggle.AddComponent<UIToggle>().group = 2;
+            pToggle.GetComponent<UIToggle>().value = eType == LobbyScene_CollectionShow.ShowType.NamedCitizen;
+        }
 
         Transform pMapListTable = pLobbyScene.m_pMapSelectPanel.GetComponent<LobbyScene_MapSelectPanel>().m_pMapListTable.transform;
         foreach (MapManager.ThemaData thema in MapManager.GetInst().m_lThemaDataList)
