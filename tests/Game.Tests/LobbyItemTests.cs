@@ -9,10 +9,10 @@ public class LobbyItemTests : GameSession
     public void Debug()
     {
         ToLobby();
-        foreach (string c in System.IO.File.ReadAllLines("/tmp/run-items/buy.txt"))
+        foreach (string c in System.IO.File.ReadAllLines("/tmp/run-items/buy.txt").Concat(System.IO.File.ReadAllLines("/tmp/run-items/equip.txt")))
         {
             string r = Shell.Execute(c);
-            if (c.StartsWith("call")) System.Console.Error.WriteLine(c + " -> " + r + " panels=" + string.Join(",", Player.LiveComponents().OfType<LobbyScene_MarketPanel>().Select(p => p.gameObject.name + ":" + p.gameObject.activeInHierarchy)));
+            if (c.StartsWith("call") || c.StartsWith("tap")) System.Console.Error.WriteLine(c + " -> " + r + " inv=" + string.Join(",", InventoryManager.GetInst().m_lItemInventory.Select(i => i.m_iId + "x" + i.m_iCount + ":" + ItemManager.GetInst().GetItemData(i.m_iId).m_iUseGrade)) + " sel=" + (GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_pSelectCharacter?.m_pData.m_iGrade));
         }
     }
 }
