@@ -296,12 +296,35 @@ public class WebServer : MonoBehaviour
             case "user/changeAccount":
                 GetLobbyWebRequest().MappingLoginComplete();
                 break;
+            // LobbyScene: occupation and PvP
+            case "occupation/captureStart":
+                InvasionManager.GetInst().ParseOccupationStartData();
+                GetLobbyWebRequest().InvasionStartComplete();
+                break;
             case "pvp/getWeeklyRank":
-                if (request.m_dRequest.ContainsKey("type"))
+                // GetTotalRank sends this api with a type; GetPvPRank without one.
+                if (!request.m_dRequest.ContainsKey("type"))
+                {
+                    PvPManager.GetInst().ParseWeeklyRankData(data);
+                    GetLobbyWebRequest().GetPvPRankComplete();
+                }
+                else
                 {
                     PlayerManager.GetInst().ParseTotalRankData(data);
                     GetLobbyWebRequest().GetTotalRankComplete(request.m_dRequest);
                 }
+                break;
+            case "pvp/match":
+                PvPManager.GetInst().m_pEnemyData = (JsonObjectCollection)data["enemy"];
+                GetLobbyPvP().MatchComplete();
+                break;
+            case "pvp/battleStart":
+                PvPManager.GetInst().m_pMyStrikers = (JsonObjectCollection)data["strikers"];
+                GetLobbyPvP().BattleStartComplete();
+                break;
+            case "pvp/battleEnd":
+                PvPManager.GetInst().ParseBattleEndData(data);
+                GetLobbyPvP().BattleEndComplete();
                 break;
         }
     }
@@ -393,8 +416,19 @@ public class WebServer : MonoBehaviour
             case "user/changeAccount":
                 GetLobbyWebRequest().MappingLoginFail(failType);
                 break;
-            case "pvp/getWeeklyRank" when request.m_dRequest.ContainsKey("type"):
-                GetLobbyWebRequest().GetTotalRankFail(failType);
+            // LobbyScene: occupation and PvP
+            case "occupation/captureStart":
+                GetLobbyWebRequest().InvasionStartFail(failType);
+                break;
+            case "pvp/getWeeklyRank":
+                if (!request.m_dRequest.ContainsKey("type"))
+                {
+                    GetLobbyWebRequest().GetPvPRankFail(failType);
+                }
+                else
+                {
+                    GetLobbyWebRequest().GetTotalRankFail(failType);
+                }
                 break;
             // An api whose scene has no Fail method shows its code and the fail type, as the Fail methods do.
             default:
@@ -413,6 +447,11 @@ public class WebServer : MonoBehaviour
     {
         LobbyScene_Controller pLobbyScene = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
         return pLobbyScene != null ? pLobbyScene.m_pLobbyWebRequest : null;
+    }
+
+    LobbyScene_PvPControl GetLobbyPvP()
+    {
+        return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_pLobbyPvP;
     }
 
     PlayScene_WebRequest GetPlayWebRequest()

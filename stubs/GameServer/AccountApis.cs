@@ -22,7 +22,6 @@ namespace GameServer
             m_dApis["user/setIdPw"] = SetIdPw;
             m_dApis["user/findAccount"] = FindAccount;
             m_dApis["user/changeAccount"] = ChangeAccount;
-            m_dApis["pvp/getWeeklyRank"] = GetWeeklyRank;
         }
 
         JsonObject DropOut(JsonObject request)
@@ -114,11 +113,9 @@ namespace GameServer
             return Result(0);
         }
 
-        /// <summary>type 1: the users by their PvP battle points (bp), the best hundred and the user's own place.</summary>
-        JsonObject GetWeeklyRank(JsonObject request)
+        /// <summary>pvp/getWeeklyRank with type 1: the users by their PvP battle points (bp), the best hundred and the user's own place.</summary>
+        JsonObject GetTotalRank(User user)
         {
-            User user = SessionUser(request);
-            if (user == null) return Result(FAIL_NO_SESSION);
             List<User> ranked = new List<User>(m_pUsers.All);
             ranked.Sort((a, b) => (int)b.Info["bp"] - (int)a.Info["bp"]);
 

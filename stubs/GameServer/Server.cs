@@ -32,6 +32,7 @@ namespace GameServer
             AddLobbyApis();
             AddItemApis();
             AddAccountApis();
+            AddPvPApis();
         }
 
         public void Start()

@@ -30,7 +30,7 @@ public class LobbySceneTests : GameSession
         Assert.Contains("SceneController/m_pGoldLabel  label \"" + PlayerManager.GetInst().GetGold() + "\"", screen);
         Assert.Contains("SceneController/m_pRubyLabel  label \"" + PlayerManager.GetInst().GetRuby() + "\"", screen);
         Assert.Contains("SceneController/m_pCitizenCountLabel  label \"1 / " + RoomManager.GetInst().GetCitizenMaxCount() + "\"", screen);
-        Assert.Contains("SceneController/m_pStorageBtn/Count  label \"0\"", screen);
+        Assert.Contains("SceneController/m_pStorageBtn/Count  label \"1\"", screen);   // the first day's reward mail
         Assert.Contains("SceneController/m_pCreateBtn/RemainTime/Label", screen);
 
         // One room per open floor and the next locked one, in floor order, the locked one covered.
