@@ -132,7 +132,10 @@ public class LobbyItemTests : GameSession
         ToLobby();
         GiveItem(2003, 1);
         GiveItem(3003, 1);
+        // The first citizen, in no suit.
         CharacterManager.CharacterOwn citizen = PlayerManager.GetInst().m_lCharacterList[0];
+        citizen.m_lEquipItem.RemoveAll(i => ItemManager.GetInst().GetItemData(i.m_iId).m_iType == 2);
+        ServerUser().m_pData["characters"][0]["itemSuitId"] = 0;
         Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
         Shell.Execute("tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent");
         Shell.Execute("call LobbyScene_CitizenInfoPanel.OpenCharacterInfoSuit");
@@ -140,7 +143,7 @@ public class LobbyItemTests : GameSession
         Assert.Contains("m_pItemListContent(Clone)/ItemImg/Img  sprite inven_suit_battle", screen);
         Assert.DoesNotContain("inven_mask_helmet", screen);
 
-        int str = citizen.GetStr() - (citizen.isEquipItem(2) ? ItemManager.GetInst().GetSuitItemDataByItemId(citizen.GetEquipItemData(2).m_iId).m_iStr : 0);
+        int str = citizen.GetStr();
         Shell.Execute("tap SceneController/m_pEquipItemListPanel/m_pEquipItemListTable/m_pItemListContent(Clone)");
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("frames 30");
