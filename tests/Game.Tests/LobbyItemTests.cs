@@ -223,6 +223,21 @@ public class LobbyItemTests : GameSession
     }
 
     [Fact]
+    public void ABuyTheServerRefusesShowsItsErrorAndTakesNothing()
+    {
+        ToLobby();
+        PlayerManager.GetInst().SetGold(1000);      // more than the server knows of
+        Shell.Execute("call LobbyScene_Controller.OpenMarketPanel");
+        Shell.Execute("call LobbyScene_MarketNormalContent.SelectProduct");
+        Shell.Execute("call LobbyScene_MarketPanel.BuyFeedBackOkBtn");
+        Shell.Execute("frames 2");
+        Assert.Contains("MARKET_BUY_ERROR_1", Show(FEEDBACK + "/m_pOkPanel"));
+        Assert.Equal(1000, PlayerManager.GetInst().GetGold());
+        Assert.Empty(RewardManager.GetInst().m_lParseRewardDataList);
+        Assert.Equal(500, (int)ServerUser().Info["gold"]);
+    }
+
+    [Fact]
     public void AMetMissionPaysItsRewardAndAChangeIsFreeOncePerDayThenCostsRuby()
     {
         ToLobby();
