@@ -59,6 +59,7 @@ public class LocalPushManager : MonoBehaviour {//싱글톤
         {   
             //iGaworks : 로그분석 (Cross Promotion)
             IgaworksUnityPluginAOS.Common.endSession();
+            SetPauseNotifications();
         }
         else if(pauseStatus == false)
         {
@@ -66,6 +67,34 @@ public class LocalPushManager : MonoBehaviour {//싱글톤
             IgaworksUnityPluginAOS.Common.startSession();
 
             IgaworksUnityPluginAOS.LiveOps.resume();
+            DeletePauseNotifications();
+        }
+    }
+
+    // 게임을 떠날 때: 골드 생산이 끝나는 때와 하루, 사흘, 일주일 뒤의 알림 (로그인 전에는 없음)
+    void SetPauseNotifications()
+    {
+        if (PlayerManager.GetInst().m_strSessionId == null)
+        {
+            return;
+        }
+        string strTitle = LanguageManager.GetInst().GetText("LOCAL_PUSH_TITLE");
+        int iCreateGoldRemain = RoomManager.GetInst().GetCreateGoldTime(PlayerManager.GetInst().m_iCreateGoldCount) - (SubUtill.GetServerTime() - PlayerManager.GetInst().m_iLastCreateTime);
+        if (RoomManager.GetInst().isCreateRoomCheck() && iCreateGoldRemain > 0)
+        {
+            SetNotification(NotificationType.CreateGold, strTitle, LanguageManager.GetInst().GetText("LOCAL_PUSH_" + (int)NotificationType.CreateGold), iCreateGoldRemain);
+        }
+        SetNotification(NotificationType.OneDay, strTitle, LanguageManager.GetInst().GetText("LOCAL_PUSH_" + (int)NotificationType.OneDay), 24 * 60 * 60);
+        SetNotification(NotificationType.ThreeDay, strTitle, LanguageManager.GetInst().GetText("LOCAL_PUSH_" + (int)NotificationType.ThreeDay), 3 * 24 * 60 * 60);
+        SetNotification(NotificationType.Week, strTitle, LanguageManager.GetInst().GetText("LOCAL_PUSH_" + (int)NotificationType.Week), 7 * 24 * 60 * 60);
+    }
+
+    // 게임으로 돌아왔을 때: 걸어 둔 알림을 모두 지움
+    void DeletePauseNotifications()
+    {
+        foreach (NotificationType type in System.Enum.GetValues(typeof(NotificationType)))
+        {
+            DeleteNotification(type);
         }
     }
 }

@@ -38,6 +38,7 @@ public class LoginScene_Controller : MonoBehaviour
 #endif
         AdManager.Instance.Init();
         ErrorExceptionManager.Instance.InitHandler();
+        LocalPushManager.Instance.InitLocalPush();
 
         m_pRootPanel.SetActive(false);
 

@@ -2,7 +2,8 @@
 // its Adbrix, Common and LiveOps parts, and the iOS components IgaworksCorePluginIOS,
 // AdBrixPluginIOS and LiveOpsPluginIOS): no analytics or live-ops service is reached. Every call
 // is accepted and does nothing, except LiveOps.requestPopupResource, which calls the game's
-// OnRequestPopupResource(true) on the next frame (the popup resources "loaded").
+// OnRequestPopupResource(true) on the next frame (the popup resources "loaded"), and the Android
+// analytics events and client pushes, which the shell prints as the game asked for them.
 using System;
 using UnityEngine;
 
@@ -33,9 +34,12 @@ namespace IgaworksUnityAOS
         {
             public enum Currency { KR_KRW, US_USD, JP_JPY }
 
-            public static void firstTimeExperience(string name) { }
-            public static void retention(string name, string param) { }
-            public static void purchase(string orderId, string productId, string productName, double price, int quantity, Currency currency, string category) { }
+            public static void firstTimeExperience(string name) { StandIn.Shell.Say("Adbrix firstTimeExperience " + name); }
+            public static void retention(string name, string param) { StandIn.Shell.Say("Adbrix retention " + name + " " + param); }
+            public static void purchase(string orderId, string productId, string productName, double price, int quantity, Currency currency, string category)
+            {
+                StandIn.Shell.Say("Adbrix purchase " + productId + " x" + quantity + " " + price + " " + currency);
+            }
         }
 
         public static class LiveOps
@@ -56,8 +60,13 @@ namespace IgaworksUnityAOS
                 });
             }
 
-            public static void setNormalClientPushEvent(long second, string contentText, int eventId, bool alwaysIsShown) { }
-            public static void cancelClientPushEvent(int eventId) { }
+            /// <summary>No device shows it: the shell says what was scheduled.</summary>
+            public static void setNormalClientPushEvent(long second, string contentText, int eventId, bool alwaysIsShown)
+            {
+                StandIn.Shell.Say("LiveOps push " + eventId + " in " + second + "s: " + contentText);
+            }
+
+            public static void cancelClientPushEvent(int eventId) { StandIn.Shell.Say("LiveOps push " + eventId + " cancelled"); }
         }
     }
 }

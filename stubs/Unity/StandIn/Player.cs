@@ -380,6 +380,13 @@ namespace StandIn
 
         internal static object CallMethod(Component c, string method, object arg) { return Call(c, method, arg); }
 
+        /// <summary>The application leaves the screen (paused) or comes back: every live MonoBehaviour hears OnApplicationPause.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (Component c in LiveComponents())
+                if (c is MonoBehaviour) Call(c, "OnApplicationPause", paused);
+        }
+
         internal static void SendMessage(GameObject go, string method, object arg)
         {
             foreach (Component c in go.m_lComponents.ToArray())

@@ -58,6 +58,10 @@ namespace StandIn
                         Input.PressKey(KeyCode.Escape);
                         Player.Frame();
                         return string.Empty;
+                    case "pause":
+                        Player.Pause(w[1] == "on");
+                        Player.Frame();
+                        return string.Empty;
                     case "mouse":
                         Input.Mouse(w[1], float.Parse(w[2], CultureInfo.InvariantCulture), float.Parse(w[3], CultureInfo.InvariantCulture));
                         Player.Frame();
