@@ -72,34 +72,34 @@ public class UI_OkCancel : MonoBehaviour
 
 			// LobbyScene: shelter floors, citizens, events
 			case State.AccelProductItem:
-			Lobby().m_pLobbyWebRequest.ProductItem(true, Lobby().m_pSelectCharacter.m_iProductItemRecipeId);
+			LobbyScene().m_pLobbyWebRequest.ProductItem(true, LobbyScene().m_pSelectCharacter.m_iProductItemRecipeId);
 			break;
 
 			case State.ProductCancel:
 			case State.CureMutationKick:
-			Lobby().m_pLobbyWebRequest.RoomSlotExit(false, false);
+			LobbyScene().m_pLobbyWebRequest.RoomSlotExit(false, false);
 			break;
 
 			case State.CitizenHpAccelCure:
-			Lobby().m_pLobbyWebRequest.RoomSlotExit(false, true);
+			LobbyScene().m_pLobbyWebRequest.RoomSlotExit(false, true);
 			break;
 
 			case State.MutationPollutionLevelAccelCure:
-			Lobby().m_pLobbyWebRequest.CureMutation(true, false);
+			LobbyScene().m_pLobbyWebRequest.CureMutation(true, false);
 			break;
 
 			// character/remove's type: 1 the citizen list, 2 a citizen's info, 3 the waiting citizens,
 			// 5 a waiting citizen's info, 6 the waiting mutants.
 			case State.CitizenKick:
-			Lobby().m_pLobbyWebRequest.RemoveCharacter(new List<int> { Lobby().m_pSelectCharacter.m_iId }, IsListKick() ? 1 : 2);
+			LobbyScene().m_pLobbyWebRequest.RemoveCharacter(new List<int> { LobbyScene().m_pSelectCharacter.m_iId }, IsListKick() ? 1 : 2);
 			break;
 
 			case State.WaitCitizenKick:
-			Lobby().m_pLobbyWebRequest.RemoveCharacter(new List<int> { Lobby().m_pSelectCharacter.m_iId }, IsListKick() ? 3 : 5);
+			LobbyScene().m_pLobbyWebRequest.RemoveCharacter(new List<int> { LobbyScene().m_pSelectCharacter.m_iId }, IsListKick() ? 3 : 5);
 			break;
 
 			case State.WaitMutationKick:
-			Lobby().m_pLobbyWebRequest.RemoveCharacter(new List<int> { Lobby().m_pSelectCharacter.m_iId }, 6);
+			LobbyScene().m_pLobbyWebRequest.RemoveCharacter(new List<int> { LobbyScene().m_pSelectCharacter.m_iId }, 6);
 			break;
 
 			// Every waiting citizen (grade 2) but the locked ones; every waiting mutant (grade 1).
@@ -114,34 +114,94 @@ public class UI_OkCancel : MonoBehaviour
 					srls.Add(pCharacter.m_iId);
 				}
 			}
-			Lobby().m_pLobbyWebRequest.RemoveCharacter(srls, iGrade == 2 ? 3 : 6);
+			LobbyScene().m_pLobbyWebRequest.RemoveCharacter(srls, iGrade == 2 ? 3 : 6);
 			break;
 
 			case State.RpCureInfo:
-			Lobby().m_pLobbyWebRequest.RpCure(Lobby().m_pSelectCharacter.m_iId, 1);
+			LobbyScene().m_pLobbyWebRequest.RpCure(LobbyScene().m_pSelectCharacter.m_iId, 1);
 			break;
 
 			case State.RpCureList:
-			Lobby().m_pLobbyWebRequest.RpCure(Lobby().m_pSelectCharacter.m_iId, 2);
+			LobbyScene().m_pLobbyWebRequest.RpCure(LobbyScene().m_pSelectCharacter.m_iId, 2);
 			break;
 
 			case State.DesireClear:
-			Lobby().m_pLobbyWebRequest.DesireClear(Lobby().m_pSelectCharacter.m_iId);
+			LobbyScene().m_pLobbyWebRequest.DesireClear(LobbyScene().m_pSelectCharacter.m_iId);
 			break;
 
 			// Closing the level up gives up the failed tries' bonus.
 			case State.LevelUpClose:
 			PlayerManager.GetInst().m_iLevelUpFailCount = 0;
-			Lobby().m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().CloseLevelUp();
+			LobbyScene().m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().CloseLevelUp();
 			break;
 
 			case State.GateRepair:
-			Lobby().m_pLobbyWebRequest.RepairGateReq();
+			LobbyScene().m_pLobbyWebRequest.RepairGateReq();
+			break;
+
+			case State.Enjoy:
+			Application.OpenURL(SubUtill.GetGameMarketLink());
+			break;
+
+			case State.GoMarket:
+			if(GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>() != null)
+				GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().OpenMarketPanel();
+			else
+				GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().OpenMarketPanel();
+			break;
+
+			case State.MarketProductConfirm:
+			MarketManager.MarketSaleData saleData = MarketManager.GetInst().GetMarketSaleData(int.Parse(m_jData["id"].GetValue().ToString()));
+			if(GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>() != null)
+				GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_pMarketPanel.GetComponent<LobbyScene_MarketPanel>().BuyProduct(saleData);
+			else
+				GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().m_pMarketPanel.GetComponent<LobbyScene_MarketPanel>().BuyProduct(saleData);
+			break;
+
+			case State.InventoryUp:
+			LobbyScene().m_pLobbyWebRequest.InventoryLevelUp();
+			break;
+
+			case State.EquipItem:
+			LobbyScene().m_pLobbyWebRequest.EquipItem(LobbyScene().m_pSelectCharacter.m_iId, LobbyScene().m_pSelectItem.m_iType, LobbyScene().m_pSelectItem.m_iId, false);
+			break;
+
+			case State.ClearItem:
+			int iItemType = LobbyScene().m_pEquipItemListPanel.GetComponent<LobbyScene_EquipItemPanel>().m_iItemType;
+			LobbyScene().m_pLobbyWebRequest.EquipItem(LobbyScene().m_pSelectCharacter.m_iId, iItemType, LobbyScene().m_pSelectCharacter.GetEquipItemData(iItemType).m_iId, true);
+			break;
+
+			case State.DecomposeItem:
+			LobbyScene().m_pLobbyWebRequest.DecomposeItem(int.Parse(m_jData["id"].GetValue().ToString()));
+			break;
+
+			case State.MissionChange:
+			MissionManager.MissionData missionData = MissionManager.GetInst().m_pSelectMissionData;
+			LobbyScene().m_pLobbyWebRequest.MissionChange(missionData.m_iId, MissionManager.GetInst().PickNextMission(missionData.m_iId).m_iId, MissionManager.GetInst().IsFreeChangeMission());
+			break;
+
+			case State.DropOut:
+			LobbyScene().m_pLobbyWebRequest.DropOut();
+			break;
+
+			// The Google account's channel (already another user's, or free) becomes this user's.
+			case State.Mapping:
+			LobbyScene().m_pLobbyWebRequest.UpdateChannel(1, Social.localUser.id);
+			break;
+
+			// An id is set already: a new one replaces it.
+			case State.MappingIdAllready:
+			LobbyScene().m_pSettingPanel.GetComponent<LobbyScene_SettingPanel>().ClosePanel();
+			LobbyScene().OpenMappingRegistPanel();
+			break;
+
+			case State.MappingLogin:
+			LobbyScene().m_pLobbyWebRequest.MappingLogin(m_jData["id"].GetValue().ToString(), m_jData["pw"].GetValue().ToString());
 			break;
 		}
 	}	
 	
-	LobbyScene_Controller Lobby()
+	LobbyScene_Controller LobbyScene()
 	{
 		return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
 	}

@@ -132,13 +132,6 @@ public class WebServer : MonoBehaviour
                 {
                     StorageManager.GetInst().m_iNowStorageCount = int.Parse(data["postCnt"].GetValue().ToString());
                 }
-                // An answer that changed the player's goods carries them.
-                if (data["gold"] != null)
-                {
-                    PlayerManager.GetInst().SetGold(int.Parse(data["gold"].GetValue().ToString()));
-                    PlayerManager.GetInst().SetRuby(int.Parse(data["ruby"].GetValue().ToString()));
-                    PlayerManager.GetInst().SetPayRuby(int.Parse(data["pay_ruby"].GetValue().ToString()));
-                }
                 Complete(request, data);
             }
             else
@@ -219,16 +212,19 @@ public class WebServer : MonoBehaviour
                 break;
             // LobbyScene: shelter floors, citizens, events
             case "shelterFloor/procProduction":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 RoomManager.GetInst().ParseProcProduction();
                 PlayerManager.GetInst().SetLastCreateTime(int.Parse(data["lastProductTs"].GetValue().ToString()));
                 PlayerManager.GetInst().m_iCreateGoldCount = int.Parse(data["productCnt"].GetValue().ToString());
                 GetLobbyWebRequest().CreateGoldComplete();
                 break;
             case "shelterFloor/unlock":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 RoomManager.GetInst().ParseUnlockFloorData(data);
                 GetLobbyWebRequest().UnlockFloorComplete();
                 break;
             case "shelterFloor/upgrade":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 RoomManager.GetInst().ParseUpgradeFloorData(data, request.m_dRequest);
                 GetLobbyWebRequest().UpgradeFloorComplete();
                 break;
@@ -237,18 +233,22 @@ public class WebServer : MonoBehaviour
                 GetLobbyWebRequest().RoomSlotEntryComplete((bool)request.m_dRequest["isSelectSlot"]);
                 break;
             case "shelterFloor/exit":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 RoomManager.GetInst().ParseFloorSlotExit(data, request.m_dRequest);
                 GetLobbyWebRequest().RoomSlotExitComplete((bool)request.m_dRequest["isDirect"]);
                 break;
             case "shelterFloor/procFactorySetItemRecipe":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 CharacterManager.GetInst().ParseProductItemStart(data, request.m_dRequest);
                 GetLobbyWebRequest().ProductItemStartComplete();
                 break;
             case "shelterFloor/procFactoryCreateItem":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 InventoryManager.GetInst().ParseProductItem(data, request.m_dRequest);
                 GetLobbyWebRequest().ProductItemComplete((int)request.m_dRequest["itemRecipeId"]);
                 break;
             case "shelterFloor/procCure":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 CharacterManager.GetInst().ParseCureData(data, request.m_dRequest);
                 GetLobbyWebRequest().CureMutationComplete((bool)request.m_dRequest["isDirect"]);
                 break;
@@ -261,6 +261,7 @@ public class WebServer : MonoBehaviour
                 GetLobbyWebRequest().UpdateExpComplete(request.m_dRequest);
                 break;
             case "shelterFloor/repairGateHp":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 PlayerManager.GetInst().m_iGateHP = int.Parse(data["gateHp"].GetValue().ToString());
                 SceneTransManager.GetInst().SetGateHp(PlayerManager.GetInst().m_iGateHP);
                 GetLobbyWebRequest().RepairGateHpComplete();
@@ -278,10 +279,12 @@ public class WebServer : MonoBehaviour
                 GetLobbyWebRequest().ExploreReturnComplete(request.m_dRequest);
                 break;
             case "character/cureRp":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 CharacterManager.GetInst().ParseCureRp(data);
                 GetLobbyWebRequest().RpCureComplete(request.m_dRequest);
                 break;
             case "character/cureAllRp":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 CharacterManager.GetInst().ParseCureRp(data);
                 GetLobbyWebRequest().AllCitizenRpCureComplete(request.m_dRequest);
                 break;
@@ -290,6 +293,7 @@ public class WebServer : MonoBehaviour
                 GetLobbyWebRequest().ChangeCharacterNameComplete();
                 break;
             case "character/desireReset":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 CharacterManager.GetInst().ParseDesireReset(request.m_dRequest);
                 GetLobbyWebRequest().DesireClearComplete();
                 break;
@@ -297,10 +301,12 @@ public class WebServer : MonoBehaviour
                 // The lobby gave the citizens their desires before it sent them.
                 break;
             case "character/lvUpByGold":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 CharacterManager.GetInst().ParseLvUpByGold(data, request.m_dRequest);
                 GetLobbyWebRequest().GoldLevelUpComplete(request.m_dRequest);
                 break;
             case "lobby/rewardRandomEvent":
+                PlayerManager.GetInst().ParseGoodsData(data);
                 PlayerManager.GetInst().m_iRandomEventGold = int.Parse(data["randomEventGold"].GetValue().ToString());
                 GetLobbyWebRequest().RandomEventComplete();
                 break;
@@ -311,6 +317,92 @@ public class WebServer : MonoBehaviour
             case "lobby/refreshRandomAdTs":
                 PlayerManager.GetInst().m_iLastLobbyRandomAdBoxTs = int.Parse(data["lastLobbyRandomAdTs"].GetValue().ToString());
                 GetLobbyWebRequest().LobbyRandomAdReNewComplete();
+                break;
+            // LobbyScene: items, market, missions, mail, account
+            case "character/equipItem":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                CharacterManager.GetInst().ParseEquipItem(data, request.m_dRequest);
+                GetLobbyWebRequest().EquipItemComplete();
+                break;
+            case "item/decompose":
+                InventoryManager.GetInst().ParseDecomposeItem(data, request.m_dRequest);
+                GetLobbyWebRequest().DecomposeItemComplete();
+                break;
+            case "lobby/createFuels":
+                InventoryManager.GetInst().ParseFuelItems(request.m_dRequest);
+                PlayerManager.GetInst().ParseGoodsData(data);
+                GetLobbyWebRequest().FuelItemsComplete();
+                break;
+            case "item/sells":
+                InventoryManager.GetInst().ParseSellsItem(request.m_dRequest);
+                PlayerManager.GetInst().ParseGoodsData(data);
+                if (request.m_dRequest.ContainsKey("characterSrl"))
+                {
+                    GetLobbyWebRequest().CharacterSellsItemComplete((List<object>)request.m_dRequest["items"]);
+                }
+                else
+                {
+                    GetLobbyWebRequest().InventorySellsItemComplete((List<object>)request.m_dRequest["items"]);
+                }
+                break;
+            case "lobby/upgradeInventory":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                InventoryManager.GetInst().ParseUpgradeInventory(data);
+                GetLobbyWebRequest().InventoryLevelUpComlete();
+                break;
+            case "lobby/buyMarketSale":
+                if (GetLobbyWebRequest() != null)
+                {
+                    MarketManager.GetInst().ParseMarketBuy(data, (int)request.m_dRequest["id"]);
+                    RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
+                    GetLobbyWebRequest().MarketBuyComplete((int)request.m_dRequest["id"], request.m_dRequest.ContainsKey("inAppPaidObj"));
+                }
+                break;
+            case "mission/change":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                MissionManager.GetInst().ParseMissionChange(data, request.m_dRequest);
+                GetLobbyWebRequest().MissionChangeComplete();
+                break;
+            case "mission/updates":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                MissionManager.GetInst().ParseMissionComplete(request.m_dRequest);
+                GetLobbyWebRequest().MissionCompleteComplete(request.m_dRequest);
+                break;
+            case "post/gets":
+                StorageManager.GetInst().ParseStorageData(data);
+                GetLobbyWebRequest().StorageGetComplete();
+                break;
+            case "post/reward":
+                StorageManager.GetInst().ParseStorageReward(data, request.m_dRequest);
+                GetLobbyWebRequest().StorageRewardComplete();
+                break;
+            case "post/removes":
+                StorageManager.GetInst().ParseStorageDelete();
+                GetLobbyWebRequest().StorageDeleteComplete();
+                break;
+            case "user/dropout":
+                GetLobbyWebRequest().DropOutComplete();
+                break;
+            case "event/promoUwOpenWithChemi":
+                GetLobbyWebRequest().PromoWithChemiComplete();
+                break;
+            case "user/getNameByChannel":
+                PlayerManager.GetInst().ParseChannelUserName(data);
+                GetLobbyWebRequest().GetUserComplete();
+                break;
+            case "user/updateChannel":
+                PlayerManager.GetInst().ParseUpdateChannel(request.m_dRequest);
+                GetLobbyWebRequest().UpdateChannelComplete();
+                break;
+            case "user/setIdPw":
+                PlayerManager.GetInst().ParseMappingRegist(request.m_dRequest);
+                GetLobbyWebRequest().MappingRegistComplete(request.m_dRequest);
+                break;
+            case "user/findAccount":
+                GetLobbyWebRequest().MappingGetComplete(data, request.m_dRequest);
+                break;
+            case "user/changeAccount":
+                GetLobbyWebRequest().MappingLoginComplete();
                 break;
             // LobbyScene: occupation and PvP
             case "occupation/captureStart":
@@ -323,6 +415,11 @@ public class WebServer : MonoBehaviour
                 {
                     PvPManager.GetInst().ParseWeeklyRankData(data);
                     GetLobbyWebRequest().GetPvPRankComplete();
+                }
+                else
+                {
+                    PlayerManager.GetInst().ParseTotalRankData(data);
+                    GetLobbyWebRequest().GetTotalRankComplete(request.m_dRequest);
                 }
                 break;
             case "pvp/match":
@@ -436,6 +533,61 @@ public class WebServer : MonoBehaviour
             case "lobby/refreshRandomAdTs":
                 GetLobbyWebRequest().LobbyRandomAdReNewFail(failType);
                 break;
+            // LobbyScene: items, market, missions, mail, account
+            case "character/equipItem":
+                GetLobbyWebRequest().EquipItemFail(failType);
+                break;
+            case "item/decompose":
+                GetLobbyWebRequest().DecomposeItemFail(failType);
+                break;
+            case "lobby/createFuels":
+                GetLobbyWebRequest().FuelItemsFail(failType);
+                break;
+            case "item/sells":
+                GetLobbyWebRequest().SellItemsFail(failType);
+                break;
+            case "lobby/upgradeInventory":
+                GetLobbyWebRequest().InventoryLevelUpFail(failType);
+                break;
+            case "lobby/buyMarketSale" when GetLobbyWebRequest() != null:
+                GetLobbyWebRequest().MarketBuyFail(failType);
+                break;
+            case "mission/change":
+                GetLobbyWebRequest().MissionChangeFail(failType);
+                break;
+            case "mission/updates":
+                GetLobbyWebRequest().MissionCompleteFail(failType);
+                break;
+            case "post/gets":
+                GetLobbyWebRequest().StorageGetFail(failType);
+                break;
+            case "post/reward":
+                GetLobbyWebRequest().StorageRewardFail(failType);
+                break;
+            case "post/removes":
+                GetLobbyWebRequest().StorageDeleteFail(failType);
+                break;
+            case "user/dropout":
+                GetLobbyWebRequest().DropOutFail(failType);
+                break;
+            case "event/promoUwOpenWithChemi":
+                GetLobbyWebRequest().PromoWithChemiFail(failType);
+                break;
+            case "user/getNameByChannel":
+                GetLobbyWebRequest().GetUserFail(failType);
+                break;
+            case "user/updateChannel":
+                GetLobbyWebRequest().UpdateChannelFail(failType);
+                break;
+            case "user/setIdPw":
+                GetLobbyWebRequest().MappingRegistFail(failType);
+                break;
+            case "user/findAccount":
+                GetLobbyWebRequest().MappingGetFail(failType);
+                break;
+            case "user/changeAccount":
+                GetLobbyWebRequest().MappingLoginFail(failType);
+                break;
             // LobbyScene: occupation and PvP
             case "occupation/captureStart":
                 GetLobbyWebRequest().InvasionStartFail(failType);
@@ -444,6 +596,10 @@ public class WebServer : MonoBehaviour
                 if (!request.m_dRequest.ContainsKey("type"))
                 {
                     GetLobbyWebRequest().GetPvPRankFail(failType);
+                }
+                else
+                {
+                    GetLobbyWebRequest().GetTotalRankFail(failType);
                 }
                 break;
             // An api whose scene has no Fail method shows its code and the fail type, as the Fail methods do.

@@ -74,9 +74,9 @@ namespace GameServer
                 {
                     if (Table.Int(recipe, "recipeItemId") != itemId) continue;
                     isRecipe = true;
-                    if (!Holds(user.m_pData["itemRecipeIds"].AsArray(), Table.Int(recipe, "id"))) user.m_pData["itemRecipeIds"].AsArray().Add(Table.Int(recipe, "id"));
+                    if (!Has(user.m_pData["itemRecipeIds"].AsArray(), Table.Int(recipe, "id"))) user.m_pData["itemRecipeIds"].AsArray().Add(Table.Int(recipe, "id"));
                 }
-                if (!isRecipe) AddItem(user, itemId, cnt);
+                if (!isRecipe) GiveItem(user, itemId, cnt);
             }
             foreach (JsonNode c in user.m_pData["characters"].AsArray())
                 if (c.AsObject().ContainsKey("rescueSrl") && (int)c["rescueSrl"] == srl) c.AsObject().Remove("rescueSrl");
@@ -139,7 +139,7 @@ namespace GameServer
         {
             JsonObject character = FindCharacter(user, (int)request["srl"]);
             if (character == null || (int)character["desireId"] == 0) return Result(1);
-            if (!PayRuby(user, Table.Int(s_pDesires.Find("id", (int)character["desireId"]), "accelRuby"))) return Result(2);
+            if (!Pay(user, "ruby", Table.Int(s_pDesires.Find("id", (int)character["desireId"]), "accelRuby"))) return Result(2);
             character["desireId"] = 0;
             character["desireCnt"] = 0;
             return Goods(user);

@@ -35,6 +35,8 @@ namespace GameServer
             AddLobbyApis();
             AddShelterApis();
             AddCitizenApis();
+            AddItemApis();
+            AddAccountApis();
             AddPvPApis();
         }
 

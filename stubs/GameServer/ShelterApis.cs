@@ -112,7 +112,7 @@ namespace GameServer
                 }
                 else if (Table.Int(condition, "type") == 2)
                 {
-                    if (FindStack(user, refId, count) == null) return Result(2);
+                    if (!Holds(user, refId, count, 0)) return Result(2);
                     conditions.Add(condition);
                 }
             }
@@ -121,7 +121,7 @@ namespace GameServer
 
             user.Info["gold"] = (int)user.Info["gold"] - price;
             foreach (Dictionary<string, string> condition in conditions)
-                TakeItem(FindStack(user, Table.Int(condition, "refId"), Table.Int(condition, "ref")), Table.Int(condition, "ref"));
+                TakeItem(user, Table.Int(condition, "refId"), Table.Int(condition, "ref"));
             floors.Add(new JsonObject { ["shelterFloorId"] = id, ["level"] = 1 });
             JsonObject answer = Goods(user);
             answer["unlockId"] = id;
@@ -154,7 +154,7 @@ namespace GameServer
             JsonNode floor = FindFloor(user, (int)request["id"]);
             JsonObject character = FindCharacter(user, (int)request["characterSrl"]);
             int slot = (int)request["slot"];
-            if (floor == null || character == null || !Holds(Table.Array(LevelRow(floor), "slots"), slot)) return Result(1);
+            if (floor == null || character == null || !Has(Table.Array(LevelRow(floor), "slots"), slot)) return Result(1);
             foreach (JsonNode c in user.m_pData["characters"].AsArray())
                 if ((int)c["shelterFloorId"] == (int)floor["shelterFloorId"] && (int)c["shelterRoomSlot"] == slot) return Result(2);
             bool isCure = RoomType(floor) == ROOM_CURE;
@@ -200,7 +200,7 @@ namespace GameServer
                 if (request.ContainsKey("onAccelIfEffect"))
                 {
                     int remain = (maxHp - (int)character["hp"]) * Const("HP_ONE_CURE_BY_SECOND") - elapsed;
-                    if (!PayRuby(user, (remain / Const("HP_CURE_ACCEL_SECOND") + 1) * Const("HP_CURE_ACCEL_RUBY"))) return Result(2);
+                    if (!Pay(user, "ruby", (remain / Const("HP_CURE_ACCEL_SECOND") + 1) * Const("HP_CURE_ACCEL_RUBY"))) return Result(2);
                     hp = maxHp;
                 }
                 character["hp"] = hp;
@@ -228,13 +228,13 @@ namespace GameServer
             if (WorkshopFloor(user, character) == null || (int)character["itemRecipeId"] != 0) return Result(1);
             int recipeId = (int)request["itemRecipeId"];
             Dictionary<string, string> recipe = s_pRecipes.Find("id", recipeId);
-            if (recipe == null || !Holds(user.m_pData["itemRecipeIds"].AsArray(), recipeId)) return Result(2);
+            if (recipe == null || !Has(user.m_pData["itemRecipeIds"].AsArray(), recipeId)) return Result(2);
             JsonArray needItems = Table.Array(recipe, "needItems");
             foreach (JsonNode need in needItems)
-                if (FindStack(user, (int)need[0], (int)need[1]) == null) return Result(3);
+                if (!Holds(user, (int)need[0], (int)need[1], 0)) return Result(3);
             if ((int)user.Info["gold"] < Table.Int(recipe, "needGold")) return Result(3);
 
-            foreach (JsonNode need in needItems) TakeItem(FindStack(user, (int)need[0], (int)need[1]), (int)need[1]);
+            foreach (JsonNode need in needItems) TakeItem(user, (int)need[0], (int)need[1]);
             user.Info["gold"] = (int)user.Info["gold"] - Table.Int(recipe, "needGold");
             character["itemRecipeId"] = recipeId;
             character["shelterRoomTaskStartTs"] = Users.Now();
@@ -254,11 +254,11 @@ namespace GameServer
             int remain = Table.Int(recipe, "needSecs") - (Users.Now() - (int)character["shelterRoomTaskStartTs"]);
             if ((bool)request["isAccel"])
             {
-                if (remain > 0 && !PayRuby(user, (remain / Const("PRODUCT_ITEM_ACCEL_SECOND") + 1) * Const("PRODUCT_ITEM_ACCEL_RUBY"))) return Result(3);
+                if (remain > 0 && !Pay(user, "ruby", (remain / Const("PRODUCT_ITEM_ACCEL_SECOND") + 1) * Const("PRODUCT_ITEM_ACCEL_RUBY"))) return Result(3);
             }
             else if (remain > 0) return Result(2);
 
-            AddItem(user, Table.Int(recipe, "productItemId"), 1);
+            GiveItem(user, Table.Int(recipe, "productItemId"), 1);
             character["itemRecipeId"] = 0;
             character["shelterRoomTaskStartTs"] = 0;
             JsonObject answer = Goods(user);
@@ -276,7 +276,7 @@ namespace GameServer
             int remain = Table.Int(wait, "waitSecs") - (Users.Now() - (int)character["shelterRoomTaskStartTs"]);
             if ((bool)request["isAccel"])
             {
-                if (remain > 0 && !PayRuby(user, (remain / Const("POLLUTION_CURE_ACCEL_SECOND") + 1) * Const("POLLUTION_CURE_ACCEL_RUBY"))) return Result(3);
+                if (remain > 0 && !Pay(user, "ruby", (remain / Const("POLLUTION_CURE_ACCEL_SECOND") + 1) * Const("POLLUTION_CURE_ACCEL_RUBY"))) return Result(3);
             }
             else if (remain > 0) return Result(2);
 
@@ -395,26 +395,7 @@ namespace GameServer
 
         // ---- the user's data
 
-        static JsonObject Goods(User user)
-        {
-            JsonObject answer = Result(0);
-            answer["gold"] = (int)user.Info["gold"];
-            answer["ruby"] = (int)user.Info["ruby"];
-            answer["pay_ruby"] = (int)user.Info["pay_ruby"];
-            return answer;
-        }
-
-        /// <summary>Free ruby first, then paid ruby, as the client counts them; false when both fall short.</summary>
-        static bool PayRuby(User user, int price)
-        {
-            int free = (int)user.Info["ruby"], paid = (int)user.Info["pay_ruby"];
-            if (free + paid < price) return false;
-            user.Info["ruby"] = Math.Max(0, free - price);
-            user.Info["pay_ruby"] = paid - Math.Max(0, price - free);
-            return true;
-        }
-
-        static bool Holds(JsonArray values, int value)
+        static bool Has(JsonArray values, int value)
         {
             foreach (JsonNode v in values)
                 if ((int)v == value) return true;
@@ -465,31 +446,6 @@ namespace GameServer
         {
             JsonNode floor = character == null ? null : FindFloor(user, (int)character["shelterFloorId"]);
             return floor != null && RoomType(floor) == ROOM_CURE ? floor : null;
-        }
-
-        /// <summary>An inventory stack (not a character's) of the item holding at least count, or null.</summary>
-        static JsonNode FindStack(User user, int itemId, int count)
-        {
-            foreach (JsonNode item in user.m_pData["items"].AsArray())
-                if ((int)item["characterSrl"] == 0 && (int)item["itemId"] == itemId && (int)item["cnt"] >= count) return item;
-            return null;
-        }
-
-        static void TakeItem(JsonNode stack, int count)
-        {
-            stack["cnt"] = (int)stack["cnt"] - count;
-            if ((int)stack["cnt"] <= 0) stack.Parent.AsArray().Remove(stack);
-        }
-
-        static void AddItem(User user, int itemId, int count)
-        {
-            foreach (JsonNode item in user.m_pData["items"].AsArray())
-                if ((int)item["characterSrl"] == 0 && (int)item["itemId"] == itemId)
-                {
-                    item["cnt"] = (int)item["cnt"] + count;
-                    return;
-                }
-            user.m_pData["items"].AsArray().Add(new JsonObject { ["characterSrl"] = 0, ["itemId"] = itemId, ["cnt"] = count });
         }
 
         // ---- the client's rules for a character
