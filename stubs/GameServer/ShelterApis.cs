@@ -364,9 +364,9 @@ namespace GameServer
             return answer;
         }
 
-        /// <summary>An ad watched: adType 1 the lobby's ad box, 2 and 3 the explore return's box. The box holds
-        /// the gold one production of the shelter brings; the reward panel adds it as it shows it. The lobby's
-        /// box counts the day's lobby ads. 1: no such ad.</summary>
+        /// <summary>An ad watched: adType 1 the lobby's ad box, 2 and 3 the explore return's box. The box is the ad
+        /// gacha (RANDOM_AD_GACHA_*): a Normal Box (reward gacha 1) and its gear item. The lobby's box counts the day's
+        /// lobby ads. 1: no such ad.</summary>
         JsonObject RewardAd(User user, JsonObject request)
         {
             int adType = (int)request["adType"];
@@ -376,11 +376,8 @@ namespace GameServer
                 user.Info["lobbyAdCnt"] = (int)user.Info["lobbyAdCnt"] + 1;
                 user.Info["lastLobbyAdTs"] = Users.Now();
             }
-            int gold = 0;
-            foreach (JsonNode floor in user.m_pData["shelterFloors"].AsArray())
-                if (RoomType(floor) == ROOM_PRODUCT_GOLD) gold += ProductionAmount(user, floor);
             JsonObject answer = Result(0);
-            answer["rewards"] = new JsonArray(new JsonObject { ["type"] = 1, ["refId"] = 0, ["ref"] = gold.ToString() });
+            answer["rewards"] = GiveRewards(user, 5, 1, 1);
             return answer;
         }
 

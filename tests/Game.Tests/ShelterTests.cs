@@ -572,7 +572,7 @@ public class ShelterTests : GameSession
         Shell.Execute("wait 3");
         Assert.Contains(Line("SceneController/m_pGoldLabel", "label", gold += amount), Show("SceneController/m_pGoldLabel"));
 
-        // The lobby's ad box falls; touched and watched, it gives what its reward shows.
+        // The lobby's ad box falls; touched and watched, it gives the item its reward shows.
         Lobby().m_pLobbyWebRequest.LobbyRandomAdReNew();
         Shell.Execute("wait 6");
         Shell.Execute("touch " + Shell.PathOf(Lobby().m_pLobbyRandomAdBoxObj));
@@ -581,9 +581,10 @@ public class ShelterTests : GameSession
         Shell.Execute("frames 5");
         Shell.Execute("call LobbyScene_RewardResultPanel.UpdateRewardResult");
         Shell.Execute("wait 3");
-        string reward = Show(Shell.PathOf(Lobby().m_pRewardResultPanel));
-        Assert.Contains("Item/Message  label \"+" + amount + "\"", reward);
-        Assert.Equal(gold + amount, PlayerManager.GetInst().GetGold());
+        // The ad gacha's item: what the reward shows is what the inventory holds.
+        JsonNode item = Me().m_pData["items"].AsArray().Single();
+        Assert.Contains("/m_pRewardContent/Name  label \"" + LanguageManager.GetInst().GetText("ITEM_" + (int)item["itemId"]) + "\"", Show(Shell.PathOf(Lobby().m_pRewardResultPanel)));
+        Assert.Equal((int)item["itemId"], InventoryManager.GetInst().m_lItemInventory.Single().m_iId);
         Assert.Equal(1, (int)Me().Info["lobbyAdCnt"]);
     }
 }
