@@ -1295,4 +1295,23 @@ public class CharacterManager{
             }
         }
     }
+
+    /// <summary>A character's sale (item/sells with its characterSrl): the sold items leave its bag for the
+    /// inventory, where InventoryManager.ParseSellsItem sells them and counts the sale.</summary>
+    public void ParseSellsHaveItem(Dictionary<string, object> request)
+    {
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lCharacterList, request["characterSrl"]);
+        List<object> items = (List<object>)request["items"];
+        for(int i=0; i<items.Count; i++)
+        {
+            List<object> item = (List<object>)items[i];
+            ItemManager.Item haveItem = characterOwn.m_lHaveItem.Find(have => have.m_iId == (int)item[0]);
+            haveItem.m_iCount -= (int)item[1];
+            if(haveItem.m_iCount <= 0)
+            {
+                characterOwn.m_lHaveItem.Remove(haveItem);
+            }
+            InventoryManager.GetInst().AddItems((int)item[0], (int)item[1]);
+        }
+    }
 }

@@ -334,6 +334,10 @@ public class WebServer : MonoBehaviour
                 GetLobbyWebRequest().FuelItemsComplete();
                 break;
             case "item/sells":
+                if (request.m_dRequest.ContainsKey("characterSrl"))
+                {
+                    CharacterManager.GetInst().ParseSellsHaveItem(request.m_dRequest);
+                }
                 InventoryManager.GetInst().ParseSellsItem(request.m_dRequest);
                 PlayerManager.GetInst().ParseGoodsData(data);
                 if (request.m_dRequest.ContainsKey("characterSrl"))

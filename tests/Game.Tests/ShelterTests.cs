@@ -522,6 +522,17 @@ public class ShelterTests : GameSession
         Assert.Equal(new[] { 1001, 1002 }, table.Cast<Transform>().Select(t => t.GetComponent<LobbyScene_ItemListContent>()).Where(c => c != null).Select(c => c.m_pItemOwn.m_iId).OrderBy(i => i));
         Assert.Equal(2, table.Cast<Transform>().Count(t => t.GetComponent<LobbyScene_MutationWaitListContent>() != null));
 
+        // One of the two scraps is sold on the spot, for the grade's sell gold.
+        int gold = PlayerManager.GetInst().GetGold();
+        Shell.Execute("call LobbyScene_ExploreReturnPanel.BundleSellBtn");
+        LobbyScene_ItemListContent scrap = table.Cast<Transform>().Select(t => t.GetComponent<LobbyScene_ItemListContent>()).First(c => c != null && c.m_pItemOwn.m_iId == 1001);
+        scrap.BundleItemCountUp();
+        Shell.Execute("call LobbyScene_ExploreReturnPanel.BundleSellOkBtn");
+        Shell.Execute("wait 2");
+        ItemManager.ItemData data = ItemManager.GetInst().GetItemData(1001);
+        Assert.Equal(gold + ItemManager.GetInst().GetItemGrade(data.m_iType, data.m_iGrade, data.m_iGradeLevel).m_iSellGold, PlayerManager.GetInst().GetGold());
+        Assert.Equal(1, Own((int)rex["srl"]).m_lHaveItem.First(i => i.m_iId == 1001).m_iCount);
+
         // Mo (pollution 2) is left behind; the rest is collected.
         table.Cast<Transform>().First(t => t.GetComponent<LobbyScene_MutationWaitListContent>() != null && t.Find("PollutionLabel").GetComponent<UILabel>().text == "2 / 2")
             .GetComponent<LobbyScene_MutationWaitListContent>().Remove();
@@ -531,7 +542,7 @@ public class ShelterTests : GameSession
         Shell.Execute("frames 3");
         Assert.False(Shell.Find(panel).activeSelf);
         Assert.Empty(PlayerManager.GetInst().m_lExploreWaitList);
-        Assert.Equal(new[] { 2, 1 }, new[] { 1001, 1002 }.Select(id => InventoryManager.GetInst().m_lItemInventory.Where(i => i.m_iId == id).Sum(i => i.m_iCount)));
+        Assert.Equal(new[] { 1, 1 }, new[] { 1001, 1002 }.Select(id => InventoryManager.GetInst().m_lItemInventory.Where(i => i.m_iId == id).Sum(i => i.m_iCount)));
         Assert.Equal(new[] { "Mu" }, PlayerManager.GetInst().m_lWaitCharacterList.Select(c => c.m_pData.m_strName));
         Assert.Equal(new[] { 0, 0 }, Me().m_pData["items"].AsArray().Select(i => (int)i["characterSrl"]));
         Assert.False((bool)Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == (int)rex["srl"])["isExplore"]);
