@@ -66,6 +66,15 @@ public class ShelterTests : GameSession
 
     static CharacterManager.CharacterOwn Own(int srl) { return PlayerManager.GetInst().m_lCharacterList.Concat(PlayerManager.GetInst().m_lWaitCharacterList).First(c => c.m_iId == srl); }
 
+    JsonObject OnServer(int srl) { return Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == srl).AsObject(); }
+
+    /// <summary>The citizen list's row of the character.</summary>
+    static string RowOf(int srl)
+    {
+        return Shell.PathOf(Lobby().m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid.transform.Cast<Transform>()
+            .First(t => t.gameObject.activeSelf && t.GetComponent<LobbyScene_CitizenListContent>().GetCharacterOwn().m_iId == srl).gameObject);
+    }
+
     static void Select(JsonObject c) { Lobby().m_pSelectCharacter = Own((int)c["srl"]); }
 
     static string Room(int floorId) { return ROOMS + Lobby().GetRoomById(floorId).name; }
@@ -229,8 +238,7 @@ public class ShelterTests : GameSession
             if (craft == 1)
             {
                 // The time is up (a minute passed on both sides): the item is made.
-                JsonObject onServer = Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == own.m_iId).AsObject();
-                onServer["shelterRoomTaskStartTs"] = Now() - 61;
+                OnServer(own.m_iId)["shelterRoomTaskStartTs"] = Now() - 61;
                 own.m_iSlotStartTime = Now() - 61;
                 Shell.Execute("frames 70");
                 Assert.Contains(Line(Slot(1) + "/SlotState/Product/Item/RemainTime/Label", "label", LanguageManager.GetInst().GetText("COMPLETE")), Show(ROOM_PANEL));
@@ -250,7 +258,7 @@ public class ShelterTests : GameSession
                 Row<LobbyScene_CitizenListContent>(Slot(1)).SlotCancel();
                 Ok();
                 Assert.Null(RoomManager.GetInst().GetIsCharacterFloorData(own.m_iId));
-                Assert.Equal(0, (int)Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == own.m_iId)["itemRecipeId"]);
+                Assert.Equal(0, (int)OnServer(own.m_iId)["itemRecipeId"]);
                 break;
             }
             Shell.Execute("frames 3");
@@ -286,7 +294,7 @@ public class ShelterTests : GameSession
         Ok();
         Assert.Equal(ruby - price, PlayerManager.GetInst().GetRuby());
         Assert.Equal(1, own.m_iCureCount);
-        Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == own.m_iId)["shelterRoomTaskStartTs"] = Now() - 121;
+        OnServer(own.m_iId)["shelterRoomTaskStartTs"] = Now() - 121;
         own.m_iSlotStartTime = Now() - 121;
         Row<LobbyScene_MutationListContent>(cure).Cure();
         Shell.Execute("frames 3");
@@ -389,7 +397,7 @@ public class ShelterTests : GameSession
         Shell.Execute("call LobbyScene_CitizenInfoPanel.ChangeNameBtn");
         Shell.Execute("frames 3");
         Assert.Equal("Nova", own.m_pData.m_strName);
-        Assert.Equal("Nova", (string)Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == own.m_iId)["name"]);
+        Assert.Equal("Nova", (string)OnServer(own.m_iId)["name"]);
         Assert.False(Shell.Find(info + "/m_pChangeNameBack").activeSelf);
 
         // A level for the level's gold; a failed try before makes this one sure.
@@ -438,14 +446,12 @@ public class ShelterTests : GameSession
         });
         Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel InComeWait true");
         Assert.Equal(new[] { "Ava", "Bo", "Dee", "Eve" }, Names(LIST).OrderBy(n => n));
-        string Arrival(JsonObject c) { return LIST + "/" + Shell.PathOf(Lobby().m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid.transform.Cast<Transform>()
-            .First(t => t.gameObject.activeSelf && t.GetComponent<LobbyScene_CitizenListContent>().GetCharacterOwn().m_iId == (int)c["srl"]).gameObject).Split('/').Last(); }
 
-        Row<LobbyScene_CitizenListContent>(Arrival(ava)).InComeRoom();
+        Row<LobbyScene_CitizenListContent>(RowOf((int)ava["srl"])).InComeRoom();
         Shell.Execute("frames 3");
         Assert.Contains(Own((int)ava["srl"]), PlayerManager.GetInst().m_lCharacterList);
         Assert.Contains(Lobby().m_lCharacterUnitList, u => u.m_pCharacterOwn.m_iId == (int)ava["srl"]);
-        Row<LobbyScene_CitizenListContent>(Arrival(bo)).RemoveWaitCharacter();
+        Row<LobbyScene_CitizenListContent>(RowOf((int)bo["srl"])).RemoveWaitCharacter();
         Ok();
         Assert.DoesNotContain(PlayerManager.GetInst().m_lWaitCharacterList, c => c.m_iId == (int)bo["srl"]);
         Assert.Equal(new[] { "Dee", "Eve" }, Names(LIST).OrderBy(n => n));
@@ -479,9 +485,9 @@ public class ShelterTests : GameSession
         Assert.Equal(gold -= (max - 40) * perRp, PlayerManager.GetInst().GetGold());
 
         k.m_iRp = 100;
-        Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == k.m_iId)["rp"] = 100;
+        OnServer(k.m_iId)["rp"] = 100;
         m.m_iRp = 90;
-        Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == m.m_iId)["rp"] = 90;
+        OnServer(m.m_iId)["rp"] = 90;
         Lobby().m_pLobbyWebRequest.AllCitizenRpCure(1);
         Shell.Execute("frames 3");
         Assert.Equal(max, k.m_iRp);
@@ -489,10 +495,9 @@ public class ShelterTests : GameSession
         Assert.Equal(gold -= (max - 100 + CharacterManager.GetInst().GetMaxRp(m) - 90) * perRp, PlayerManager.GetInst().GetGold());
 
         m.m_iRp = 50;
-        Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == m.m_iId)["rp"] = 50;
+        OnServer(m.m_iId)["rp"] = 50;
         Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
-        string row = LIST + "/" + Shell.PathOf(Lobby().m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid.transform.Cast<Transform>()
-            .First(t => t.gameObject.activeSelf && t.GetComponent<LobbyScene_CitizenListContent>().GetCharacterOwn() == m).gameObject).Split('/').Last();
+        string row = RowOf(m.m_iId);
         Row<LobbyScene_CitizenListContent>(row).RpCureBtn();
         Ok();
         Assert.Contains(Line(row + "/Rp/Label", "label", CharacterManager.GetInst().GetMaxRp(m) + " / " + CharacterManager.GetInst().GetMaxRp(m)), Show(row));
@@ -515,8 +520,7 @@ public class ShelterTests : GameSession
             mo["rescueSrl"] = (int)rex["srl"];
         });
         Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
-        Shell.Execute("tap " + LIST + "/" + Shell.PathOf(Lobby().m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid.transform.Cast<Transform>()
-            .First(t => t.gameObject.activeSelf && t.GetComponent<LobbyScene_CitizenListContent>().GetCharacterOwn().m_iId == (int)rex["srl"]).gameObject).Split('/').Last());
+        Shell.Execute("tap " + RowOf((int)rex["srl"]));
         string panel = "SceneController/m_pExploreReturnPanel";
         Transform table = Lobby().m_pExploreReturnPanel.GetComponent<LobbyScene_ExploreReturnPanel>().m_pExploreReturnListTable.transform;
         Assert.Equal(new[] { 1001, 1002 }, table.Cast<Transform>().Select(t => t.GetComponent<LobbyScene_ItemListContent>()).Where(c => c != null).Select(c => c.m_pItemOwn.m_iId).OrderBy(i => i));
@@ -545,7 +549,7 @@ public class ShelterTests : GameSession
         Assert.Equal(new[] { 1, 1 }, new[] { 1001, 1002 }.Select(id => InventoryManager.GetInst().m_lItemInventory.Where(i => i.m_iId == id).Sum(i => i.m_iCount)));
         Assert.Equal(new[] { "Mu" }, PlayerManager.GetInst().m_lWaitCharacterList.Select(c => c.m_pData.m_strName));
         Assert.Equal(new[] { 0, 0 }, Me().m_pData["items"].AsArray().Select(i => (int)i["characterSrl"]));
-        Assert.False((bool)Me().m_pData["characters"].AsArray().First(c => (int)c["srl"] == (int)rex["srl"])["isExplore"]);
+        Assert.False((bool)OnServer((int)rex["srl"])["isExplore"]);
     }
 
     [Fact]
