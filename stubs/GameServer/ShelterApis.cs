@@ -1,8 +1,8 @@
 // Stand-in for the game server's apis of the shelter's floors (LobbyScene_WebRequest): gold
 // production, unlocking and upgrading floors, putting characters into room slots and out again,
 // the workshop's crafts, the cure room's cures, the exp room, the gate's repair, and the lobby's
-// random event and ad boxes. Answers carry the user's goods ("gold", "ruby", "pay_ruby") when
-// they changed; the client's rules (times, prices, rates) are counted here from the same tables.
+// random event and ad boxes. An answer that changed the user's goods carries them (Goods); the
+// client's rules (times, prices, rates) are counted here from the same tables, on the real clock.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
