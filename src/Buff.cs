@@ -3,6 +3,14 @@
 /// </summary>
 public class Buff
 {
+    /// <summary>
+    /// How a buff is used up (buffData.m_iConsumeType): it lasts the whole run, m_iConsumeValue
+    /// seconds, or m_iConsumeValue uses.
+    /// </summary>
+    public const int                                            CONSUME_NONE    = 0;
+    public const int                                            CONSUME_TIME    = 1;
+    public const int                                            CONSUME_COUNT   = 2;
+
     public BuffManager.buffData                                 m_pBuffData;
 
     /// <summary>
@@ -18,10 +26,14 @@ public class Buff
     public float                                                m_fNowConsumeValue;
 
     /// <summary>
-    /// Counts one use of the buff (a revival buff is counted when it revives the player).
+    /// Counts one use of the buff (a revival buff is counted when it revives the player); a buff
+    /// used up is removed by the unit's next UpdateBuff.
     /// </summary>
     public void CountBuff()
     {
-        throw new System.NotImplementedException();
+        if (m_pBuffData.m_iConsumeType == CONSUME_COUNT)
+        {
+            m_fNowConsumeValue -= 1;
+        }
     }
 }

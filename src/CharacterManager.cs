@@ -1105,6 +1105,57 @@ public class CharacterManager{
         characterOwn.m_iExploreWaitType = 2;
         PlayerManager.GetInst().m_lExploreWaitList.Add(characterOwn);
         PlayerManager.GetInst().m_pSelectCharacter = characterOwn;
+        // The map's missions name it by its id as their quest.
+        PlayerManager.GetInst().m_iLastQuestId = ParseInt(character, "lastExploreMapId");
+    }
+
+    /// <summary>The explorer comes out: the server's gold, rubies and the explorer's hp, rp and exp,
+    /// the items it found and the characters it rescued (both kept on it until it reports back), the
+    /// monsters killed, and a cleared map; clearing the last map clears the game.</summary>
+    public void ParseExploreExit(JsonObjectCollection data, Dictionary<string, object> request)
+    {
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lExploreWaitList, request["characterSrl"]);
+        JsonObjectCollection character = (JsonObjectCollection)data["character"];
+
+        PlayerManager.GetInst().SetGold(ParseInt(data, "gold"));
+        PlayerManager.GetInst().SetRuby(ParseInt(data, "ruby"));
+        characterOwn.m_iHp = ParseInt(character, "hp");
+        characterOwn.m_iRp = ParseInt(character, "rp");
+        characterOwn.m_iExp = ParseInt(character, "exp");
+
+        characterOwn.m_lHaveItem.Clear();
+        JsonArrayCollection haveItems = (JsonArrayCollection)data["haveItems"];
+        for(int i=0; i<haveItems.Count; i++)
+        {
+            ItemManager.Item item = new ItemManager.Item();
+            item.m_iId = ParseInt((JsonObjectCollection)haveItems[i], "itemId");
+            item.m_iCount = ParseInt((JsonObjectCollection)haveItems[i], "cnt");
+            characterOwn.m_lHaveItem.Add(item);
+        }
+
+        characterOwn.m_lRescueCharacter.Clear();
+        JsonArrayCollection rescueCharacters = (JsonArrayCollection)data["rescueCharacters"];
+        for(int i=0; i<rescueCharacters.Count; i++)
+        {
+            characterOwn.m_lRescueCharacter.Add(CreateCharacterOwn((JsonObjectCollection)rescueCharacters[i]));
+        }
+
+        if(request.ContainsKey("killMonsterIds"))
+        {
+            foreach(int monsterId in (List<int>)request["killMonsterIds"])
+            {
+                MonsterManager.GetInst().GetMonsterData(monsterId).m_isKill = true;
+            }
+        }
+
+        if(request.ContainsKey("isClear") && (bool)request["isClear"])
+        {
+            MapManager.GetInst().GetNowSelectMap().m_isClear = true;
+        }
+        PlayerManager.GetInst().m_isAllClear = bool.Parse(data["isAllClear"].GetValue().ToString());
+        PlayerManager.GetInst().m_isExploreGetAdBox = (bool)request["isWatchableAd"];
+
+        MissionManager.GetInst().SaveMissionProgressAfterExplore();
     }
 
     /// <summary>The character reports back: its items go to the inventory (a quest item opens its

@@ -2,10 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// A citizen or mutation waiting on a stage to be rescued; once rescued it goes into the
-/// controller's m_lGetCharacterList.
+/// controller's m_lGetCharacterList. The player rescues it by staying at it for the rescue time.
 /// </summary>
 public class CharacterObj : MonoBehaviour
 {
+    /// <summary>
+    /// Distance within which the player rescues it.
+    /// </summary>
+    const float                                                 RESCUE_RANGE = 1.0f;
+
     [HideInInspector]
     public CharacterManager.TempCharacterOwn                    m_pTempCharacterOwn;
 
@@ -13,6 +18,15 @@ public class CharacterObj : MonoBehaviour
     /// Seconds the rescue takes, from the stage data.
     /// </summary>
     float                                                       m_fRescueTime;
+    float                                                       m_fNowTime;
+
+    PlayScene_Controller                                        m_pPlayScene;
+
+    void Awake()
+    {
+        gameObject.tag  = "Citizen";
+        m_pPlayScene    = GameObject.Find("SceneController").GetComponent<PlayScene_Controller>();
+    }
 
     public void SetRescueTime(float time)
     {
@@ -24,6 +38,33 @@ public class CharacterObj : MonoBehaviour
     /// </summary>
     public void SetCursor()
     {
-        throw new System.NotImplementedException();
+        GameObject cursor               = Instantiate(ResourcesManager.GetInst().GetUIResources("SpriteCursor")) as GameObject;
+        cursor.transform.parent         = transform;
+        cursor.transform.localPosition  = new Vector3(0.0f, 0.8f, -0.7f);
+        cursor.layer                    = gameObject.layer;
+    }
+
+    void Update()
+    {
+        Character player = m_pPlayScene.m_pChar;
+
+        if (player == null || !m_pPlayScene.IsStart() || player.GetUnitState() == UnitBase.UnitState.Dead ||
+            Vector2.Distance(player.transform.position, transform.position) > RESCUE_RANGE)
+        {
+            m_fNowTime = 0.0f;
+            return;
+        }
+
+        m_fNowTime += Time.deltaTime;
+
+        if (m_fNowTime >= m_fRescueTime)
+        {
+            m_pPlayScene.GetCharacterList().Add(this);
+            ++m_pPlayScene.m_iRescueCnt;
+            m_pPlayScene.AddExpBar(StageManager.GetInst().GetStageById(m_pPlayScene.GetNowStage().m_iId).m_iRescueExp);
+
+            // Kept, hidden, for the rescue list and explore/exit.
+            gameObject.SetActive(false);
+        }
     }
 }

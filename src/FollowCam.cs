@@ -5,7 +5,12 @@ using UnityEngine;
 /// </summary>
 public class FollowCam : MonoBehaviour
 {
-    public Vector3                                              m_vOffset;
+    public Vector3                                              m_vOffset = new Vector3(0.0f, 0.0f, -150.0f);
+
+    /// <summary>
+    /// Share of the way to the target covered each second.
+    /// </summary>
+    const float                                                 FOLLOW_RATE = 10.0f;
 
     Transform                                                   m_pTarget;
 
@@ -20,6 +25,14 @@ public class FollowCam : MonoBehaviour
     /// </summary>
     public void CameraUpdate()
     {
-        throw new System.NotImplementedException();
+        if (m_pTarget == null)
+        {
+            return;
+        }
+
+        Vector3 vGoal           = m_pTarget.position + m_vOffset;
+        float fRate             = Mathf.Min(1.0f, FOLLOW_RATE * Time.deltaTime);
+
+        transform.position      = transform.position + (vGoal - transform.position) * fRate;
     }
 }

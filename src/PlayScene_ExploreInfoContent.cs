@@ -21,8 +21,21 @@ public class PlayScene_ExploreInfoContent : MonoBehaviour
     [HideInInspector]
     public int                                                  m_iItemId;
 
+    /// <summary>
+    /// Shows the message, with the item's icon when it is about an item.
+    /// </summary>
     public void Init(string strMessage, Type type, int itemId = 0)
     {
-        throw new System.NotImplementedException();
+        m_strMessage    = strMessage;
+        m_eType         = type;
+        m_iItemId       = itemId;
+
+        transform.Find("Label").GetComponent<UILabel>().text = strMessage;
+        transform.Find("Icon").gameObject.SetActive(itemId != 0);
+
+        if (itemId != 0)
+        {
+            transform.Find("Icon").GetComponent<UISprite>().spriteName = ItemManager.GetInst().GetItemData(itemId).m_strResName;
+        }
     }
 }

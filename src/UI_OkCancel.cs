@@ -68,6 +68,29 @@ public class UI_OkCancel : MonoBehaviour
 			loginScene.m_pSelectLoginTypePanel.SetActive(false);
 			loginScene.GuestLogin();
 			break;
+
+			// PlayScene: buy the revival, or end dead without it; short of rubies (or, from the map
+			// select, of gold) the market opens.
+			case State.Revival:
+			GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().m_pPlayWebRequest.ExploreResurrection();
+			break;
+
+			case State.Dead:
+			GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().GoToLobbyScene();
+			break;
+
+			case State.GoMarket:
+			if(GameObject.Find("SceneController").GetComponent<PlayScene_Controller>() != null)
+			{
+				GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().OpenMarketPanel();
+			}
+			else if(m_jData != null && m_jData["State"].GetValue().ToString() == "MapSelect")
+			{
+				LobbyScene_Controller lobbyScene = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
+				lobbyScene.CloseMapSelectPanel();
+				lobbyScene.OpenMarketPanel();
+			}
+			break;
 		}
 	}	
 	

@@ -193,6 +193,25 @@ public class WebServer : MonoBehaviour
             case "user/updateCountryCode":
                 GetLoginWebRequest().SetNationCodeComplete();
                 break;
+            // PlayScene: the exploration, from the map select to the results
+            case "explore/unlockMap":
+                MapManager.GetInst().ParseUnlockMapData(request.m_dRequest);
+                PlayerManager.GetInst().SetGold(int.Parse(data["gold"].GetValue().ToString()));
+                GetLobbyWebRequest().UnlockMapComplete(request.m_dRequest);
+                break;
+            case "explore/start":
+                CharacterManager.GetInst().ParseExploreStart(data, request.m_dRequest);
+                GetLobbyWebRequest().ExploreStartComplete();
+                break;
+            case "explore/exit":
+                CharacterManager.GetInst().ParseExploreExit(data, request.m_dRequest);
+                GetPlayWebRequest().ExploreExitComplete();
+                break;
+            case "explore/resurrection":
+                PlayerManager.GetInst().SetRuby(int.Parse(data["ruby"].GetValue().ToString()));
+                PlayerManager.GetInst().SetPayRuby(int.Parse(data["pay_ruby"].GetValue().ToString()));
+                GetPlayWebRequest().ExploreResurrectionComplete();
+                break;
         }
     }
 
@@ -217,6 +236,19 @@ public class WebServer : MonoBehaviour
             case "user/updateCountryCode":
                 GetLoginWebRequest().SetNationCodeFail(failType);
                 break;
+            // PlayScene
+            case "explore/unlockMap":
+                GetLobbyWebRequest().UnlockMapFail(failType);
+                break;
+            case "explore/start":
+                GetLobbyWebRequest().ExploreStartFail(failType);
+                break;
+            case "explore/exit":
+                GetPlayWebRequest().ExploreExitFail(failType);
+                break;
+            case "explore/resurrection":
+                GetPlayWebRequest().ExploreResurrectionFail(failType);
+                break;
             // An api whose scene has no Fail method shows its code and the fail type, as the Fail methods do.
             default:
                 OpenOkPanel(SubUtill.GetApiCode(request.m_strApi) + "\n" + failType);
@@ -227,6 +259,16 @@ public class WebServer : MonoBehaviour
     LoginScene_WebRequest GetLoginWebRequest()
     {
         return GameObject.Find("SceneController").GetComponent<LoginScene_Controller>().m_pLoginWebRequest;
+    }
+
+    LobbyScene_WebRequest GetLobbyWebRequest()
+    {
+        return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_pLobbyWebRequest;
+    }
+
+    PlayScene_WebRequest GetPlayWebRequest()
+    {
+        return GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().m_pPlayWebRequest;
     }
 
     void OpenLoadingPanel()

@@ -29,6 +29,7 @@ namespace GameServer
             Url = "http://127.0.0.1:" + port;
             m_pListener.Prefixes.Add(Url + "/");
             AddLoginApis();
+            AddExploreApis();
         }
 
         public void Start()

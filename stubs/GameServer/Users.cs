@@ -44,6 +44,9 @@ namespace GameServer
         readonly Table m_pSuits = Table.Load("item_suits");
         readonly Table m_pMasks = Table.Load("item_masks");
 
+        /// <summary>A new srl for a character.</summary>
+        public int NextSrl() { return m_iNextSrl++; }
+
         public static int Now() { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 
         public User FindByChannel(int channelType, string channelId)
