@@ -127,6 +127,11 @@ public class WebServer : MonoBehaviour
             int iResult = int.Parse(data["result"].GetValue().ToString());
             if (iResult == 0)
             {
+                // Each answer to the player's session counts the mails waiting in the storage.
+                if (data["postCnt"] != null)
+                {
+                    StorageManager.GetInst().m_iNowStorageCount = int.Parse(data["postCnt"].GetValue().ToString());
+                }
                 Complete(request, data);
             }
             else
@@ -212,6 +217,18 @@ public class WebServer : MonoBehaviour
                 PlayerManager.GetInst().SetPayRuby(int.Parse(data["pay_ruby"].GetValue().ToString()));
                 GetPlayWebRequest().ExploreResurrectionComplete();
                 break;
+            // LobbyScene and PlayScene
+            case "user/updateTutorialProcType":
+                PlayerManager.GetInst().m_isClearTutorial = true;
+                if (GetLobbyWebRequest() != null)
+                {
+                    GetLobbyWebRequest().ClearTutorialComplete((bool)request.m_dRequest["isOnGoing"]);
+                }
+                else
+                {
+                    GetPlayWebRequest().ClearTutorialComplete();
+                }
+                break;
         }
     }
 
@@ -249,6 +266,17 @@ public class WebServer : MonoBehaviour
             case "explore/resurrection":
                 GetPlayWebRequest().ExploreResurrectionFail(failType);
                 break;
+            // LobbyScene and PlayScene
+            case "user/updateTutorialProcType":
+                if (GetLobbyWebRequest() != null)
+                {
+                    GetLobbyWebRequest().ClearTutorialFail(failType);
+                }
+                else
+                {
+                    GetPlayWebRequest().ClearTutorialFail(failType);
+                }
+                break;
             // An api whose scene has no Fail method shows its code and the fail type, as the Fail methods do.
             default:
                 OpenOkPanel(SubUtill.GetApiCode(request.m_strApi) + "\n" + failType);
@@ -261,9 +289,11 @@ public class WebServer : MonoBehaviour
         return GameObject.Find("SceneController").GetComponent<LoginScene_Controller>().m_pLoginWebRequest;
     }
 
+    /// <summary>The lobby's WebRequest, or null in another scene.</summary>
     LobbyScene_WebRequest GetLobbyWebRequest()
     {
-        return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_pLobbyWebRequest;
+        LobbyScene_Controller pLobbyScene = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
+        return pLobbyScene != null ? pLobbyScene.m_pLobbyWebRequest : null;
     }
 
     PlayScene_WebRequest GetPlayWebRequest()
