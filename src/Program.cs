@@ -15,14 +15,14 @@ public static class Program
     {
         Player.RegisterScene("LoginScene", new SceneRoot("SceneController", typeof(LoginScene_Controller)));
         Player.RegisterScene("LobbyScene", new SceneRoot("SceneController", typeof(LobbyScene_Controller)) { Content = LobbyContent });
-        Player.RegisterScene("PlayScene", new SceneRoot("SceneController", typeof(PlayScene_Controller)));
+        Player.RegisterScene("PlayScene", new SceneRoot("SceneController", typeof(PlayScene_Controller)) { Content = PlayContent });
         Player.RegisterScene("InvasionScene", new SceneRoot("SceneController", typeof(InvasionScene_Controller)));
         Player.RegisterScene("EndingScene");
     }
 
     /// <summary>What the lobby scene's author set: the citizen prefab's speeds; a mission row for each mission the player
     /// holds at once, and in the map select a theme row (with its "Maps") for each map theme, holding
-    /// a row for each active map whose first stage is of that theme.</summary>
+    /// a row (a toggle of the maps' group) for each active map whose first stage is of that theme.</summary>
     static void LobbyContent(GameObject root)
     {
         LobbyScene_Controller pLobbyScene = root.GetComponent<LobbyScene_Controller>();
@@ -47,9 +47,37 @@ public static class Program
             {
                 if (map.m_isActive && StageManager.GetInst().GetStageById(map.m_aStageData[0]).m_iThemaId == thema.m_iId)
                 {
-                    Player.CreateBlank("MapSelectContent", pMaps).AddComponent<LobbyScene_MapSelectContent>().m_iMapId = map.m_iId;
+                    GameObject pMap = Player.CreateBlank("MapSelectContent", pMaps);
+                    pMap.AddComponent<LobbyScene_MapSelectContent>().m_iMapId = map.m_iId;
+                    pMap.AddComponent<UIToggle>().group = 1;
                 }
             }
+        }
+    }
+
+    /// <summary>What the play scene's author set: four rows of the info log, three rows for the mission
+    /// toasts, the HP glow's pulse, and the result panel, the dialogs and the stage clear label kept closed until the game
+    /// opens them.</summary>
+    static void PlayContent(GameObject root)
+    {
+        PlayScene_Controller pPlayScene = root.GetComponent<PlayScene_Controller>();
+        for (int i = 0; i < 4; i++)
+        {
+            Player.CreateBlank("ExploreInfoContent", pPlayScene.m_pMessageGrid.transform).AddComponent<PlayScene_ExploreInfoContent>();
+        }
+        for (int i = 0; i < 3; i++)
+        {
+            Player.CreateBlank("MissionState", pPlayScene.m_pMissionStateTable.transform).AddComponent<UILabel>();
+        }
+
+        pPlayScene.m_pHPEffect.gameObject.AddComponent<TweenScale>();
+
+        UI_FeedbackPanel pFeedBackPanel = pPlayScene.m_pFeedBackPanel;
+        foreach (GameObject pClosed in new[] { pPlayScene.m_pResultPanel, pPlayScene.m_pStageClearLabel, pPlayScene.m_pStageClearEffect,
+            pPlayScene.m_pTutorialPanel, pPlayScene.m_pUIBlackBack, pFeedBackPanel.m_pOkPanel.gameObject, pFeedBackPanel.m_pOkCancelPanel.gameObject,
+            pFeedBackPanel.m_pImgOkPanel.gameObject, pFeedBackPanel.m_pImgOkCancelPanel.gameObject, pFeedBackPanel.m_pLoadingPanel, pFeedBackPanel.m_pBlackBack })
+        {
+            pClosed.SetActive(false);
         }
     }
 

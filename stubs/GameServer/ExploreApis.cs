@@ -10,7 +10,6 @@ namespace GameServer
     {
         readonly Table m_pExploreMaps = Table.Load("maps");
         readonly Table m_pExploreStages = Table.Load("map_stages");
-        readonly Table m_pExploreConditions = Table.Load("map_unlock_conditions");
         readonly Table m_pExploreGlobal = Table.Load("global");
         readonly Table m_pExploreLevels = Table.Load("character_citizen_levels");
         readonly Table m_pExploreCons = Table.Load("character_ability_cons");
@@ -25,8 +24,8 @@ namespace GameServer
             m_dApis["explore/resurrection"] = ExploreResurrection;
         }
 
-        /// <summary>mapId: the map after the last open one, its conditions met (floors open, shelter
-        /// upgrades, missions cleared) and its gold paid; fails 1 otherwise. Answers the gold left.</summary>
+        /// <summary>mapId: the map after an open one, its gold paid (the client checks its other
+        /// conditions); fails 1 otherwise. Answers the gold left.</summary>
         JsonObject UnlockMap(JsonObject request)
         {
             User user = SessionUser(request);
@@ -38,15 +37,6 @@ namespace GameServer
             foreach (JsonNode open in user.m_pData["maps"].AsArray())
                 if (Table.Int(m_pExploreMaps.Find("id", (int)open["mapId"]), "nextId") == Table.Int(map, "id")) isNext = true;
             if (!isNext) return Result(1);
-
-            foreach (JsonNode id in Table.Array(map, "unlockConditionId"))
-            {
-                Dictionary<string, string> condition = m_pExploreConditions.Find("id", (int)id);
-                int type = Table.Int(condition, "type"), need = Table.Int(condition, "ref");
-                int have = type == 1 ? user.m_pData["shelterFloors"].AsArray().Count
-                    : type == 2 ? (int)user.Info["shelterUpgradeCnt"] : (int)user.Info["missionClearCnt"];
-                if (have < need) return Result(1);
-            }
 
             int gold = (int)user.Info["gold"] - Table.Int(map, "unlockGold");
             if (gold < 0) return Result(1);
