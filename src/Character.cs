@@ -81,6 +81,14 @@ public class Character : UnitBase
         GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName = "idle";
     }
 
+    /// <summary>
+    /// A run offers one revival through an ad, when an ad is ready as it starts.
+    /// </summary>
+    void Start()
+    {
+        m_pPlayScene.m_isAdRevival = AdManager.Instance.IsReady();
+    }
+
     public float GetHp()
     {
         return m_fHp;

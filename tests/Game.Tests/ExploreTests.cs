@@ -318,19 +318,34 @@ public class ExploreTests : GameSession
         KeepMonsters(play, 0);
         play.m_pChar.AddItem(1001, 2);
         play.GetGold(7);
+        CharacterObj rescued = play.GetNowStage().m_pCharacterObjs[0];
+        play.GetCharacterList().Add(rescued);
 
+        // The first death offers the ad, a later one the rubies' price.
+        Assert.True(play.m_isAdRevival);
         play.m_pChar.SufferDamage(play.m_pChar.GetHp());
         Assert.Empty(RunSeconds(2));
         Assert.Contains("SceneController/m_pResultPanel/GameState  label \"" + LanguageManager.GetInst().GetText("EXPLORE_END_REVIVAL") + "\"", Show());
+        Assert.Contains("SceneController/m_pResultPanel/OkBtn/Dead/Ad", Show());
         Shell.Execute("call UI_Ok.OkBtn");
+        Shell.Execute("call PlayScene_Controller.ResultOk");
+        Shell.Execute("frames 10");
+        Assert.Equal(UnitBase.UnitState.Normal, play.m_pChar.GetUnitState());
+        Assert.False(play.m_isAdRevival);
 
+        play.m_pChar.StartInvincible(0);
+        play.m_pChar.SufferDamage(play.m_pChar.GetHp());
+        Shell.Execute("wait 2");
         int ruby = PlayerManager.GetInst().GetRuby();
+        int price = (CharacterManager.GetInst().GetMaxHp(play.m_pChar.m_pCharacterOwn) * int.Parse(GlobalManager.GetInst().GetConstValue("HP_ONE_CURE_BY_SECOND"))
+            / int.Parse(GlobalManager.GetInst().GetConstValue("HP_CURE_ACCEL_SECOND")) + 1) * int.Parse(GlobalManager.GetInst().GetConstValue("HP_CURE_ACCEL_RUBY")) + StageManager.GetInst().GetStageById(play.GetNowStage().m_iId).m_iRevivalRuby;
+        Assert.Contains("SceneController/m_pResultPanel/OkBtn/Dead/Ruby  label \"" + price + "\"", Show());
         Shell.Execute("call PlayScene_Controller.ResultOk");
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("frames 10");
         Assert.Equal(UnitBase.UnitState.Normal, play.m_pChar.GetUnitState());
         Assert.Equal(play.m_pChar.GetMaxHp(), play.m_pChar.GetHp());
-        Assert.True(PlayerManager.GetInst().GetRuby() < ruby);
+        Assert.Equal(ruby - price, PlayerManager.GetInst().GetRuby());
         Assert.DoesNotContain("m_pResultPanel", Show());
 
         // Back to the start tile: the results, then the lobby with what was brought.
@@ -348,5 +363,15 @@ public class ExploreTests : GameSession
         Assert.Equal(gold + 7, PlayerManager.GetInst().GetGold());
         ItemManager.Item item = Assert.Single(citizen.m_lHaveItem);
         Assert.Equal(2, item.m_iCount);
+        Assert.Equal(rescued.m_pTempCharacterOwn.m_pData.m_strName, Assert.Single(citizen.m_lRescueCharacter).m_pData.m_strName);
+
+        // The explorer's row opens what it brought back.
+        Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
+        Shell.Execute("frames 10");
+        Shell.Execute("tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent");
+        Shell.Execute("frames 30");
+        string panel = Show("SceneController/m_pExploreReturnPanel");
+        Assert.Contains("m_pItemListContent(Clone)/Count  label \"X 2\"", panel);
+        Assert.Contains("m_pMutationListContent(Clone)/Name  label \"NAME : " + rescued.m_pTempCharacterOwn.m_pData.m_strName + "\"", panel);
     }
 }
