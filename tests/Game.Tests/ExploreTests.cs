@@ -167,6 +167,10 @@ public class ExploreTests : GameSession
         Assert.True(play.IsStart());
         Assert.Contains("SceneController/m_pNavigatorDistance  label \"" + string.Format("{0:0}.", walked), Show("SceneController/m_pNavigatorDistance"));
         Assert.InRange(Vector2.Distance(play.m_pCamera1.transform.position, play.m_pChar.transform.position), 0.0f, 1.0f);
+        // The map's own walking mission counts each unit walked, and its toast shows.
+        MissionManager.MissionData mission = PlayerManager.GetInst().m_pMissionList.First(m => m.m_eMissionType == MissionManager.MissionType.AccDistance && m.m_iQuestId == MapManager.GetInst().GetNowSelectMap().m_iId);
+        Assert.InRange(mission.m_iProgress, (int)walked - 1, (int)walked);
+        Assert.Contains("SceneController/m_pMissionStateTable/MissionState  label \"" + MissionManager.GetInst().GetMissionProgressText(mission) + "\"", Show());
 
         Shell.Execute("call PlayScene_Controller.StopGame");
         Vector3 paused = play.m_pChar.transform.position;
@@ -373,5 +377,30 @@ public class ExploreTests : GameSession
         string panel = Show("SceneController/m_pExploreReturnPanel");
         Assert.Contains("m_pItemListContent(Clone)/Count  label \"X 2\"", panel);
         Assert.Contains("m_pMutationListContent(Clone)/Name  label \"NAME : " + rescued.m_pTempCharacterOwn.m_pData.m_strName + "\"", panel);
+    }
+
+    [Fact]
+    public void LeavingTheLastStageThroughItsDoorClearsTheMapAndTheResultsTakeItHome()
+    {
+        PlayScene_Controller play = ToPlay();
+        MapManager.MapData map = MapManager.GetInst().GetNowSelectMap();
+        for (int i = 1; i <= play.GetStageMap().Count; i++)
+        {
+            PlayScene_Controller.Stage stage = play.GetNowStage();
+            foreach (Monster monster in stage.m_pMonsters) monster.SufferDamage(100000);
+            Shell.Execute("wait 5");
+            MoveTo(play, new Vector3(stage.m_pMapGenerator.m_iMapWidthSellSzie / 2.0f, stage.m_pMapGenerator.m_iMapHeightSellSize / 2.0f, 0));
+            Shell.Execute("frames 2");
+            MoveTo(play, stage.m_pMapGenerator.m_pEndTile.transform.position);
+            Assert.Empty(RunSeconds(2));
+        }
+
+        Assert.True(play.GetClear());
+        Assert.Contains("SceneController/m_pResultPanel/GameState  label \"" + LanguageManager.GetInst().GetText("EXPLORE_END") + "\"", Show());
+        Shell.Execute("call PlayScene_Controller.ResultOk");
+        Shell.Execute("frames 120");
+        Assert.Equal("LobbyScene", Shell.Execute("scene").Trim());
+        Assert.True(map.m_isClear);
+        Assert.False(PlayerManager.GetInst().m_isAllClear);
     }
 }
