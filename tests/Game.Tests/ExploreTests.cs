@@ -170,7 +170,6 @@ public class ExploreTests : GameSession
         // The map's own walking mission counts each unit walked, and its toast shows.
         MissionManager.MissionData mission = PlayerManager.GetInst().m_pMissionList.First(m => m.m_eMissionType == MissionManager.MissionType.AccDistance && m.m_iQuestId == MapManager.GetInst().GetNowSelectMap().m_iId);
         Assert.InRange(mission.m_iProgress, (int)walked - 1, (int)walked);
-        Assert.Contains("SceneController/m_pMissionStateTable/MissionState  label \"" + MissionManager.GetInst().GetMissionProgressText(mission) + "\"", Show());
 
         Shell.Execute("call PlayScene_Controller.StopGame");
         Vector3 paused = play.m_pChar.transform.position;
@@ -186,6 +185,7 @@ public class ExploreTests : GameSession
         Vector3 still = play.m_pChar.transform.position;
         Shell.Execute("wait 0.5");
         Assert.Equal(still, play.m_pChar.transform.position);
+        Assert.Contains("SceneController/m_pMissionStateTable/MissionState  label \"" + MissionManager.GetInst().GetMissionProgressText(mission) + "\"", Show());
     }
 
     [Fact]
@@ -274,8 +274,12 @@ public class ExploreTests : GameSession
         play.m_pChar.SetHp(play.m_pChar.GetMaxHp());
         float hp = play.m_pChar.GetHp();
         MoveTo(play, target.transform.position);
-        Assert.Empty(RunSeconds(10));
+        Assert.Empty(RunSeconds(2));
         Assert.True(play.m_pChar.GetHp() < hp);
+        // Kept alive while the bot's missiles take the monster's HP.
+        ItemManager.ItemBotData botData = ItemManager.GetInst().m_lItemBotDataList[0];
+        play.m_pChar.StartInvincible(100);
+        Assert.Empty(RunSeconds(target.GetHp() / botData.m_iAttackDamage * botData.m_fAttackDelay + 2));
         Assert.Equal(UnitBase.UnitState.Dead, target.GetUnitState());
         Assert.Contains(target.GetId(), play.m_lKillMonsterList);
         Assert.Contains("NowMonster/Label  label \": 1 / 1\"", Show("SceneController/m_pInGamePanel"));
