@@ -31,6 +31,7 @@ namespace GameServer
             AddLoginApis();
             AddExploreApis();
             AddLobbyApis();
+            AddPvPApis();
         }
 
         public void Start()

@@ -47,6 +47,9 @@ namespace GameServer
         /// <summary>A new srl for a character.</summary>
         public int NextSrl() { return m_iNextSrl++; }
 
+        /// <summary>Every user, in the order they were made.</summary>
+        public List<User> All { get { return m_lUsers; } }
+
         public static int Now() { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 
         public User FindByChannel(int channelType, string channelId)
