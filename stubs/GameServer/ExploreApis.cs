@@ -202,12 +202,5 @@ namespace GameServer
                 if ((int)map["mapId"] == mapId) return map.AsObject();
             return null;
         }
-
-        static JsonObject FindCharacter(User user, int srl)
-        {
-            foreach (JsonNode character in user.m_pData["characters"].AsArray())
-                if ((int)character["srl"] == srl) return character.AsObject();
-            return null;
-        }
     }
 }
