@@ -443,7 +443,7 @@ public class Character : UnitBase
 
     /// <summary>
     /// Adds count of the item to what the run carries while the total stays within the citizen's
-    /// carrying limit; at the limit it shows the ItemMax message and answers false.
+    /// carrying limit, and logs it; at the limit it shows the ItemMax message and answers false.
     /// </summary>
     public bool AddItem(int itemId, int count)
     {
@@ -472,6 +472,7 @@ public class Character : UnitBase
         }
 
         m_pPlayScene.SetItemCntLabel();
+        m_pPlayScene.UpdateExploreInfo(LanguageManager.GetInst().GetText("ITEM_" + itemId) + " X " + count, PlayScene_ExploreInfoContent.Type.Normal, itemId);
         return true;
     }
 

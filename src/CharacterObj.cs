@@ -62,6 +62,7 @@ public class CharacterObj : MonoBehaviour
             m_pPlayScene.GetCharacterList().Add(this);
             ++m_pPlayScene.m_iRescueCnt;
             m_pPlayScene.AddExpBar(StageManager.GetInst().GetStageById(m_pPlayScene.GetNowStage().m_iId).m_iRescueExp);
+            m_pPlayScene.UpdateExploreInfo(m_pTempCharacterOwn.m_pData.m_strName, PlayScene_ExploreInfoContent.Type.Normal);
 
             // Kept, hidden, for the rescue list and explore/exit.
             gameObject.SetActive(false);

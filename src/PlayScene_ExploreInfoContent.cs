@@ -35,7 +35,7 @@ public class PlayScene_ExploreInfoContent : MonoBehaviour
 
         if (itemId != 0)
         {
-            transform.Find("Icon").GetComponent<UISprite>().spriteName = ItemManager.GetInst().GetItemData(itemId).m_strResName;
+            transform.Find("Icon").GetComponent<UISprite>().spriteName = "item_" + ItemManager.GetInst().GetItemData(itemId).m_strResName;
         }
     }
 }

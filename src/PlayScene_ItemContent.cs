@@ -7,7 +7,7 @@ public class PlayScene_ItemContent : MonoBehaviour
 {
     public void InitContent(int itemId, int count)
     {
-        transform.Find("Icon").GetComponent<UISprite>().spriteName = ItemManager.GetInst().GetItemData(itemId).m_strResName;
+        transform.Find("Icon").GetComponent<UISprite>().spriteName = "item_" + ItemManager.GetInst().GetItemData(itemId).m_strResName;
         transform.Find("Name").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("ITEM_" + itemId);
         transform.Find("Count").GetComponent<UILabel>().text = "X " + count;
     }

@@ -205,6 +205,7 @@ public class ExploreTests : GameSession
         int carried = play.GetItemList().Values.Sum();
         Assert.InRange(carried, 1, CharacterManager.GetInst().GetItemMaxCount(play.m_pChar.m_pCharacterOwn));
         Assert.Contains("NowItemCount  label \"" + carried + " / ", Show("SceneController/m_pInGamePanel"));
+        Assert.Contains("ExploreInfoContent#4/Icon  sprite item_", Show("SceneController/m_pMessageGrid"));
 
         // At the limit nothing more is taken.
         int limit = CharacterManager.GetInst().GetItemMaxCount(play.m_pChar.m_pCharacterOwn);
