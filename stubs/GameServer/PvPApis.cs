@@ -39,11 +39,12 @@ namespace GameServer
             return Result(0);
         }
 
-        /// <summary>The user's rank this week: 1 + the users with more BP.</summary>
+        /// <summary>The user's rank this week: 1 + the users with more BP; with a type, the total rank (GetTotalRank).</summary>
         JsonObject GetWeeklyRank(JsonObject request)
         {
             User user = SessionUser(request);
             if (user == null) return Result(FAIL_NO_SESSION);
+            if (request["type"] != null) return GetTotalRank(user);
             int rank = 1;
             foreach (User u in m_pUsers.All) if ((int)u.Info["bp"] > (int)user.Info["bp"]) rank++;
             JsonObject answer = Result(0);

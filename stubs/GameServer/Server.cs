@@ -31,6 +31,8 @@ namespace GameServer
             AddLoginApis();
             AddExploreApis();
             AddLobbyApis();
+            AddItemApis();
+            AddAccountApis();
             AddPvPApis();
         }
 

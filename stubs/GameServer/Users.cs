@@ -15,6 +15,8 @@ namespace GameServer
     {
         public string m_strSession;
         public JsonObject m_pData;
+        public int m_iLastDailyRewardDate;  // the day (since 1970) of the last daily reward
+        public string m_strPromoCode;       // the promotion code taken, or null
 
         public JsonObject Info { get { return m_pData["user"].AsObject(); } }
     }
@@ -49,6 +51,8 @@ namespace GameServer
 
         /// <summary>Every user, in the order they were made.</summary>
         public List<User> All { get { return m_lUsers; } }
+
+        public int NextSrl() { return m_iNextSrl++; }
 
         public static int Now() { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 
