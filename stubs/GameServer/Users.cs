@@ -46,9 +46,6 @@ namespace GameServer
         readonly Table m_pSuits = Table.Load("item_suits");
         readonly Table m_pMasks = Table.Load("item_masks");
 
-        /// <summary>A new srl for a character.</summary>
-        public int NextSrl() { return m_iNextSrl++; }
-
         /// <summary>Every user, in the order they were made.</summary>
         public List<User> All { get { return m_lUsers; } }
 
