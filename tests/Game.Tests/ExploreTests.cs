@@ -272,9 +272,16 @@ public class ExploreTests : GameSession
         Assert.True(play.m_pChar.GetHp() < play.m_pChar.GetMaxHp() / 2);
         Assert.Contains("SceneController/m_pHpWarning", Show());
 
+        // Both in the map's middle, no obstacle in the missiles' way.
         play.m_pChar.SetHp(play.m_pChar.GetMaxHp());
         float hp = play.m_pChar.GetHp();
-        MoveTo(play, target.transform.position);
+        int midX = stage.m_pMapGenerator.m_iMapWidthSellSzie / 2, midY = stage.m_pMapGenerator.m_iMapHeightSellSize / 2;
+        for (int x = midX - 2; x <= midX + 2; x++)
+            for (int y = midY - 2; y <= midY + 2; y++)
+                stage.m_pMapGenerator.m_pMap.Tilemaps[2].SetTileData(x, y, PlayScene_MapGenerator.EMPTY_BLOCK);
+        Vector3 middle = new Vector3(midX + 0.5f, midY + 0.5f, 0);
+        target.transform.position = middle;
+        MoveTo(play, middle);
         Assert.Empty(RunSeconds(2));
         Assert.True(play.m_pChar.GetHp() < hp);
         // Kept alive while the bot's missiles take the monster's HP.
