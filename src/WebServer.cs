@@ -268,6 +268,13 @@ public class WebServer : MonoBehaviour
                     RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
                     GetLobbyWebRequest().MarketBuyComplete((int)request.m_dRequest["id"], request.m_dRequest.ContainsKey("inAppPaidObj"));
                 }
+                else
+                {
+                    // PlayScene: the market opened from the results.
+                    MarketManager.GetInst().ParseMarketBuy(data, (int)request.m_dRequest["id"]);
+                    RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
+                    GetPlayWebRequest().MarketBuyComplete((int)request.m_dRequest["id"], request.m_dRequest.ContainsKey("inAppPaidObj"));
+                }
                 break;
             case "mission/change":
                 PlayerManager.GetInst().ParseGoodsData(data);
@@ -411,6 +418,9 @@ public class WebServer : MonoBehaviour
                 break;
             case "lobby/buyMarketSale" when GetLobbyWebRequest() != null:
                 GetLobbyWebRequest().MarketBuyFail(failType);
+                break;
+            case "lobby/buyMarketSale":
+                GetPlayWebRequest().MarketBuyFail(failType);
                 break;
             case "mission/change":
                 GetLobbyWebRequest().MissionChangeFail(failType);

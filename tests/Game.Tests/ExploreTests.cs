@@ -415,4 +415,28 @@ public class ExploreTests : GameSession
         Assert.True(map.m_isClear);
         Assert.False(PlayerManager.GetInst().m_isAllClear);
     }
+
+    [Fact]
+    public void TheMarketOpenedInPlaySellsForRubiesAndShowsTheReward()
+    {
+        PlayScene_Controller play = ToPlay();
+        // Dead, no ad, and (as the client counts them) no rubies: the market is offered.
+        PlayerManager.GetInst().SetRuby(0);
+        play.m_pChar.SufferDamage(play.m_pChar.GetHp());
+        play.m_isAdRevival = false;
+        Shell.Execute("wait 2");
+        Shell.Execute("call UI_Ok.OkBtn");
+        Shell.Execute("call PlayScene_Controller.ResultOk");
+        Assert.Contains(Dialog("m_pOkCancelPanel", "LACK_RUBY_GO_MARKET"), Show(FEEDBACK));
+        Shell.Execute("call UI_OkCancel.OkBtn");
+        Shell.Execute("frames 30");
+
+        // The client's rubies as the server keeps them; a sale for all of them.
+        PlayerManager.GetInst().SetRuby(50);
+        MarketManager.MarketSaleData sale = MarketManager.GetInst().GetMarketSaleData(4);
+        play.m_pMarketPanel.GetComponent<LobbyScene_MarketPanel>().BuyProduct(sale);
+        Shell.Execute("frames 30");
+        Assert.Equal(50 - int.Parse(sale.m_strPrice), PlayerManager.GetInst().GetRuby());
+        Assert.Contains("SceneController/m_pRewardBackPanel/RewardResultBack(Clone)/m_pMessageLabel  label \"REWARD_BOX_TOUCH\"", Show());
+    }
 }
