@@ -1057,23 +1057,16 @@ public class CharacterManager{
     /// <remarks>A character object holds what CreateCharacterOwn reads and where it is: isInside
     /// (false: waiting outside, the wait list), isExplore (back from an exploration, not yet
     /// reported), shelterFloorId (0: no room), shelterRoomSlot, shelterRoomTaskStartTs, and
-    /// itemRecipeId (the workshop's item in production, 0: none). A character rescued by an explorer that has not
-    /// reported yet names it (rescueSrl) and stays with it.</remarks>
+    /// itemRecipeId (the workshop's item in production, 0: none); an explorer that has not reported yet keeps the
+    /// characters it rescued (rescueCharacters).</remarks>
     public void ParseCharacterData(JsonArrayCollection characters, List<CharacterOwn> characterList, List<CharacterOwn> exploreWaitList, List<CharacterOwn> waitCharacterList, List<RoomManager.RoomFloorData> roomFloorData)
     {
-        Dictionary<CharacterOwn, int> rescuedList = new Dictionary<CharacterOwn, int>();
         for(int i=0; i<characters.Count; i++)
         {
             JsonObjectCollection character = (JsonObjectCollection)characters[i];
             CharacterOwn characterOwn = CreateCharacterOwn(character);
             characterOwn.m_iSlotStartTime = ParseInt(character, "shelterRoomTaskStartTs");
             characterOwn.m_iProductItemRecipeId = ParseInt(character, "itemRecipeId");
-
-            if(character["rescueSrl"] != null)
-            {
-                rescuedList.Add(characterOwn, ParseInt(character, "rescueSrl"));
-                continue;
-            }
 
             if(!bool.Parse(character["isInside"].GetValue().ToString()))
             {
@@ -1087,6 +1080,14 @@ public class CharacterManager{
             {
                 characterOwn.m_iExploreWaitType = 1;
                 exploreWaitList.Add(characterOwn);
+                if(character["rescueCharacters"] != null)
+                {
+                    JsonArrayCollection rescueCharacters = (JsonArrayCollection)character["rescueCharacters"];
+                    for(int j=0; j<rescueCharacters.Count; j++)
+                    {
+                        characterOwn.m_lRescueCharacter.Add(CreateCharacterOwn((JsonObjectCollection)rescueCharacters[j]));
+                    }
+                }
             }
 
             int floorId = ParseInt(character, "shelterFloorId");
@@ -1097,10 +1098,6 @@ public class CharacterManager{
                 // 작업장은 아이템 제작 중일 때만 시작된 상태
                 characterOwn.m_isSlotStart = RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType != 5 || characterOwn.m_iProductItemRecipeId != 0;
             }
-        }
-        foreach(KeyValuePair<CharacterOwn, int> rescued in rescuedList)
-        {
-            FindCharacter(exploreWaitList, rescued.Value).m_lRescueCharacter.Add(rescued.Key);
         }
     }
 
@@ -1132,6 +1129,57 @@ public class CharacterManager{
         characterOwn.m_iExploreWaitType = 2;
         PlayerManager.GetInst().m_lExploreWaitList.Add(characterOwn);
         PlayerManager.GetInst().m_pSelectCharacter = characterOwn;
+        // The map's missions name it by its id as their quest.
+        PlayerManager.GetInst().m_iLastQuestId = ParseInt(character, "lastExploreMapId");
+    }
+
+    /// <summary>The explorer comes out: the server's gold, rubies and the explorer's hp, rp and exp,
+    /// the items it found and the characters it rescued (both kept on it until it reports back), the
+    /// monsters killed, and a cleared map; clearing the last map clears the game.</summary>
+    public void ParseExploreExit(JsonObjectCollection data, Dictionary<string, object> request)
+    {
+        CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lExploreWaitList, request["characterSrl"]);
+        JsonObjectCollection character = (JsonObjectCollection)data["character"];
+
+        PlayerManager.GetInst().SetGold(ParseInt(data, "gold"));
+        PlayerManager.GetInst().SetRuby(ParseInt(data, "ruby"));
+        characterOwn.m_iHp = ParseInt(character, "hp");
+        characterOwn.m_iRp = ParseInt(character, "rp");
+        characterOwn.m_iExp = ParseInt(character, "exp");
+
+        characterOwn.m_lHaveItem.Clear();
+        JsonArrayCollection haveItems = (JsonArrayCollection)data["haveItems"];
+        for(int i=0; i<haveItems.Count; i++)
+        {
+            ItemManager.Item item = new ItemManager.Item();
+            item.m_iId = ParseInt((JsonObjectCollection)haveItems[i], "itemId");
+            item.m_iCount = ParseInt((JsonObjectCollection)haveItems[i], "cnt");
+            characterOwn.m_lHaveItem.Add(item);
+        }
+
+        characterOwn.m_lRescueCharacter.Clear();
+        JsonArrayCollection rescueCharacters = (JsonArrayCollection)data["rescueCharacters"];
+        for(int i=0; i<rescueCharacters.Count; i++)
+        {
+            characterOwn.m_lRescueCharacter.Add(CreateCharacterOwn((JsonObjectCollection)rescueCharacters[i]));
+        }
+
+        if(request.ContainsKey("killMonsterIds"))
+        {
+            foreach(int monsterId in (List<int>)request["killMonsterIds"])
+            {
+                MonsterManager.GetInst().GetMonsterData(monsterId).m_isKill = true;
+            }
+        }
+
+        if(request.ContainsKey("isClear") && (bool)request["isClear"])
+        {
+            MapManager.GetInst().GetNowSelectMap().m_isClear = true;
+        }
+        PlayerManager.GetInst().m_isAllClear = bool.Parse(data["isAllClear"].GetValue().ToString());
+        PlayerManager.GetInst().m_isExploreGetAdBox = (bool)request["isWatchableAd"];
+
+        MissionManager.GetInst().SaveMissionProgressAfterExplore();
     }
 
     /// <summary>The character reports back: its items go to the inventory (a quest item opens its

@@ -198,6 +198,25 @@ public class WebServer : MonoBehaviour
             case "user/updateCountryCode":
                 GetLoginWebRequest().SetNationCodeComplete();
                 break;
+            // PlayScene: the exploration, from the map select to the results
+            case "explore/unlockMap":
+                MapManager.GetInst().ParseUnlockMapData(request.m_dRequest);
+                PlayerManager.GetInst().SetGold(int.Parse(data["gold"].GetValue().ToString()));
+                GetLobbyWebRequest().UnlockMapComplete(request.m_dRequest);
+                break;
+            case "explore/start":
+                CharacterManager.GetInst().ParseExploreStart(data, request.m_dRequest);
+                GetLobbyWebRequest().ExploreStartComplete();
+                break;
+            case "explore/exit":
+                CharacterManager.GetInst().ParseExploreExit(data, request.m_dRequest);
+                GetPlayWebRequest().ExploreExitComplete();
+                break;
+            case "explore/resurrection":
+                PlayerManager.GetInst().SetRuby(int.Parse(data["ruby"].GetValue().ToString()));
+                PlayerManager.GetInst().SetPayRuby(int.Parse(data["pay_ruby"].GetValue().ToString()));
+                GetPlayWebRequest().ExploreResurrectionComplete();
+                break;
             // LobbyScene and PlayScene
             case "user/updateTutorialProcType":
                 PlayerManager.GetInst().m_isClearTutorial = true;
@@ -361,6 +380,13 @@ public class WebServer : MonoBehaviour
                     RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
                     GetLobbyWebRequest().MarketBuyComplete((int)request.m_dRequest["id"], request.m_dRequest.ContainsKey("inAppPaidObj"));
                 }
+                else
+                {
+                    // PlayScene: the market opened from the results.
+                    MarketManager.GetInst().ParseMarketBuy(data, (int)request.m_dRequest["id"]);
+                    RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
+                    GetPlayWebRequest().MarketBuyComplete((int)request.m_dRequest["id"], request.m_dRequest.ContainsKey("inAppPaidObj"));
+                }
                 break;
             case "mission/change":
                 PlayerManager.GetInst().ParseGoodsData(data);
@@ -462,6 +488,19 @@ public class WebServer : MonoBehaviour
             case "user/updateCountryCode":
                 GetLoginWebRequest().SetNationCodeFail(failType);
                 break;
+            // PlayScene
+            case "explore/unlockMap":
+                GetLobbyWebRequest().UnlockMapFail(failType);
+                break;
+            case "explore/start":
+                GetLobbyWebRequest().ExploreStartFail(failType);
+                break;
+            case "explore/exit":
+                GetPlayWebRequest().ExploreExitFail(failType);
+                break;
+            case "explore/resurrection":
+                GetPlayWebRequest().ExploreResurrectionFail(failType);
+                break;
             // LobbyScene and PlayScene
             case "user/updateTutorialProcType":
                 if (GetLobbyWebRequest() != null)
@@ -555,6 +594,9 @@ public class WebServer : MonoBehaviour
                 break;
             case "lobby/buyMarketSale" when GetLobbyWebRequest() != null:
                 GetLobbyWebRequest().MarketBuyFail(failType);
+                break;
+            case "lobby/buyMarketSale":
+                GetPlayWebRequest().MarketBuyFail(failType);
                 break;
             case "mission/change":
                 GetLobbyWebRequest().MissionChangeFail(failType);

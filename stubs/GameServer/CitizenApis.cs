@@ -47,17 +47,31 @@ namespace GameServer
             List<JsonObject> characters = new List<JsonObject>();
             foreach (JsonNode srl in request["srls"].AsArray())
             {
-                JsonObject character = FindCharacter(user, (int)srl);
+                JsonObject character = FindCharacter(user, (int)srl) ?? FindRescued(user, (int)srl);
                 if (character == null || (int)character["shelterFloorId"] != 0 || (bool)character["isExplore"]) return Result(1);
                 characters.Add(character);
             }
-            foreach (JsonObject character in characters) RemoveCharacter(user, character);
+            foreach (JsonObject character in characters)
+            {
+                if (character.Parent is JsonArray rescued && rescued != user.m_pData["characters"]) rescued.Remove(character);
+                else RemoveCharacter(user, character);
+            }
             return Result(0);
         }
 
-        /// <summary>A citizen back from exploring reports: what it carries goes to the inventory (a quest item
-        /// opens the recipes it names instead), the characters it rescued ("rescueSrl": its srl) wait outside.
-        /// 1: not back from exploring.</summary>
+        /// <summary>A character an explorer rescued and has not reported yet, or null.</summary>
+        static JsonObject FindRescued(User user, int srl)
+        {
+            foreach (JsonNode c in user.m_pData["characters"].AsArray())
+                if (c.AsObject().ContainsKey("rescueCharacters"))
+                    foreach (JsonNode rescued in c["rescueCharacters"].AsArray())
+                        if ((int)rescued["srl"] == srl) return rescued.AsObject();
+            return null;
+        }
+
+        /// <summary>A citizen back from exploring reports: what it carries (its own stacks of items) goes to the
+        /// inventory (a quest item opens the recipes it names instead), the characters it rescued
+        /// ("rescueCharacters", kept on it by explore/exit) wait outside. 1: not back from exploring.</summary>
         JsonObject ReportExplore(User user, JsonObject request)
         {
             JsonObject character = FindCharacter(user, (int)request["srl"]);
@@ -78,8 +92,11 @@ namespace GameServer
                 }
                 if (!isRecipe) GiveItem(user, itemId, cnt);
             }
-            foreach (JsonNode c in user.m_pData["characters"].AsArray())
-                if (c.AsObject().ContainsKey("rescueSrl") && (int)c["rescueSrl"] == srl) c.AsObject().Remove("rescueSrl");
+            if (character.ContainsKey("rescueCharacters"))
+            {
+                foreach (JsonNode rescued in character["rescueCharacters"].AsArray()) user.m_pData["characters"].AsArray().Add(rescued.DeepClone());
+                character.Remove("rescueCharacters");
+            }
             character["isExplore"] = false;
             return Result(0);
         }

@@ -202,7 +202,9 @@ public class ShelterTests : GameSession
         Assert.Contains(Line(Slot(1) + "/SlotState/EmptySlot/Label", "label", "LIVE_EMPTY_SLOT"), Show(ROOM_PANEL));
 
         // Rin's exp filled level 1 in the production room: touching her takes her to level 2.
-        string unit = Shell.PathOf(Lobby().m_lCharacterUnitList.First(u => u.m_pCharacterOwn.m_iId == (int)rin["srl"]).gameObject);
+        LobbyScene_CharacterUnit rinUnit = Lobby().m_lCharacterUnitList.First(u => u.m_pCharacterOwn.m_iId == (int)rin["srl"]);
+        rinUnit.m_isRandomEvent = false;    // the lobby's luck roll found no gold on her this time
+        string unit = Shell.PathOf(rinUnit.gameObject);
         Shell.Execute("touch " + unit);
         Shell.Execute("frames 3");
         Assert.Equal(100, Own((int)rin["srl"]).GetExp());
@@ -514,10 +516,12 @@ public class ShelterTests : GameSession
             rex["isExplore"] = true;
             Item(user, 1001, 2, (int)rex["srl"]);
             Item(user, 1002, 1, (int)rex["srl"]);
+            // explore/exit keeps the rescued on the explorer until it reports.
             mu = Mutant(user, "Mu", 1);
             mo = Mutant(user, "Mo", 2);
-            mu["rescueSrl"] = (int)rex["srl"];
-            mo["rescueSrl"] = (int)rex["srl"];
+            user.m_pData["characters"].AsArray().Remove(mu);
+            user.m_pData["characters"].AsArray().Remove(mo);
+            rex["rescueCharacters"] = new JsonArray(mu, mo);
         });
         Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
         Shell.Execute("tap " + RowOf((int)rex["srl"]));
