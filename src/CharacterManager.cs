@@ -1257,6 +1257,7 @@ public class CharacterManager{
         PlayerManager.GetInst().m_lWaitCharacterList.Remove(characterOwn);
         PlayerManager.GetInst().m_lCharacterList.Add(characterOwn);
     }
+
     /// <summary>A workshop craft starts: its recipe, its start, and the items it takes from the inventory.</summary>
     public void ParseProductItemStart(JsonObjectCollection data, Dictionary<string, object> request)
     {
