@@ -205,6 +205,8 @@ public class ShelterTests : GameSession
         LobbyScene_CharacterUnit rinUnit = Lobby().m_lCharacterUnitList.First(u => u.m_pCharacterOwn.m_iId == (int)rin["srl"]);
         rinUnit.m_isRandomEvent = false;    // the lobby's luck roll found no gold on her this time
         string unit = Shell.PathOf(rinUnit.gameObject);
+        foreach (LobbyScene_CharacterUnit other in Lobby().m_lCharacterUnitList)
+            if (other != rinUnit) other.GetComponent<BoxCollider2D>().enabled = false;    // none that walks in front of her is touched
         Shell.Execute("touch " + unit);
         Shell.Execute("frames 3");
         Assert.Equal(100, Own((int)rin["srl"]).GetExp());
@@ -402,10 +404,10 @@ public class ShelterTests : GameSession
         Assert.Equal("Nova", (string)OnServer(own.m_iId)["name"]);
         Assert.False(Shell.Find(info + "/m_pChangeNameBack").activeSelf);
 
-        // A level for the level's gold; a failed try before makes this one sure.
+        // A level for the level's gold; ten failed tries before make this one sure.
         int gold = PlayerManager.GetInst().GetGold();
-        PlayerManager.GetInst().m_iLevelUpFailCount = 1;
         Shell.Execute("call LobbyScene_CitizenInfoPanel.OpenLevelUp");
+        PlayerManager.GetInst().m_iLevelUpFailCount = 10;
         Shell.Execute("call LobbyScene_CitizenInfoPanel.LevelUpBtn");
         Shell.Execute("frames 3");
         Assert.Equal(2, CharacterManager.GetInst().GetCitizenLevelByExp(own.GetExp()));
