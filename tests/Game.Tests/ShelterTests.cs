@@ -154,6 +154,14 @@ public class ShelterTests : GameSession
 
     static T Row<T>(string path) where T : Component { return Shell.Find(path).GetComponent<T>(); }
 
+    /// <summary>Touches the citizen; no other that walks in front of it takes the touch.</summary>
+    static void TouchOnly(LobbyScene_CharacterUnit unit)
+    {
+        foreach (LobbyScene_CharacterUnit other in Lobby().m_lCharacterUnitList)
+            if (other != unit) other.GetComponent<BoxCollider2D>().enabled = false;
+        Shell.Execute("touch " + Shell.PathOf(unit.gameObject));
+    }
+
     static string Slot(int n) { return ROOM_PANEL + "/m_pCitizenReuseGrid/LobbyScene_CitizenListContent" + (n > 1 ? "#" + n : ""); }
 
     [Fact]
@@ -205,9 +213,7 @@ public class ShelterTests : GameSession
         LobbyScene_CharacterUnit rinUnit = Lobby().m_lCharacterUnitList.First(u => u.m_pCharacterOwn.m_iId == (int)rin["srl"]);
         rinUnit.m_isRandomEvent = false;    // the lobby's luck roll found no gold on her this time
         string unit = Shell.PathOf(rinUnit.gameObject);
-        foreach (LobbyScene_CharacterUnit other in Lobby().m_lCharacterUnitList)
-            if (other != rinUnit) other.GetComponent<BoxCollider2D>().enabled = false;    // none that walks in front of her is touched
-        Shell.Execute("touch " + unit);
+        TouchOnly(rinUnit);
         Shell.Execute("frames 3");
         Assert.Equal(100, Own((int)rin["srl"]).GetExp());
         Assert.Equal(2, CharacterManager.GetInst().GetCitizenLevelByExp(Own((int)rin["srl"]).GetExp()));
@@ -587,7 +593,7 @@ public class ShelterTests : GameSession
         LobbyScene_CharacterUnit unit = Lobby().m_lCharacterUnitList.First(u => u.m_pCharacterOwn.m_iId == (int)rin["srl"]);
         unit.m_isRandomEvent = true;
         int amount = RoomManager.GetInst().GetProductionAmount(RoomManager.GetInst().GetRoomFloorData(4));
-        Shell.Execute("touch " + Shell.PathOf(unit.gameObject));
+        TouchOnly(unit);
         Shell.Execute("frames 3");
         Assert.Contains(Line(Shell.PathOf(unit.gameObject) + "/m_pTextMesh", "text", "+" + amount + "N"), Show(Shell.PathOf(unit.gameObject)));
         Shell.Execute("wait 3");
