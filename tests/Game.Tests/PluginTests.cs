@@ -96,6 +96,37 @@ public class PluginTests : GameSession
             InAppManager.Instance.OnInitialized(null, null);
         }
     }
+
+    [Theory]
+    [InlineData("LobbyRandomBox")]         // the lobby's ad box: a VideoRandom ad
+    [InlineData("ExploreGetRandomBox")]    // the box an exploration brought back: a VideoEndExplore ad
+    public void ABoxsAdIsShownThenClosedAndItsRewardIsPaid(string box)
+    {
+        ToLobby();
+        int items = m_pServer.Users.All[0].m_pData["items"].AsArray().Count;
+        Assert.True(AdManager.Instance.IsReady());
+        Shell.Execute("call LobbyScene_Controller.OpenBoxRewardInfoPanel " + box);
+        Shell.Execute("call LobbyScene_BoxRewardInfoPanel.OkBtn");
+        Assert.False(AdManager.Instance.IsReady());     // the preloaded ad is on the screen
+        Shell.Execute("frames 3");
+
+        Assert.True(AdManager.Instance.IsReady());      // closed, and the next one preloaded
+        Assert.Contains("SceneController/m_pRewardBackPanel/RewardResultBack(Clone)", Show("SceneController/m_pRewardBackPanel"));
+        Assert.Equal(items + 1, m_pServer.Users.All[0].m_pData["items"].AsArray().Count);
+    }
+
+    [Fact]
+    public void NobodyIsSignedInSoNoAchievementIsReportedOrShown()
+    {
+        ToLobby();
+        bool reported = false;
+        SocialManager.GetInst().ReportProgress("Achievement_1", 100f, ok => reported = true);
+        Shell.Execute("call LobbyScene_Controller.ShowAchievement");
+        Shell.Execute("call LobbyScene_Controller.ShowLeaderboard");
+        Shell.Execute("frames 2");
+        Assert.False(Social.localUser.authenticated);
+        Assert.False(reported);
+    }
 }
 
 /// <summary>A store that pays: test code alone hands it to the game. Every purchase is paid with a
