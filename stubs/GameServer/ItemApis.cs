@@ -77,10 +77,10 @@ namespace GameServer
             if (!TakeItem(user, (int)request["id"], 1)) return Result(FAIL_NOT_HELD);
 
             JsonArray picks = new JsonArray();
-            int count = PickByWeight(Table.Array(item, "decomposeCountRate"));
+            int count = m_pUsers.PickWeighted(Table.Array(item, "decomposeCountRate"));
             for (int i = 0; i < count; i++)
             {
-                int id = PickByWeight(Table.Array(item, "decomposeItemRate"));
+                int id = m_pUsers.PickWeighted(Table.Array(item, "decomposeItemRate"));
                 GiveItem(user, id, 1);
                 picks.Add(id);
             }
@@ -390,20 +390,6 @@ namespace GameServer
             }
             rewards.Add(new JsonObject { ["type"] = type, ["refId"] = refId, ["ref"] = amount.ToString() });
             return rewards;
-        }
-
-        /// <summary>A value of [[value, weight], ...], by weight.</summary>
-        int PickByWeight(JsonArray pairs)
-        {
-            int total = 0;
-            foreach (JsonNode p in pairs) total += (int)p[1];
-            int roll = m_pRandom.Next(total);
-            foreach (JsonNode p in pairs)
-            {
-                roll -= (int)p[1];
-                if (roll < 0) return (int)p[0];
-            }
-            return 0;
         }
     }
 }

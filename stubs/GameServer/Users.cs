@@ -171,8 +171,8 @@ namespace GameServer
         // A value in [min, max].
         int PickInRange(JsonArray range) { return m_pRandom.Next((int)range[0], (int)range[range.Count - 1] + 1); }
 
-        // An id of [[id, weight], ...], by weight.
-        int PickWeighted(JsonArray pairs)
+        /// <summary>An id of [[id, weight], ...], by weight.</summary>
+        public int PickWeighted(JsonArray pairs)
         {
             int total = 0;
             foreach (JsonNode p in pairs) total += (int)p[1];

@@ -12,17 +12,6 @@ public class ExploreTests : GameSession
 
     static PlayScene_Controller Play() { return GameObject.Find("SceneController").GetComponent<PlayScene_Controller>(); }
 
-    /// <summary>Runs the seconds of game time and answers the exceptions the callbacks threw meanwhile.</summary>
-    static List<string> RunSeconds(float seconds)
-    {
-        List<string> errors = new List<string>();
-        Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Exception) errors.Add(condition); };
-        Application.logMessageReceived += log;
-        Shell.Execute("wait " + seconds);
-        Application.logMessageReceived -= log;
-        return errors;
-    }
-
     /// <summary>From the lobby, the map select's open map (the first one) and the citizen list's first
     /// citizen, up to the start button.</summary>
     static void SelectCitizen()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using StandIn;
@@ -39,6 +40,17 @@ public abstract class GameSession : IDisposable
         foreach (string panel in new[] { "SceneController/m_pRegistPanel", "SceneController/m_pSelectLoginTypePanel",
             FEEDBACK + "/m_pOkPanel", FEEDBACK + "/m_pOkCancelPanel", FEEDBACK + "/m_pLoadingPanel" })
             Shell.Find(panel).SetActive(false);
+    }
+
+    /// <summary>Runs the seconds of game time and answers the exceptions the callbacks threw meanwhile.</summary>
+    protected static List<string> RunSeconds(float seconds)
+    {
+        List<string> errors = new List<string>();
+        Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Exception) errors.Add(condition); };
+        Application.logMessageReceived += log;
+        Shell.Execute("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Application.logMessageReceived -= log;
+        return errors;
     }
 
     protected static string Show(string path = null) { return Shell.Execute(path == null ? "show" : "show " + path); }

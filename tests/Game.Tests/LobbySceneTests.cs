@@ -11,17 +11,6 @@ public class LobbySceneTests : GameSession
 
     static LobbyScene_Controller Lobby() { return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>(); }
 
-    /// <summary>Runs the seconds of game time and answers the exceptions the callbacks threw meanwhile.</summary>
-    static List<string> RunSeconds(int seconds)
-    {
-        List<string> errors = new List<string>();
-        Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Exception) errors.Add(condition); };
-        Application.logMessageReceived += log;
-        Shell.Execute("wait " + seconds);
-        Application.logMessageReceived -= log;
-        return errors;
-    }
-
     [Fact]
     public void TheLobbyShowsTheLoginAnswersShelterAndItsCitizensWalk()
     {
