@@ -20,7 +20,8 @@ public static class Program
         Player.RegisterScene("EndingScene");
     }
 
-    /// <summary>What the lobby scene's author set: the citizen prefab's speeds; a mission row for each mission the player
+    /// <summary>What the lobby scene's author set: the citizen prefab's speeds; a page in each of the tutorial's page
+    /// prefabs; a mission row for each mission the player
     /// holds at once, and in the map select a theme row (with its "Maps") for each map theme, holding
     /// a row for each active map whose first stage is of that theme.</summary>
     static void LobbyContent(GameObject root)
@@ -36,6 +37,14 @@ public static class Program
         LobbyScene_CharacterUnit pUnitRes = pLobbyScene.m_pCharacterUnitRes.AddComponent<LobbyScene_CharacterUnit>();
         pUnitRes.m_fMoveXBaseSpeed = 1f;
         pUnitRes.m_fMoveYBaseSpeed = 1f;
+
+        // Each of the tutorial's page prefabs holds a page.
+        foreach (string id in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12", "13", "14", "15", "16", "17", "18", "19", "dead" })
+        {
+            GameObject pPage = Resources.Load("UI/TutorialBack_" + id) as GameObject;
+            Tutorial_PagePanel pPagePanel = pPage.GetComponent<Tutorial_PagePanel>();
+            if (pPagePanel.m_lTutorialPageList.Count == 0) pPagePanel.m_lTutorialPageList.Add(Player.CreateBlank("Page", pPage.transform));
+        }
 
         Transform pMapListTable = pLobbyScene.m_pMapSelectPanel.GetComponent<LobbyScene_MapSelectPanel>().m_pMapListTable.transform;
         foreach (MapManager.ThemaData thema in MapManager.GetInst().m_lThemaDataList)

@@ -662,7 +662,7 @@
 	
 	    private void OpenTutorialPagePanel(string id){
 		    GameObject o = ResourcesManager.GetInst().GetUIResources("TutorialBack_"+id) as GameObject;
-		    Instantiate(o, GameObject.Find("TutorialPanel").transform);
+		    o = Instantiate(o, GameObject.Find("TutorialPanel").transform);
 		    o.transform.localPosition = new Vector3(0.0f,0.0f,0.0f);
 		    o.GetComponent<Tutorial_PagePanel>().OpenPanel();
 	    }

@@ -68,6 +68,10 @@ public class UI_OkCancel : MonoBehaviour
 			loginScene.m_pSelectLoginTypePanel.SetActive(false);
 			loginScene.GuestLogin();
 			break;
+
+			case State.StartTutorial:
+			TutorialManager.Instance.StartTutorial();
+			break;
 		}
 	}	
 	
