@@ -1,0 +1,120 @@
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The tutorial a new user is offered in the lobby, its skip, and the guide steps after it.</summary>
+public class TutorialTests : GameSession
+{
+    const string CURSOR = "/NguiTutorialCursor(Clone)  sprite -";
+
+    static LobbyScene_Controller Lobby() { return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>(); }
+
+    /// <summary>A new user in the lobby who accepts the tutorial; the lobby comes again with the tutorial's shelter.</summary>
+    static void AcceptTutorial()
+    {
+        GuestToRegister();
+        Register("Hana");
+        Shell.Execute("call LoginScene_Controller.GameStart");
+        Shell.Execute("frames 60");
+        Shell.Execute("call UI_OkCancel.OkBtn");
+        Shell.Execute("frames 60");
+    }
+
+    /// <summary>Runs the user's command and checks the step the tutorial reached.</summary>
+    static void Step(string command, int step)
+    {
+        Shell.Execute(command);
+        Shell.Execute("frames 2");
+        Assert.Equal(step, TutorialManager.Instance.GetNowStep());
+    }
+
+    static string Page(string id) { return "TutorialPanel/TutorialBack_" + id + "(Clone)/m_pContentNum  label \"1 / 1\""; }
+
+    [Fact]
+    public void ANewUserAcceptsTheTutorialAndItLeadsThroughTheLobbyToTheExploration()
+    {
+        AcceptTutorial();
+        Assert.True(TutorialManager.Instance.isEnable);
+        Assert.Equal(100, TutorialManager.Instance.GetNowStep());
+        CharacterManager.CharacterOwn citizen = Assert.Single(PlayerManager.GetInst().m_lCharacterList);
+        Assert.Equal(0, citizen.m_iId);
+        Assert.Equal(0, PlayerManager.GetInst().GetGold());
+        Assert.Equal(new[] { 721, 722, 723, 724, 10000 }, PlayerManager.GetInst().m_pMissionList.Select(m => m.m_iId).OrderBy(i => i));
+        Assert.False(Shell.Find("SceneController/m_pTutorialPanel/TutorialSkipBtn").activeSelf);
+
+        Step("wait 3", 150);
+        Assert.Contains(Page("1"), Show("TutorialPanel"));
+        Step("call Tutorial_PagePanel.NextContent", 200);
+        Assert.DoesNotContain("TutorialBack_1", Show("TutorialPanel"));
+        Assert.True(Shell.Find("SceneController/m_pTutorialPanel/TutorialSkipBtn").activeSelf);
+        Assert.Contains("UI Root/BasicPanel/BelowMenus/MenuPopupBtn" + CURSOR, Show("UI Root"));
+        Step("call LobbyScene_Controller.MenuShowToggle", 300);
+        Assert.Contains("UI Root/BasicPanel/BelowMenus/MenuGrid/MapSelectBtn" + CURSOR, Show("UI Root"));
+        Assert.DoesNotContain("MenuPopupBtn" + CURSOR, Show("UI Root"));
+        Step("call LobbyScene_Controller.OpenMapSelectPanel", 400);
+        Assert.Contains(Page("2"), Show("TutorialPanel"));
+        Step("call Tutorial_PagePanel.NextContent", 500);
+        Step("call LobbyScene_MapSelectPanel.ShowCitizenList", 600);
+        Assert.Equal(100, MapManager.GetInst().GetNowSelectMap().m_iId);
+        Assert.Contains(Page("3"), Show("TutorialPanel"));
+        Step("call Tutorial_PagePanel.NextContent", 700);
+        Step("tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent", 800);
+        Assert.Contains(Page("4"), Show("TutorialPanel"));
+        Step("call Tutorial_PagePanel.NextContent", 900);
+
+        // The start's answer is the tutorial's own: the citizen goes out exploring the tutorial's map.
+        Step("call LobbyScene_CitizenInfoPanel.GameStartBtn", 950);
+        Assert.Equal(2, citizen.m_iExploreWaitType);
+        Assert.Same(citizen, Assert.Single(PlayerManager.GetInst().m_lExploreWaitList));
+        Shell.Execute("frames 90");
+        Assert.Equal("PlayScene", Shell.Execute("scene").Trim());
+    }
+
+    [Fact]
+    public void SkippingTheTutorialInTheLobbyClearsItAndBringsBackThePlayersShelter()
+    {
+        GuestToRegister();
+        Register("Hana");
+        int gold = PlayerManager.GetInst().GetGold();
+        CharacterManager.CharacterOwn citizen = PlayerManager.GetInst().m_lCharacterList.Single();
+        Shell.Execute("call LoginScene_Controller.GameStart");
+        Shell.Execute("frames 60");
+        Shell.Execute("call UI_OkCancel.OkBtn");
+        Shell.Execute("wait 4");
+        Shell.Execute("call Tutorial_PagePanel.NextContent");
+
+        Shell.Execute("call LobbyScene_Controller.TutorialSkip");
+        Shell.Execute("frames 60");
+        Assert.False(TutorialManager.Instance.isEnable);
+        Assert.True(PlayerManager.GetInst().m_isClearTutorial);
+        Assert.Equal("LobbyScene", Shell.Execute("scene").Trim());
+        Assert.False(Lobby().m_pTutorialPanel.activeSelf);
+        Assert.Same(citizen, PlayerManager.GetInst().m_lCharacterList.Single());
+        Assert.Contains("SceneController/m_pGoldLabel  label \"" + gold + "\"", Show());
+        Assert.DoesNotContain(Dialog("m_pOkCancelPanel", "TUTORIAL_FIRST"), Show(FEEDBACK));
+
+        // The server recorded it: the next login is not offered the tutorial.
+        ToLobby(true);
+        Assert.True(PlayerManager.GetInst().m_isClearTutorial);
+    }
+
+    [Fact]
+    public void AfterTheTutorialTheFirstGuideStepFocusesTheWayToAnExploration()
+    {
+        ToLobby();
+        Assert.Contains("SceneController/m_pBelowMenus/MenuPopupBtn" + CURSOR, Show("SceneController/m_pBelowMenus"));
+        Shell.Execute("call LobbyScene_Controller.MenuShowToggle");
+        string menus = Show("SceneController/m_pBelowMenus");
+        Assert.Contains("SceneController/m_pBelowMenus/MenuGrid/MapSelectBtn" + CURSOR, menus);
+        Assert.DoesNotContain("MenuPopupBtn" + CURSOR, menus);
+
+        Shell.Execute("call LobbyScene_Controller.OpenMapSelectPanel");
+        Shell.Execute("call LobbyScene_MapSelectPanel.SelectToggle");
+        Assert.Contains("SceneController/m_pMapSelectPanel/Start/StartBtn" + CURSOR, Show("SceneController/m_pMapSelectPanel/Start"));
+        Shell.Execute("call LobbyScene_MapSelectPanel.ShowCitizenList");
+        Shell.Execute("tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent");
+        Assert.Contains("SceneController/m_pCitizenInfoPanel/m_pExploreBack/StartBtn" + CURSOR, Show("SceneController/m_pCitizenInfoPanel/m_pExploreBack"));
+        Assert.Equal(1, PlayerPrefs.GetInt("GuideStep", 1));
+    }
+}
