@@ -1,6 +1,7 @@
 // Stand-in for the game server's lobby apis of the player's belongings (LobbyScene_WebRequest):
 // equipping, decomposing, fuel, selling, the inventory's level, the market, missions and the
-// storage's mails. Prices, rewards and drops come from the same tables the client reads.
+// storage's mails. Prices, rewards and drops come from the same tables the client reads; an in-app
+// sale is given only against the store's receipt, which only a test's store hands the game.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -140,7 +141,7 @@ namespace GameServer
             Dictionary<string, string> sale = m_pMarketSales.Find("id", (int)request["id"]);
             if (sale == null || sale["isActive"] != "true") return Result(FAIL_NOT_HELD);
             int buyType = Table.Int(sale, "buyType");
-            if (buyType == 1) return Result(FAIL_LACK);
+            if (buyType == 1 && !IsPaidInApp(request, sale)) return Result(FAIL_LACK);
 
             JsonObject once = null;
             foreach (JsonNode node in user.m_pData["onceMarketSales"].AsArray())
@@ -149,7 +150,7 @@ namespace GameServer
             bool isRefreshed = once != null && Table.Int(sale, "timeType") == 3 && Users.Now() >= (int)once["regTs"] + Table.Int(sale, "timeValue");
             if (maxBuyCnt != 0 && once != null && !isRefreshed && (int)once["cnt"] >= maxBuyCnt) return Result(FAIL_NOT_HELD);
 
-            if (!Pay(user, buyType == 2 ? "ruby" : "gold", int.Parse(sale["price"]))) return Result(FAIL_LACK);
+            if (buyType != 1 && !Pay(user, buyType == 2 ? "ruby" : "gold", int.Parse(sale["price"]))) return Result(FAIL_LACK);
 
             JsonObject answer = Result(0);
             if (maxBuyCnt != 0)
@@ -169,6 +170,16 @@ namespace GameServer
             }
             answer["rewards"] = GiveRewards(user, Table.Int(sale, "rewardType"), Table.Int(sale, "rewardRefId"), Table.Int(sale, "rewardRef"));
             return answer;
+        }
+
+        /// <summary>An in-app sale is paid when the request carries the store's receipt of its product: inAppPaidObj,
+        /// base64 of {signed_data: {productId, ...}, signature, transactionID}. No signature is checked.</summary>
+        static bool IsPaidInApp(JsonObject request, Dictionary<string, string> sale)
+        {
+            string paid = (string)request["inAppPaidObj"];
+            if (string.IsNullOrEmpty(paid)) return false;
+            JsonNode receipt = JsonNode.Parse(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(paid)));
+            return (string)receipt["signed_data"]?["productId"] == sale["inAppName"];
         }
 
         /// <summary>closeId makes way for openId: free once a day (lastRefreshMissionTs), else for MISSION_CHANGE_RUBY.</summary>

@@ -61,4 +61,68 @@ public class PluginTests : GameSession
         Shell.Execute("call UI_Ok.OkBtn");
         Assert.True(Player.QuitRequested);
     }
+
+    /// <summary>The starter pack (an in-app sale) chosen and confirmed in the market.</summary>
+    static void BuyStarterPack()
+    {
+        Shell.Execute("call LobbyScene_Controller.OpenMarketPanel");
+        Shell.Execute("frames 30");
+        Shell.Execute("call LobbyScene_MarketPackageContent.SelectPackage");
+        Shell.Execute("call LobbyScene_MarketPanel.BuyFeedBackOkBtn");
+        Shell.Execute("wait 3");
+    }
+
+    [Fact]
+    public void TheStoreLeavesAnInAppSaleUnpaidAndOnlyAPayingStoreHasItCredited()
+    {
+        ToLobby();
+        int gold = PlayerManager.GetInst().GetGold();
+        Shell.Find(FEEDBACK + "/m_pOkPanel").SetActive(false);
+        BuyStarterPack();
+        Assert.Contains(Dialog("m_pOkPanel", "INAPP_ERROR"), Show(FEEDBACK));
+        Assert.Equal(gold, PlayerManager.GetInst().GetGold());
+
+        PayingStore store = new PayingStore(InAppManager.Instance, "starter_pack_1");
+        InAppManager.Instance.OnInitialized(store, store);
+        try
+        {
+            Shell.Find("SceneController/m_pRewardResultPanel").SetActive(false);
+            BuyStarterPack();
+            Assert.Equal(new[] { "starter_pack_1" }, store.m_lConfirmed);
+            Assert.True(Shell.Find("SceneController/m_pRewardResultPanel").activeInHierarchy);
+            Assert.Equal(1, MarketManager.GetInst().GetMarketSaleData(1).m_iNowBuyCnt);
+        }
+        finally
+        {
+            InAppManager.Instance.OnInitialized(null, null);
+        }
+    }
+}
+
+/// <summary>A store that pays: test code alone hands it to the game. Every purchase is paid with a
+/// Google-style receipt of the product, and the purchases the game confirms are kept.</summary>
+class PayingStore : UnityEngine.Purchasing.IStoreController, UnityEngine.Purchasing.IExtensionProvider
+{
+    readonly UnityEngine.Purchasing.IStoreListener m_pListener;
+    public readonly System.Collections.Generic.List<string> m_lConfirmed = new System.Collections.Generic.List<string>();
+
+    public PayingStore(UnityEngine.Purchasing.IStoreListener listener, string productId)
+    {
+        m_pListener = listener;
+        products = new UnityEngine.Purchasing.ProductCollection(new[] { new UnityEngine.Purchasing.Product(
+            new UnityEngine.Purchasing.ProductDefinition(productId, productId, UnityEngine.Purchasing.ProductType.NonConsumable), true) });
+    }
+
+    public UnityEngine.Purchasing.ProductCollection products { get; private set; }
+
+    public void InitiatePurchase(UnityEngine.Purchasing.Product product)
+    {
+        string payload = System.Text.Json.JsonSerializer.Serialize(new { json = System.Text.Json.JsonSerializer.Serialize(new { productId = product.definition.id }), signature = "signed" });
+        string receipt = System.Text.Json.JsonSerializer.Serialize(new { Store = "GooglePlay", TransactionID = "T1", Payload = payload });
+        m_pListener.ProcessPurchase(new UnityEngine.Purchasing.PurchaseEventArgs(new UnityEngine.Purchasing.Product(product.definition, true, receipt)));
+    }
+
+    public void ConfirmPendingPurchase(UnityEngine.Purchasing.Product product) { m_lConfirmed.Add(product.definition.id); }
+
+    public T GetExtension<T>() where T : UnityEngine.Purchasing.IStoreExtension { return default(T); }
 }
