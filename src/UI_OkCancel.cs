@@ -73,13 +73,27 @@ public class UI_OkCancel : MonoBehaviour
 			TutorialManager.Instance.StartTutorial();
 			break;
 
+			// PlayScene: buy the revival, or end dead without it.
+			case State.Revival:
+			GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().m_pPlayWebRequest.ExploreResurrection();
+			break;
+
+			case State.Dead:
+			GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().GoToLobbyScene();
+			break;
+
 			case State.Enjoy:
 			Application.OpenURL(SubUtill.GetGameMarketLink());
 			break;
 
 			case State.GoMarket:
 			if(GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>() != null)
-				GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().OpenMarketPanel();
+			{
+				// From the map select, the market takes its place.
+				if(m_jData != null && m_jData["State"].GetValue().ToString() == "MapSelect")
+					LobbyScene().CloseMapSelectPanel();
+				LobbyScene().OpenMarketPanel();
+			}
 			else
 				GameObject.Find("SceneController").GetComponent<PlayScene_Controller>().OpenMarketPanel();
 			break;

@@ -86,10 +86,9 @@ public class PluginTests : GameSession
         InAppManager.Instance.OnInitialized(store, store);
         try
         {
-            Shell.Find("SceneController/m_pRewardResultPanel").SetActive(false);
             BuyStarterPack();
             Assert.Equal(new[] { "starter_pack_1" }, store.m_lConfirmed);
-            Assert.True(Shell.Find("SceneController/m_pRewardResultPanel").activeInHierarchy);
+            Assert.Contains("SceneController/m_pRewardBackPanel/RewardResultBack(Clone)", Show("SceneController/m_pRewardBackPanel"));
             Assert.Equal(1, MarketManager.GetInst().GetMarketSaleData(1).m_iNowBuyCnt);
         }
         finally
