@@ -86,6 +86,8 @@ public class BoxObj : MonoBehaviour
         }
 
         ++m_pPlayScene.m_iGetBoxCnt;
+        // The tutorial's exploration step counts each box opened.
+        TutorialManager.Instance.IncreaseNowStep(1225);
         m_pPlayScene.AddExpBar(stageData.m_iBoxExp);
 
         Destroy(gameObject);

@@ -61,6 +61,8 @@ public class CharacterObj : MonoBehaviour
         {
             m_pPlayScene.GetCharacterList().Add(this);
             ++m_pPlayScene.m_iRescueCnt;
+            // The tutorial's exploration step counts each rescue.
+            TutorialManager.Instance.IncreaseNowStep(1225);
             m_pPlayScene.AddExpBar(StageManager.GetInst().GetStageById(m_pPlayScene.GetNowStage().m_iId).m_iRescueExp);
             m_pPlayScene.UpdateExploreInfo(m_pTempCharacterOwn.m_pData.m_strName, PlayScene_ExploreInfoContent.Type.Normal);
 

@@ -69,6 +69,41 @@ public class TutorialTests : GameSession
         Assert.Same(citizen, Assert.Single(PlayerManager.GetInst().m_lExploreWaitList));
         Shell.Execute("frames 90");
         Assert.Equal("PlayScene", Shell.Execute("scene").Trim());
+
+        // The exploration: three of the boxes and citizens the cursors mark, then back to the start tile.
+        PlayScene_Controller play = GameObject.Find("SceneController").GetComponent<PlayScene_Controller>();
+        Assert.Equal(1000, TutorialManager.Instance.GetNowStep());
+        Step("wait 3", 1050);
+        Assert.Contains(Page("5"), Show("TutorialPanel"));
+        Step("call Tutorial_PagePanel.NextContent", 1225);
+        PlayScene_Controller.Stage stage = play.GetNowStage();
+        Assert.All(stage.m_pItemBoxObjs.Select(b => b.transform).Concat(stage.m_pCharacterObjs.Select(c => c.transform)), t => Assert.NotNull(t.Find("SpriteCursor(Clone)")));
+        foreach (Monster monster in stage.m_pMonsters) monster.gameObject.SetActive(false);
+        stage.m_pMonsters.Clear();
+        foreach (Transform target in new[] { stage.m_pItemBoxObjs[0].transform, stage.m_pItemBoxObjs[1].transform, stage.m_pCharacterObjs[0].transform })
+        {
+            MoveTo(play, target.position);
+            Shell.Execute("wait 3.5");
+        }
+        Assert.True(TutorialManager.Instance.CheckCondition());
+        MoveTo(play, new Vector3(5, 5, 0));
+        Shell.Execute("frames 2");
+        Step("frames 0", 1225);
+        MoveTo(play, stage.m_pMapGenerator.m_pStartTile.transform.position);
+        Shell.Execute("frames 2");
+        Assert.Equal(1600, TutorialManager.Instance.GetNowStep());
+        Assert.Contains(Page("6"), Show("TutorialPanel"));
+        Step("call Tutorial_PagePanel.NextContent", 1700);
+        Step("call PlayScene_Controller.ResultOk", 1750);
+        Shell.Execute("frames 120");
+        Assert.Equal("LobbyScene", Shell.Execute("scene").Trim());
+        Assert.Equal(1800, TutorialManager.Instance.GetNowStep());
+    }
+
+    static void MoveTo(PlayScene_Controller play, Vector3 pos)
+    {
+        play.m_pChar.transform.position = pos;
+        play.SetStart(true);
     }
 
     [Fact]
