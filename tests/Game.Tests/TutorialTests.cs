@@ -80,6 +80,15 @@ public class TutorialTests : GameSession
         Assert.All(stage.m_pItemBoxObjs.Select(b => b.transform).Concat(stage.m_pCharacterObjs.Select(c => c.transform)), t => Assert.NotNull(t.Find("SpriteCursor(Clone)")));
         foreach (Monster monster in stage.m_pMonsters) monster.gameObject.SetActive(false);
         stage.m_pMonsters.Clear();
+        // Walking back and forth toward the map's middle fills the tutorial's walking mission.
+        Vector2 dir = (new Vector2(stage.m_pMapGenerator.m_iMapWidthSellSzie, stage.m_pMapGenerator.m_iMapHeightSellSize) / 2 - (Vector2)play.m_pChar.transform.position).normalized * 100;
+        Shell.Execute("mouse down 360 640");
+        foreach (int sign in new[] { 1, -1, 1, -1 })
+        {
+            Shell.Execute("mouse move " + (360 + sign * dir.x) + " " + (640 + sign * dir.y));
+            Shell.Execute("wait 1.5");
+        }
+        Shell.Execute("mouse up 360 640");
         foreach (Transform target in new[] { stage.m_pItemBoxObjs[0].transform, stage.m_pItemBoxObjs[1].transform, stage.m_pCharacterObjs[0].transform })
         {
             MoveTo(play, target.position);
@@ -98,6 +107,18 @@ public class TutorialTests : GameSession
         Shell.Execute("frames 120");
         Assert.Equal("LobbyScene", Shell.Execute("scene").Trim());
         Assert.Equal(1800, TutorialManager.Instance.GetNowStep());
+        Step("wait 3", 1850);
+        Step("call Tutorial_PagePanel.NextContent", 1900);
+        Step("call LobbyScene_AlarmContent.SelectAlarm", 1950);
+        Step("call Tutorial_PagePanel.NextContent", 2000);
+        Step("tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent", 2100);
+        Step("call LobbyScene_ExploreReturnPanel.ExploreReturnBtn", 2200);
+        Shell.Execute("wait 1");
+        Assert.Contains(Page("9"), Show("TutorialPanel"));
+        Step("call Tutorial_PagePanel.NextContent", 2300);
+        Step("call LobbyScene_AlarmContent.SelectAlarm", 2400);
+        Step("call LobbyScene_MissionContent.OnClickComplete", 2500);
+        System.IO.File.WriteAllText("/tmp/run-tutorial/dbg.txt", Show());
     }
 
     static void MoveTo(PlayScene_Controller play, Vector3 pos)
