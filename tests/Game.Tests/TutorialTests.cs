@@ -118,6 +118,14 @@ public class TutorialTests : GameSession
         Step("call Tutorial_PagePanel.NextContent", 2300);
         Step("call LobbyScene_AlarmContent.SelectAlarm", 2400);
         Step("call LobbyScene_MissionContent.OnClickComplete", 2500);
+        Shell.Execute("wait 1");
+        Step("call Tutorial_PagePanel.NextContent", 2600);
+        Step("call LobbyScene_AlarmContent.SelectAlarm", 2650);
+        Step("call Tutorial_PagePanel.NextContent", 2700);
+        Step("call LobbyScene_MutationListContent.InRoom", 2800);
+        Step("call Tutorial_PagePanel.NextContent", 2900);
+        Step("call UI_Ok.OkBtn", 3000);
+        Step("call LobbyScene_MutationListPanel.ClosePanel", 3100);
         System.IO.File.WriteAllText("/tmp/run-tutorial/dbg.txt", Show());
     }
 
