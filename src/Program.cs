@@ -55,6 +55,19 @@ public static class Program
             if (pPagePanel.m_lTutorialPageList.Count == 0) pPagePanel.m_lTutorialPageList.Add(Player.CreateBlank("Page", pPage.transform));
         }
 
+        // What is touched in the shelter: a room prefab is its floor's height (the gate room 3.8, others 2.28)
+        // down from its top (its own, not the room above's), the citizen prefab a body standing on its feet, the ad box a box.
+        foreach (RoomManager.RoomsData room in RoomManager.GetInst().m_lRoomsData)
+        {
+            GameObject pRoomRes = ResourcesManager.GetInst().GetShelterRoomResources("Shelter_Room_" + room.m_iType + "_" + room.m_iTypeKind) as GameObject;
+            float fHeight = room.m_iType == RoomManager.ROOM_TYPE.BUNKER ? 3.8f : 2.28f;
+            Touched(pRoomRes, "Room", new Vector2(9f, fHeight), new Vector2(0f, 0.01f - fHeight / 2f));
+        }
+        Touched(pLobbyScene.m_pCharacterUnitRes, "Character", new Vector2(0.8f, 1.2f), new Vector2(0f, 0.6f));
+        Touched(pLobbyScene.m_pLobbyRandomAdBox, "AdBox", new Vector2(1f, 1f), Vector2.zero);
+        // The recipe list's table lies in its panel's scroll view.
+        pLobbyScene.m_pItemRecipeListTable.transform.SetParent(Player.CreateBlank("Scroll View", pLobbyScene.m_pItemRecipeListPanel.transform).transform);
+
         // The decomposition's result list scrolls inside its panel.
         pLobbyScene.m_pDecomposeItemListTable.transform.SetParent(Player.CreateBlank("ScrollView", pLobbyScene.m_pDecomposeItemListPanel.transform).transform, false);
 
@@ -92,6 +105,14 @@ public static class Program
                 }
             }
         }
+    }
+
+    static void Touched(GameObject pObj, string strTag, Vector2 vSize, Vector2 vOffset)
+    {
+        pObj.tag = strTag;
+        BoxCollider2D pCollider = pObj.AddComponent<BoxCollider2D>();
+        pCollider.size = vSize;
+        pCollider.offset = vOffset;
     }
 
     /// <summary>What the play scene's author set: four rows of the info log, three rows for the mission

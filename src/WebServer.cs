@@ -229,6 +229,114 @@ public class WebServer : MonoBehaviour
                     GetPlayWebRequest().ClearTutorialComplete();
                 }
                 break;
+            // LobbyScene: shelter floors, citizens, events
+            case "shelterFloor/procProduction":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                RoomManager.GetInst().ParseProcProduction();
+                PlayerManager.GetInst().SetLastCreateTime(int.Parse(data["lastProductTs"].GetValue().ToString()));
+                PlayerManager.GetInst().m_iCreateGoldCount = int.Parse(data["productCnt"].GetValue().ToString());
+                GetLobbyWebRequest().CreateGoldComplete();
+                break;
+            case "shelterFloor/unlock":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                RoomManager.GetInst().ParseUnlockFloorData(data);
+                GetLobbyWebRequest().UnlockFloorComplete();
+                break;
+            case "shelterFloor/upgrade":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                RoomManager.GetInst().ParseUpgradeFloorData(data, request.m_dRequest);
+                GetLobbyWebRequest().UpgradeFloorComplete();
+                break;
+            case "shelterFloor/entry":
+                RoomManager.GetInst().ParseFloorSlotEntry(data);
+                GetLobbyWebRequest().RoomSlotEntryComplete((bool)request.m_dRequest["isSelectSlot"]);
+                break;
+            case "shelterFloor/exit":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                RoomManager.GetInst().ParseFloorSlotExit(data, request.m_dRequest);
+                GetLobbyWebRequest().RoomSlotExitComplete((bool)request.m_dRequest["isDirect"]);
+                break;
+            case "shelterFloor/procFactorySetItemRecipe":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                CharacterManager.GetInst().ParseProductItemStart(data, request.m_dRequest);
+                GetLobbyWebRequest().ProductItemStartComplete();
+                break;
+            case "shelterFloor/procFactoryCreateItem":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                InventoryManager.GetInst().ParseProductItem(data, request.m_dRequest);
+                GetLobbyWebRequest().ProductItemComplete((int)request.m_dRequest["itemRecipeId"]);
+                break;
+            case "shelterFloor/procCure":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                CharacterManager.GetInst().ParseCureData(data, request.m_dRequest);
+                GetLobbyWebRequest().CureMutationComplete((bool)request.m_dRequest["isDirect"]);
+                break;
+            case "shelterFloor/procCureOkAndExit":
+                CharacterManager.GetInst().ParseCitizenChanageData(data, request.m_dRequest);
+                GetLobbyWebRequest().ChangeMutationComplete((bool)request.m_dRequest["isDirect"]);
+                break;
+            case "shelterFloor/procExpUp":
+                CharacterManager.GetInst().ParseExpUp(data, request.m_dRequest);
+                GetLobbyWebRequest().UpdateExpComplete(request.m_dRequest);
+                break;
+            case "shelterFloor/repairGateHp":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                PlayerManager.GetInst().m_iGateHP = int.Parse(data["gateHp"].GetValue().ToString());
+                SceneTransManager.GetInst().SetGateHp(PlayerManager.GetInst().m_iGateHP);
+                GetLobbyWebRequest().RepairGateHpComplete();
+                break;
+            case "character/convertInside":
+                CharacterManager.GetInst().ParseConvertInside(request.m_dRequest);
+                GetLobbyWebRequest().CitizenConvertInsideComplete(request.m_dRequest);
+                break;
+            case "character/remove":
+                CharacterManager.GetInst().ParseRemoveCharacter(request.m_dRequest);
+                CompleteRemoveCharacter(request.m_dRequest);
+                break;
+            case "character/reportExplore":
+                CharacterManager.GetInst().ParseReportExploreData(data, request.m_dRequest);
+                GetLobbyWebRequest().ExploreReturnComplete(request.m_dRequest);
+                break;
+            case "character/cureRp":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                CharacterManager.GetInst().ParseCureRp(data);
+                GetLobbyWebRequest().RpCureComplete(request.m_dRequest);
+                break;
+            case "character/cureAllRp":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                CharacterManager.GetInst().ParseCureRp(data);
+                GetLobbyWebRequest().AllCitizenRpCureComplete(request.m_dRequest);
+                break;
+            case "character/updateName":
+                CharacterManager.GetInst().ParseUpdateName(request.m_dRequest);
+                GetLobbyWebRequest().ChangeCharacterNameComplete();
+                break;
+            case "character/desireReset":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                CharacterManager.GetInst().ParseDesireReset(request.m_dRequest);
+                GetLobbyWebRequest().DesireClearComplete();
+                break;
+            case "character/desireSets":
+                // The lobby gave the citizens their desires before it sent them.
+                break;
+            case "character/lvUpByGold":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                CharacterManager.GetInst().ParseLvUpByGold(data, request.m_dRequest);
+                GetLobbyWebRequest().GoldLevelUpComplete(request.m_dRequest);
+                break;
+            case "lobby/rewardRandomEvent":
+                PlayerManager.GetInst().ParseGoodsData(data);
+                PlayerManager.GetInst().m_iRandomEventGold = int.Parse(data["randomEventGold"].GetValue().ToString());
+                GetLobbyWebRequest().RandomEventComplete();
+                break;
+            case "lobby/rewardAd":
+                RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
+                GetLobbyWebRequest().RewardAdExploreEndComplete((int)request.m_dRequest["adType"]);
+                break;
+            case "lobby/refreshRandomAdTs":
+                PlayerManager.GetInst().m_iLastLobbyRandomAdBoxTs = int.Parse(data["lastLobbyRandomAdTs"].GetValue().ToString());
+                GetLobbyWebRequest().LobbyRandomAdReNewComplete();
+                break;
             // LobbyScene: items, market, missions, mail, account
             case "character/equipItem":
                 PlayerManager.GetInst().ParseGoodsData(data);
@@ -245,6 +353,10 @@ public class WebServer : MonoBehaviour
                 GetLobbyWebRequest().FuelItemsComplete();
                 break;
             case "item/sells":
+                if (request.m_dRequest.ContainsKey("characterSrl"))
+                {
+                    CharacterManager.GetInst().ParseSellsHaveItem(request.m_dRequest);
+                }
                 InventoryManager.GetInst().ParseSellsItem(request.m_dRequest);
                 PlayerManager.GetInst().ParseGoodsData(data);
                 if (request.m_dRequest.ContainsKey("characterSrl"))
@@ -400,6 +512,70 @@ public class WebServer : MonoBehaviour
                     GetPlayWebRequest().ClearTutorialFail(failType);
                 }
                 break;
+            // LobbyScene: shelter floors, citizens, events
+            case "shelterFloor/procProduction":
+                GetLobbyWebRequest().CreateGoldFail(failType);
+                break;
+            case "shelterFloor/unlock":
+                GetLobbyWebRequest().UnlockFloorFail(failType);
+                break;
+            case "shelterFloor/upgrade":
+                GetLobbyWebRequest().UpgradeFloorFail(failType);
+                break;
+            case "shelterFloor/entry":
+                GetLobbyWebRequest().RoomSlotEntryFail(failType);
+                break;
+            case "shelterFloor/exit":
+                GetLobbyWebRequest().RoomSlotExitFail(failType);
+                break;
+            case "shelterFloor/procFactorySetItemRecipe":
+                GetLobbyWebRequest().ProductItemStartFail(failType);
+                break;
+            case "shelterFloor/procFactoryCreateItem":
+                GetLobbyWebRequest().ProductItemFail(failType);
+                break;
+            case "shelterFloor/procCure":
+                GetLobbyWebRequest().CureMutationFail(failType);
+                break;
+            case "shelterFloor/procCureOkAndExit":
+                GetLobbyWebRequest().ChangeMutationFail(failType);
+                break;
+            case "shelterFloor/procExpUp":
+                GetLobbyWebRequest().UpdateExpFail(failType);
+                break;
+            case "character/convertInside":
+                GetLobbyWebRequest().CitizenConvertInsideFail(failType);
+                break;
+            case "character/remove":
+                GetLobbyWebRequest().RemoveCharacterFail(failType);
+                break;
+            case "character/reportExplore":
+                GetLobbyWebRequest().ExploreReturnFail(failType);
+                break;
+            case "character/cureRp":
+                GetLobbyWebRequest().RpCureFail(failType);
+                break;
+            case "character/cureAllRp":
+                GetLobbyWebRequest().AllCitizenRpCureFail(failType);
+                break;
+            case "character/updateName":
+                GetLobbyWebRequest().ChangeCharacterNameFail(failType);
+                break;
+            case "character/desireReset":
+                GetLobbyWebRequest().DesireClearFail(failType);
+                break;
+            case "character/lvUpByGold":
+                GetLobbyWebRequest().GoldLevelUpFail(failType);
+                break;
+            case "lobby/rewardRandomEvent":
+                GetLobbyWebRequest().RandomEventFail(failType);
+                break;
+            case "lobby/rewardAd":
+                GetLobbyWebRequest().RewardAdFail(failType);
+                break;
+            case "lobby/refreshRandomAdTs":
+                GetLobbyWebRequest().LobbyRandomAdReNewFail(failType);
+                break;
             // LobbyScene: items, market, missions, mail, account
             case "character/equipItem":
                 GetLobbyWebRequest().EquipItemFail(failType);
@@ -475,6 +651,33 @@ public class WebServer : MonoBehaviour
             // An api whose scene has no Fail method shows its code and the fail type, as the Fail methods do.
             default:
                 OpenOkPanel(SubUtill.GetApiCode(request.m_strApi) + "\n" + failType);
+                break;
+        }
+    }
+
+    /// <summary>character/remove's type names the list the characters were sent away from (see the server's
+    /// character/remove); the lobby answers each so.</summary>
+    void CompleteRemoveCharacter(Dictionary<string, object> request)
+    {
+        switch ((int)request["type"])
+        {
+            case 1:
+                GetLobbyWebRequest().RemoveInsideCitizenListComplete(request);
+                break;
+            case 2:
+                GetLobbyWebRequest().RemoveInsideCitizenInfoComplete(request);
+                break;
+            case 3:
+                GetLobbyWebRequest().RemoveWaitCitizenListComplete(request);
+                break;
+            case 4:
+                GetLobbyWebRequest().RemoveRescueMutationComplete();
+                break;
+            case 5:
+                GetLobbyWebRequest().RemoveWaitCitizenInfoComplete();
+                break;
+            case 6:
+                GetLobbyWebRequest().RemoveWaitMutationListComplete(request);
                 break;
         }
     }

@@ -106,7 +106,9 @@ namespace GameServer
             foreach (JsonNode pickup in (request["pickupCharacters"] as JsonArray) ?? new JsonArray())
                 rescueCharacters.Add(RescuedCharacter(pickup.AsObject()));
 
-            character["haveItems"] = haveItems.DeepClone();
+            // The bag in the login answer's shape: the explorer's own stacks of items.
+            foreach (JsonNode item in haveItems)
+                user.m_pData["items"].AsArray().Add(new JsonObject { ["characterSrl"] = (int)character["srl"], ["itemId"] = (int)item["itemId"], ["cnt"] = (int)item["cnt"] });
             character["rescueCharacters"] = rescueCharacters.DeepClone();
 
             JsonObject map = FindMap(user, (int)character["lastExploreMapId"]);

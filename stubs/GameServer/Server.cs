@@ -24,6 +24,9 @@ namespace GameServer
         /// <summary>http://127.0.0.1:port, without the closing '/'.</summary>
         public string Url { get; private set; }
 
+        /// <summary>The users the stand-in keeps; tests set up a user's state through it.</summary>
+        public Users Users { get { return m_pUsers; } }
+
         public Server(int port)
         {
             Url = "http://127.0.0.1:" + port;
@@ -31,6 +34,8 @@ namespace GameServer
             AddLoginApis();
             AddExploreApis();
             AddLobbyApis();
+            AddShelterApis();
+            AddCitizenApis();
             AddItemApis();
             AddAccountApis();
             AddPvPApis();
