@@ -78,17 +78,18 @@ public class TutorialTests : GameSession
         Step("call Tutorial_PagePanel.NextContent", 1225);
         PlayScene_Controller.Stage stage = play.GetNowStage();
         Assert.All(stage.m_pItemBoxObjs.Select(b => b.transform).Concat(stage.m_pCharacterObjs.Select(c => c.transform)), t => Assert.NotNull(t.Find("SpriteCursor(Clone)")));
-        foreach (Monster monster in stage.m_pMonsters) monster.gameObject.SetActive(false);
-        stage.m_pMonsters.Clear();
         // Walking back and forth toward the map's middle fills the tutorial's walking mission.
         Vector2 dir = (new Vector2(stage.m_pMapGenerator.m_iMapWidthSellSzie, stage.m_pMapGenerator.m_iMapHeightSellSize) / 2 - (Vector2)play.m_pChar.transform.position).normalized * 100;
         Shell.Execute("mouse down 360 640");
-        foreach (int sign in new[] { 1, -1, 1, -1 })
+        foreach (int sign in new[] { 1, -1, 1, -1, 1, -1 })
         {
             Shell.Execute("mouse move " + (360 + sign * dir.x) + " " + (640 + sign * dir.y));
             Shell.Execute("wait 1.5");
         }
         Shell.Execute("mouse up 360 640");
+        Assert.Equal(10, TutorialManager.Instance.GetMissionData(10000).m_iProgress);
+        foreach (Monster monster in stage.m_pMonsters) monster.gameObject.SetActive(false);
+        stage.m_pMonsters.Clear();
         foreach (Transform target in new[] { stage.m_pItemBoxObjs[0].transform, stage.m_pItemBoxObjs[1].transform, stage.m_pCharacterObjs[0].transform })
         {
             MoveTo(play, target.position);
@@ -126,6 +127,10 @@ public class TutorialTests : GameSession
         Step("call Tutorial_PagePanel.NextContent", 2900);
         Step("call UI_Ok.OkBtn", 3000);
         Step("call LobbyScene_MutationListPanel.ClosePanel", 3100);
+        Step("touch SceneController/m_pRooms/Shelter_Room_3_1(Clone)", 3200);
+        Step("call LobbyScene_UnlockFloorPanel.UnLockFloorBtn", 3300);
+        Step("call Tutorial_PagePanel.NextContent", 3400);
+        Step("touch SceneController/m_pRooms/Shelter_Room_3_1(Clone)", 3500);
         System.IO.File.WriteAllText("/tmp/run-tutorial/dbg.txt", Show());
     }
 
