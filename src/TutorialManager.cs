@@ -525,7 +525,8 @@
 			    dicData = new Dictionary<string, object>();
 			    Dictionary<string, object> characterInfoData = new Dictionary<string, object>();
 
-			    characterInfoData.Add("cureCnt",lobbyScene.m_pSelectCharacter.m_iCureCount+1);
+			    // The speed-up cures every pollution level, so the citizen change that the next steps point at follows.
+			    characterInfoData.Add("cureCnt",lobbyScene.m_pSelectCharacter.m_pData.m_iStartPollutionLevel);
 			    characterInfoData.Add("shelterRoomTaskStartTs",SubUtill.GetServerTime());
 
 			    dicData.Add("character",characterInfoData);			

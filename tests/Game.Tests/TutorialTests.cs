@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -10,11 +11,9 @@ public class TutorialTests : GameSession
 
     static LobbyScene_Controller Lobby() { return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>(); }
 
-    /// <summary>A new user in the lobby who accepts the tutorial; the lobby comes again with the tutorial's shelter.</summary>
+    /// <summary>A new user, registered, who goes to the lobby and accepts the tutorial; the lobby comes again with the tutorial's shelter.</summary>
     static void AcceptTutorial()
     {
-        GuestToRegister();
-        Register("Hana");
         Shell.Execute("call LoginScene_Controller.GameStart");
         Shell.Execute("frames 60");
         Shell.Execute("call UI_OkCancel.OkBtn");
@@ -32,8 +31,15 @@ public class TutorialTests : GameSession
     static string Page(string id) { return "TutorialPanel/TutorialBack_" + id + "(Clone)/m_pContentNum  label \"1 / 1\""; }
 
     [Fact]
-    public void ANewUserAcceptsTheTutorialAndItLeadsThroughTheLobbyToTheExploration()
+    public void ANewUserAcceptsTheTutorialAndItLeadsThroughTheLobbyTheExplorationAndBack()
     {
+        List<string> errors = new List<string>();
+        Application.LogCallback log = (condition, stack, type) => { if (type == LogType.Exception) errors.Add(condition); };
+        Application.logMessageReceived += log;
+        GuestToRegister();
+        Register("Hana");
+        int gold = PlayerManager.GetInst().GetGold();
+        CharacterManager.CharacterOwn own = PlayerManager.GetInst().m_lCharacterList.Single();
         AcceptTutorial();
         Assert.True(TutorialManager.Instance.isEnable);
         Assert.Equal(100, TutorialManager.Instance.GetNowStep());
@@ -78,16 +84,18 @@ public class TutorialTests : GameSession
         Step("call Tutorial_PagePanel.NextContent", 1225);
         PlayScene_Controller.Stage stage = play.GetNowStage();
         Assert.All(stage.m_pItemBoxObjs.Select(b => b.transform).Concat(stage.m_pCharacterObjs.Select(c => c.transform)), t => Assert.NotNull(t.Find("SpriteCursor(Clone)")));
-        // Walking back and forth toward the map's middle fills the tutorial's walking mission.
+        // Walking toward the map's middle and a little back, off the start tile, fills the tutorial's walking mission.
+        MissionManager.MissionData walk = TutorialManager.Instance.GetMissionData(10000);
         Vector2 dir = (new Vector2(stage.m_pMapGenerator.m_iMapWidthSellSzie, stage.m_pMapGenerator.m_iMapHeightSellSize) / 2 - (Vector2)play.m_pChar.transform.position).normalized * 100;
         Shell.Execute("mouse down 360 640");
-        foreach (int sign in new[] { 1, -1, 1, -1, 1, -1 })
+        for (int i = 0; i < 12 && walk.m_iProgress < walk.m_iMissionRef; i++)
         {
+            int sign = i % 2 == 0 ? 1 : -1;
             Shell.Execute("mouse move " + (360 + sign * dir.x) + " " + (640 + sign * dir.y));
-            Shell.Execute("wait 1.5");
+            Shell.Execute(sign > 0 ? "wait 1" : "wait 0.5");
         }
         Shell.Execute("mouse up 360 640");
-        Assert.Equal(10, TutorialManager.Instance.GetMissionData(10000).m_iProgress);
+        Assert.Equal(10, walk.m_iProgress);
         foreach (Monster monster in stage.m_pMonsters) monster.gameObject.SetActive(false);
         stage.m_pMonsters.Clear();
         foreach (Transform target in new[] { stage.m_pItemBoxObjs[0].transform, stage.m_pItemBoxObjs[1].transform, stage.m_pCharacterObjs[0].transform })
@@ -131,7 +139,35 @@ public class TutorialTests : GameSession
         Step("call LobbyScene_UnlockFloorPanel.UnLockFloorBtn", 3300);
         Step("call Tutorial_PagePanel.NextContent", 3400);
         Step("touch SceneController/m_pRooms/Shelter_Room_3_1(Clone)", 3500);
-        System.IO.File.WriteAllText("/tmp/run-tutorial/dbg.txt", Show());
+        Step("tap SceneController/m_pRoomPanel/m_pMutationReuseGrid/LobbyScene_MutationListContent", 3600);
+        Step("call Tutorial_PagePanel.NextContent", 3700);
+        Step("tap SceneController/m_pMutationListPanel/m_pReuseGrid/LobbyScene_MutationListContent", 3750);
+        Step("call Tutorial_PagePanel.NextContent", 3800);
+        Step("call LobbyScene_MutationListContent.RubyCure", 3900);
+        Step("call Tutorial_PagePanel.NextContent", 4000);
+        Step("call LobbyScene_MutationListContent.Cure", 4100);
+        Step("call Tutorial_PagePanel.NextContent", 4200);
+        Step("call LobbyScene_CitizenInfoPanel.CitizenCureCompleteBtn", 4300);
+        Step("call Tutorial_PagePanel.NextContent", 4400);
+        CharacterManager.CharacterOwn cured = PlayerManager.GetInst().m_lWaitCharacterList.Single();
+        Step("call LobbyScene_CitizenListContent.InComeRoom", 4450);
+        Assert.Contains(cured, PlayerManager.GetInst().m_lCharacterList);
+        Step("wait 3", 4500);
+        Assert.Contains(Page("19"), Show("TutorialPanel"));
+
+        // The last page clears the tutorial on the server and brings back the player's own shelter.
+        Step("call Tutorial_PagePanel.NextContent", 4600);
+        Shell.Execute("frames 60");
+        Assert.False(TutorialManager.Instance.isEnable);
+        Assert.True(PlayerManager.GetInst().m_isClearTutorial);
+        Assert.Equal("LobbyScene", Shell.Execute("scene").Trim());
+        Assert.False(Lobby().m_pTutorialPanel.activeSelf);
+        Assert.Same(own, PlayerManager.GetInst().m_lCharacterList.Single());
+        Assert.Contains("SceneController/m_pGoldLabel  label \"" + gold + "\"", Show());
+        Application.logMessageReceived -= log;
+        Assert.Empty(errors);
+        ToLobby(true);
+        Assert.True(PlayerManager.GetInst().m_isClearTutorial);
     }
 
     static void MoveTo(PlayScene_Controller play, Vector3 pos)
@@ -147,10 +183,8 @@ public class TutorialTests : GameSession
         Register("Hana");
         int gold = PlayerManager.GetInst().GetGold();
         CharacterManager.CharacterOwn citizen = PlayerManager.GetInst().m_lCharacterList.Single();
-        Shell.Execute("call LoginScene_Controller.GameStart");
-        Shell.Execute("frames 60");
-        Shell.Execute("call UI_OkCancel.OkBtn");
-        Shell.Execute("wait 4");
+        AcceptTutorial();
+        Shell.Execute("wait 3");
         Shell.Execute("call Tutorial_PagePanel.NextContent");
 
         Shell.Execute("call LobbyScene_Controller.TutorialSkip");
@@ -166,6 +200,30 @@ public class TutorialTests : GameSession
         // The server recorded it: the next login is not offered the tutorial.
         ToLobby(true);
         Assert.True(PlayerManager.GetInst().m_isClearTutorial);
+    }
+
+    [Fact]
+    public void SkippingTheTutorialInTheExplorationClearsItAndReturnsToThePlayersShelter()
+    {
+        GuestToRegister();
+        Register("Hana");
+        CharacterManager.CharacterOwn citizen = PlayerManager.GetInst().m_lCharacterList.Single();
+        AcceptTutorial();
+        foreach (string command in new[] { "wait 3", "call Tutorial_PagePanel.NextContent", "call LobbyScene_Controller.MenuShowToggle",
+            "call LobbyScene_Controller.OpenMapSelectPanel", "call Tutorial_PagePanel.NextContent", "call LobbyScene_MapSelectPanel.ShowCitizenList",
+            "call Tutorial_PagePanel.NextContent", "tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent",
+            "call Tutorial_PagePanel.NextContent", "call LobbyScene_CitizenInfoPanel.GameStartBtn", "frames 90", "wait 3" })
+            Shell.Execute(command);
+        Assert.Equal("PlayScene", Shell.Execute("scene").Trim());
+        Assert.Equal(1050, TutorialManager.Instance.GetNowStep());
+
+        Shell.Execute("call PlayScene_Controller.TutorialSkip");
+        Shell.Execute("frames 120");
+        Assert.False(TutorialManager.Instance.isEnable);
+        Assert.True(PlayerManager.GetInst().m_isClearTutorial);
+        Assert.Equal("LobbyScene", Shell.Execute("scene").Trim());
+        Assert.Same(citizen, PlayerManager.GetInst().m_lCharacterList.Single());
+        Assert.Empty(PlayerManager.GetInst().m_lExploreWaitList);
     }
 
     [Fact]
