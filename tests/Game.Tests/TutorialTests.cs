@@ -227,7 +227,7 @@ public class TutorialTests : GameSession
     }
 
     [Fact]
-    public void AfterTheTutorialTheFirstGuideStepFocusesTheWayToAnExploration()
+    public void AfterTheTutorialTheGuideStepsFocusTheWayToAnExplorationAndItsReturn()
     {
         ToLobby();
         Assert.Contains("SceneController/m_pBelowMenus/MenuPopupBtn" + CURSOR, Show("SceneController/m_pBelowMenus"));
@@ -243,5 +243,26 @@ public class TutorialTests : GameSession
         Shell.Execute("tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent");
         Assert.Contains("SceneController/m_pCitizenInfoPanel/m_pExploreBack/StartBtn" + CURSOR, Show("SceneController/m_pCitizenInfoPanel/m_pExploreBack"));
         Assert.Equal(1, PlayerPrefs.GetInt("GuideStep", 1));
+
+        // The exploration started, the next step points at the explorer's alarm once it is back, then at its return.
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.GameStartBtn");
+        Shell.Execute("frames 120");
+        Assert.Equal(2, PlayerPrefs.GetInt("GuideStep", 1));
+        Shell.Execute("call PlayScene_Controller.OkCheckMission");
+        PlayScene_Controller play = GameObject.Find("SceneController").GetComponent<PlayScene_Controller>();
+        MoveTo(play, new Vector3(5, 5, 0));
+        Shell.Execute("frames 2");
+        MoveTo(play, play.GetNowStage().m_pMapGenerator.m_pStartTile.transform.position);
+        Shell.Execute("frames 2");
+        Shell.Execute("call PlayScene_Controller.ResultOk");
+        Shell.Execute("frames 120");
+        Assert.Contains("SceneController/m_pLobbyAlarm/m_pAlarmGrid/m_pAlarmContent(Clone)" + CURSOR, Show("SceneController/m_pLobbyAlarm"));
+        Shell.Execute("call LobbyScene_AlarmContent.SelectAlarm");
+        Shell.Execute("tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent");
+        Assert.Contains("SceneController/m_pExploreReturnPanel/ReturnBtn" + CURSOR, Show("SceneController/m_pExploreReturnPanel"));
+        Shell.Execute("call LobbyScene_ExploreReturnPanel.ExploreReturnBtn");
+        Shell.Execute("frames 2");
+        Assert.Equal(3, PlayerPrefs.GetInt("GuideStep", 1));
+        Assert.DoesNotContain(CURSOR, Show("SceneController/m_pLobbyAlarm"));
     }
 }
