@@ -525,7 +525,8 @@
 			    dicData = new Dictionary<string, object>();
 			    Dictionary<string, object> characterInfoData = new Dictionary<string, object>();
 
-			    characterInfoData.Add("cureCnt",lobbyScene.m_pSelectCharacter.m_iCureCount+1);
+			    // The speed-up cures every pollution level, so the citizen change that the next steps point at follows.
+			    characterInfoData.Add("cureCnt",lobbyScene.m_pSelectCharacter.m_pData.m_iStartPollutionLevel);
 			    characterInfoData.Add("shelterRoomTaskStartTs",SubUtill.GetServerTime());
 
 			    dicData.Add("character",characterInfoData);			
@@ -662,7 +663,7 @@
 	
 	    private void OpenTutorialPagePanel(string id){
 		    GameObject o = ResourcesManager.GetInst().GetUIResources("TutorialBack_"+id) as GameObject;
-		    Instantiate(o, GameObject.Find("TutorialPanel").transform);
+		    o = Instantiate(o, GameObject.Find("TutorialPanel").transform);
 		    o.transform.localPosition = new Vector3(0.0f,0.0f,0.0f);
 		    o.GetComponent<Tutorial_PagePanel>().OpenPanel();
 	    }

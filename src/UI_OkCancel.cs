@@ -70,6 +70,10 @@ public class UI_OkCancel : MonoBehaviour
 			loginScene.GuestLogin();
 			break;
 
+			case State.StartTutorial:
+			TutorialManager.Instance.StartTutorial();
+			break;
+
 			// LobbyScene: shelter floors, citizens, events
 			case State.AccelProductItem:
 			LobbyScene().m_pLobbyWebRequest.ProductItem(true, LobbyScene().m_pSelectCharacter.m_iProductItemRecipeId);
