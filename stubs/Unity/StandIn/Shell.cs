@@ -48,6 +48,11 @@ namespace StandIn
                     case "frames": Player.Frames(int.Parse(w[1])); return string.Empty;
                     case "wait": Player.Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); return string.Empty;
                     case "scene": return Player.ActiveScene ?? string.Empty;
+                    case "where":
+                        GameObject at = Find(w[1]);
+                        if (at == null) return "error: no object at " + w[1];
+                        Vector3 p = at.transform.position;
+                        return p.x.ToString("0.##", CultureInfo.InvariantCulture) + " " + p.y.ToString("0.##", CultureInfo.InvariantCulture);
                     case "show": return Show(w.Length > 1 ? Rest(line, 1) : null);
                     case "call": return CallMethod(w[1], w.Skip(2).ToArray());
                     case "tap": return Tap(Rest(line, 1));
