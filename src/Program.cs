@@ -20,12 +20,13 @@ public static class Program
         Player.RegisterScene("EndingScene");
     }
 
-    /// <summary>What the lobby scene's author set: the citizen prefab's speeds; a page in each of the tutorial's page
-    /// prefabs; a mission row for each mission the player
-    /// holds at once, and in the map select a theme row (with its "Maps") for each map theme, holding
-    /// a row (a toggle of the maps' group) for each active map whose first stage is of that theme; the category toggles of the
-    /// inventory and of the collection, one group each, on the "all" and the named-citizen tab; the
-    /// decomposition's list in its panel's scroll view.</summary>
+    /// <summary>What the lobby scene's author set: a mission row for each mission the player holds at
+    /// once; the occupation reward preview's slots; the citizen prefab's speeds; a page in each of the
+    /// tutorial's page prefabs; the touch boxes and tags of the rooms, the citizen and the ad box; the
+    /// recipe and decomposition lists in their scroll views; the category toggles of the inventory and
+    /// the collection (one group each, on the "all" and the named-citizen tab); and in the map select a
+    /// theme row (with its "Maps") for each map theme, holding a toggle row of the maps' group for each
+    /// active map whose first stage is of that theme.</summary>
     static void LobbyContent(GameObject root)
     {
         LobbyScene_Controller pLobbyScene = root.GetComponent<LobbyScene_Controller>();

@@ -42,7 +42,7 @@ namespace GameServer
             user.m_strPromoCode = (string)request["userCode"];
             user.m_pData["posts"].AsArray().Add(new JsonObject
             {
-                ["srl"] = m_pUsers.NextSrl(), ["type"] = 1, ["memo"] = "Chemi promotion: " + user.m_strPromoCode, ["sendUserName"] = string.Empty,
+                ["srl"] = m_pUsers.NextSrl(), ["type"] = 1, ["memo"] = "Promotion: " + user.m_strPromoCode, ["sendUserName"] = string.Empty,
             });
             return Result(0);
         }

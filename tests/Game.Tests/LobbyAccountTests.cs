@@ -69,7 +69,7 @@ public class LobbyAccountTests : GameSession
     {
         ToLobby();
         Shell.Execute("call LobbyScene_Controller.OpenPromoCodeInputPanel");
-        Shell.Execute("input SceneController/m_pPromoCodeInputPanel/PromoCode CHEMI42");
+        Shell.Execute("input SceneController/m_pPromoCodeInputPanel/PromoCode CODE42");
         Shell.Execute("call LobbyScene_Controller.PromoCodeOk");
         Shell.Execute("frames 2");
         Assert.Contains(Dialog("m_pOkPanel", "CHEMI_PROMO_COMPLETE"), Show(FEEDBACK));

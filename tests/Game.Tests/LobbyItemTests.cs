@@ -274,7 +274,7 @@ public class LobbyItemTests : GameSession
         ToLobby();
         Shell.Execute("call LobbyScene_Controller.CloseDailyRewardPanel");
         Shell.Execute("call LobbyScene_Controller.OpenPromoCodeInputPanel");
-        Shell.Execute("input SceneController/m_pPromoCodeInputPanel/PromoCode CHEMI42");
+        Shell.Execute("input SceneController/m_pPromoCodeInputPanel/PromoCode CODE42");
         Shell.Execute("call LobbyScene_Controller.PromoCodeOk");
         Shell.Execute("frames 2");
         Assert.Contains(Dialog("m_pOkPanel", "CHEMI_PROMO_COMPLETE"), Show(FEEDBACK));
@@ -284,7 +284,7 @@ public class LobbyItemTests : GameSession
         Shell.Execute("frames 2");
         string screen = Show("SceneController/m_pStorageListPanel");
         Assert.Contains("m_pStorageContent(Clone)/Count  label \"500\"", screen);
-        Assert.Contains("m_pStorageContent(Clone)#2/Message  label \"Chemi promotion: CHEMI42\"", screen);
+        Assert.Contains("m_pStorageContent(Clone)#2/Message  label \"Promotion: CODE42\"", screen);
 
         // The first day's 500 gold.
         int gold = PlayerManager.GetInst().GetGold();
