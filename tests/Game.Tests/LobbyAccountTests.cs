@@ -97,7 +97,7 @@ public class LobbyAccountTests : GameSession
         Shell.Execute("input SceneController/m_pMappingRegistPanel/m_pPw2Input pass01");
         Shell.Execute("call LobbyScene_MappingRegistPanel.OkBtn");
         Shell.Execute("frames 2");
-        Assert.Contains(Dialog("m_pOkPanel", "MAPPING_REGIST_SUCCESS"), Show(FEEDBACK));
+        Assert.Contains(Dialog("m_pOkPanel", "MAPPING_REGIST_SUCCESS").Replace("#1", "hana01"), Show(FEEDBACK));
         Assert.Equal("hana01", PlayerManager.GetInst().m_strMappingId);
 
         // Another device's new guest logs in Hana's account by its id and password.

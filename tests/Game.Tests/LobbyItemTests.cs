@@ -71,7 +71,7 @@ public class LobbyItemTests : GameSession
 
         // The suit's decomposition, after its confirm, gives work-suit materials (scrap) in their own list.
         Shell.Execute("call LobbyScene_ItemListContent.DecomposeItem");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "DECOMPOSE_ITEM"), Show(FEEDBACK));
+        Assert.Contains(Dialog("m_pOkCancelPanel", "DECOMPOSE_ITEM").Replace("#1", LanguageManager.GetInst().GetText("ITEM_2001")), Show(FEEDBACK));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("frames 2");
         Assert.Contains("m_pDecomposeItemListTable/m_pItemListContent(Clone)/ItemImg/Img  sprite item_scrap", Show("SceneController/m_pDecomposeItemListPanel"));
@@ -113,7 +113,7 @@ public class LobbyItemTests : GameSession
 
         // Level 1 holds 30 and costs the 50 rubies a new player has; level 2 (40) costs 100.
         Shell.Execute("call LobbyScene_InventoryPanel.UpgradeInventory");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "INVENTORY_UP"), Show(FEEDBACK));
+        Assert.Contains(Dialog("m_pOkCancelPanel", "INVENTORY_UP").Replace("#1", "50"), Show(FEEDBACK));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("wait 2");
         string screen = Show(INVENTORY);
@@ -171,7 +171,7 @@ public class LobbyItemTests : GameSession
         ToLobby();
         Shell.Execute("call LobbyScene_Controller.OpenProductItemResultPanel 3002");
         string screen = Show("SceneController/m_pProductItemResultPanel");
-        Assert.Contains("Label  label \"ITEM_PRODUCT_SUCCESS\"", screen);
+        Assert.Contains("Label  label \"" + LanguageManager.GetInst().GetText("ITEM_PRODUCT_SUCCESS", LanguageManager.GetInst().GetText("ITEM_3002")) + "\"", screen);
         Assert.Contains("ItemImg  sprite lobby_content_profilebox_rare", screen);
         Assert.Contains("ItemImg/Img  sprite inven_mask_gas", screen);
         Assert.Contains("label \"Con\\nLuck\\nRp\\n\"", screen);
@@ -261,7 +261,7 @@ public class LobbyItemTests : GameSession
         Shell.Execute("frames 2");
         Assert.Equal(50, PlayerManager.GetInst().GetRuby());
         Shell.Execute("call LobbyScene_MissionContent.ChangeMission");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "MISSION_CHANGE"), Show(FEEDBACK));
+        Assert.Contains(Dialog("m_pOkCancelPanel", "MISSION_CHANGE").Replace("#1", "10"), Show(FEEDBACK));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("frames 2");
         Assert.Equal(40, PlayerManager.GetInst().GetRuby());
