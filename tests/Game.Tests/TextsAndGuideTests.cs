@@ -55,4 +55,29 @@ public class TextsAndGuideTests : GameSession
                 filled(CharacterManager.GetInst().GetDesireBodyText(desire.m_iId), desire.m_iDesireRef);
         }
     }
+
+    [Fact]
+    public void TheCitizenInfosGuideOpensItsPageAndClosesBackToTheInfo()
+    {
+        ToLobby();
+        const string INFO = "SceneController/m_pCitizenInfoPanel", GUIDE = "SceneController/m_pGuidePanel";
+        Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
+        Shell.Execute("frames 10");
+        Shell.Execute("tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent");
+        Shell.Execute("frames 10");
+        Assert.True(Shell.Find(INFO).activeSelf);
+
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.DirectGuideBtn");
+        Shell.Execute("frames 30");
+        string screen = Show(GUIDE);
+        Assert.Contains(GUIDE + "/Title  label \"GUIDE_TITLE_10\"", screen);
+        Assert.Contains("GuideInfo/Sprite  sprite guide_citizen", screen);
+        Assert.False(Shell.Find(INFO).activeSelf);
+
+        Shell.Execute("call LobbyScene_Controller.CloseGuidePanel");
+        Shell.Execute("frames 30");
+        Assert.False(Shell.Find(GUIDE).activeSelf);
+        Assert.True(Shell.Find(INFO).activeSelf);
+        Assert.False(Shell.Find(FEEDBACK + "/m_pOkPanel").activeSelf);
+    }
 }
