@@ -245,6 +245,7 @@ public class ExploreTests : GameSession
 
         Monster target = stage.m_pMonsters[0];
         KeepMonsters(play, 1);
+        foreach (BoxObj box in stage.m_pItemBoxObjs) box.gameObject.SetActive(false); // no buff box's RP at the corner
         // Away from the monster, off the safe start tile.
         Vector3 corner = target.transform.position.x < stage.m_pMapGenerator.m_iMapWidthSellSzie / 2 ? new Vector3(stage.m_pMapGenerator.m_iMapWidthSellSzie - 0.5f, 0, 0) : new Vector3(0.5f, 0, 0);
         corner.y = target.transform.position.y < stage.m_pMapGenerator.m_iMapHeightSellSize / 2 ? stage.m_pMapGenerator.m_iMapHeightSellSize - 0.5f : 0.5f;
