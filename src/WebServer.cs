@@ -127,10 +127,14 @@ public class WebServer : MonoBehaviour
             int iResult = int.Parse(data["result"].GetValue().ToString());
             if (iResult == 0)
             {
-                // Each answer to the player's session counts the mails waiting in the storage.
-                if (data["postCnt"] != null)
+                // Each answer to the player's session counts the mails waiting in the storage; the lobby's storage button follows it.
+                if (data["postCnt"] != null && StorageManager.GetInst().m_iNowStorageCount != int.Parse(data["postCnt"].GetValue().ToString()))
                 {
                     StorageManager.GetInst().m_iNowStorageCount = int.Parse(data["postCnt"].GetValue().ToString());
+                    if (GetLobbyWebRequest() != null)
+                    {
+                        GetLobbyWebRequest().m_pLobbyScene.StorageCountUpdate();
+                    }
                 }
                 Complete(request, data);
             }

@@ -65,7 +65,7 @@ public class LobbyAccountTests : GameSession
     }
 
     [Fact]
-    public void APromotionCodeIsTakenOnce()
+    public void APromotionCodeIsTakenOnceAndItsMailCounted()
     {
         ToLobby();
         Shell.Execute("call LobbyScene_Controller.OpenPromoCodeInputPanel");
@@ -73,6 +73,7 @@ public class LobbyAccountTests : GameSession
         Shell.Execute("call LobbyScene_Controller.PromoCodeOk");
         Shell.Execute("frames 2");
         Assert.Contains(Dialog("m_pOkPanel", "CHEMI_PROMO_COMPLETE"), Show(FEEDBACK));
+        Assert.Contains("SceneController/m_pStorageBtn/Count  label \"2\"", Show("SceneController/m_pStorageBtn"));
 
         Shell.Execute("call LobbyScene_Controller.OpenPromoCodeInputPanel");
         Shell.Execute("input SceneController/m_pPromoCodeInputPanel/PromoCode CHEMI43");

@@ -300,6 +300,7 @@ public class LobbyItemTests : GameSession
         Assert.False(Lobby().m_pStorageListPanel.activeSelf);
         Assert.Empty(ServerUser().m_pData["posts"].AsArray());
         Assert.Equal(0, StorageManager.GetInst().m_iNowStorageCount);
+        Assert.Contains("SceneController/m_pStorageBtn/Count  label \"0\"", Show("SceneController/m_pStorageBtn"));
     }
 
     [Fact]
