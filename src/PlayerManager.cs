@@ -276,6 +276,7 @@ public class PlayerManager//플레이어 정보(재화수 등)를 가지고 있�
         }
 
         m_iGateHP = iHP;
+        if (user["gateHp"] != null) m_iGateHP = int.Parse(user["gateHp"].GetValue().ToString()); // what a PvP fight left, until the repair
 
         CharacterManager.GetInst().ParseCharacterData((JsonArrayCollection)data["characters"], m_lCharacterList, m_lExploreWaitList, m_lWaitCharacterList, RoomManager.GetInst().m_lRoomFloorData);
         MissionManager.GetInst().ParseMissionData((JsonArrayCollection)data["missions"]);

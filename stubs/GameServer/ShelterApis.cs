@@ -339,9 +339,9 @@ namespace GameServer
             JsonNode gate = null;
             foreach (JsonNode floor in user.m_pData["shelterFloors"].AsArray())
                 if (RoomType(floor) == ROOM_GATE) gate = floor;
-            int full = GateFullHp(user);
+            int full = Table.Int(LevelRow(gate), "hp");
             int hp = user.Info.ContainsKey("gateHp") ? (int)user.Info["gateHp"] : full;
-            int price = Math.Max(0, Table.Int(LevelRow(gate), "hp") - hp) * Const("GATE_REPAIR_PRICE_PER_HP");
+            int price = Math.Max(0, full - hp) * Const("GATE_REPAIR_PRICE_PER_HP");
             if ((int)user.Info["gold"] < price) return Result(1);
 
             user.Info["gold"] = (int)user.Info["gold"] - price;
@@ -424,13 +424,6 @@ namespace GameServer
         static Dictionary<string, string> LevelRow(JsonNode floor)
         {
             return s_pRoomLevels.Rows.Find(r => Table.Int(r, "shelterRoomId") == RoomId(floor) && Table.Int(r, "level") == (int)floor["level"]);
-        }
-
-        static int GateFullHp(User user)
-        {
-            int hp = 0;
-            foreach (JsonNode floor in user.m_pData["shelterFloors"].AsArray()) hp += Table.Int(LevelRow(floor), "hp");
-            return hp;
         }
 
         static JsonNode WorkshopFloor(User user, JsonObject character)

@@ -152,6 +152,15 @@ public class ShelterTests : GameSession
         Assert.Equal(0, (int)Me().Info["gold"]);
     }
 
+    [Fact]
+    public void OnlyTheGatesLevelsCarryTheGatesHp()
+    {
+        ToLobby();
+        Assert.Contains(Line(Room(1) + "/m_pGateHpText", "text", "100/100"), Show(Room(1)));
+        Shell.Execute("touch " + Room(2));
+        Assert.DoesNotContain(LanguageManager.GetInst().GetText("GATE_HP"), Show(ROOM_PANEL));
+    }
+
     static T Row<T>(string path) where T : Component { return Shell.Find(path).GetComponent<T>(); }
 
     /// <summary>Touches the citizen; no other that walks in front of it takes the touch.</summary>
@@ -577,7 +586,6 @@ public class ShelterTests : GameSession
         });
 
         // A fight left the gate at 50 of its 100.
-        SceneTransManager.GetInst().SetGateHp(50);
         int gold = PlayerManager.GetInst().GetGold();
         Shell.Execute("touch " + Room(1));
         Shell.Execute("call LobbyScene_RoomPanel.RepairGate");
