@@ -189,18 +189,13 @@ public class LobbyScene_PvPControl : MonoBehaviour
         SetRewards(m_pPvPResultPanel.transform.Find("Rewards"), aRewards);
     }
 
-    /// <summary>The result panel's OK: the rewards are revealed (then the PvP panel opens), or the PvP panel opens at once.</summary>
+    /// <summary>The result panel's OK: the PvP panel opens. The rewards the panel showed are the player's already
+    /// (the answer's goods), so they are not revealed, which would credit them again.</summary>
     public void ResultOkBtn()
     {
         m_pPvPResultPanel.SetActive(false);
-        if (RewardManager.GetInst().m_lParseRewardDataList.Count > 0)
-        {
-            m_pLobbyScene.OpenRewardResultPanel(LobbyScene_RewardResultPanel.PanelState.PvPRankReward, LobbyScene_RewardResultPanel.BoxType.Default);
-        }
-        else
-        {
-            OpenPvPPanel();
-        }
+        RewardManager.GetInst().m_lParseRewardDataList.Clear();
+        OpenPvPPanel();
     }
 
     /// <summary>

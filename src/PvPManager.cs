@@ -56,9 +56,10 @@ public class PvPManager{
         m_pPrevSeasonRankData = data["prevSeasonRank"] as JsonObjectCollection;
     }
 
-    /// <summary>The pvp/battleEnd answer: the player's BP and battle counts after the battle, and its rewards.</summary>
+    /// <summary>The pvp/battleEnd answer: the player's goods, BP and battle counts after the battle, and its rewards.</summary>
     public void ParseBattleEndData(JsonObjectCollection data)
     {
+        PlayerManager.GetInst().ParseGoodsData(data);
         PlayerManager.GetInst().m_iPvPBP = int.Parse(data["bp"].GetValue().ToString());
         PlayerManager.GetInst().m_iPvPWin = int.Parse(data["pvpWinCnt"].GetValue().ToString());
         PlayerManager.GetInst().m_iPvPLose = int.Parse(data["pvpLoseCnt"].GetValue().ToString());

@@ -1,6 +1,7 @@
 // Stand-in for the game server's apis of the lobby's occupation map and PvP battles
 // (LobbyScene_WebRequest's InvasionStart, GetPvPRank, PvPMatching, PvPBattleStart, PvPBattleEnd).
-// A PvP season is the stand-in's run: it keeps no past season, so no season rank is handed out.
+// PvP seasons follow each other from the stand-in's start, each SeasonSeconds long (a week unless set):
+// a user who fought in a season is handed its final rank and that rank's pvp_rank_rewards once.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -17,6 +18,12 @@ namespace GameServer
         readonly Table m_pOccupations = Table.Load("occupations");
         readonly Random m_pPvPRandom = new Random();
         readonly Dictionary<User, User> m_dPvPEnemy = new Dictionary<User, User>();   // the last match of each user
+        readonly Table m_pRankRewards = Table.Load("pvp_rank_rewards");
+        readonly int m_iSeasonStartTs = Users.Now();
+        int m_iSeason;      // the running season, counted from 0 at the start
+
+        /// <summary>The length of a PvP season in seconds.</summary>
+        public int SeasonSeconds { get; set; } = 7 * 24 * 60 * 60;
 
         void AddPvPApis()
         {
@@ -39,17 +46,43 @@ namespace GameServer
             return Result(0);
         }
 
-        /// <summary>The user's rank this week: 1 + the users with more BP; with a type, the total rank (GetTotalRank).</summary>
+        /// <summary>The user's rank this week, and once after a season the user fought in, that season's final
+        /// rank with the rewards of the first pvp_rank_rewards row up to it, credited; with a type, the total rank (GetTotalRank).</summary>
         JsonObject GetWeeklyRank(JsonObject request)
         {
             User user = SessionUser(request);
             if (user == null) return Result(FAIL_NO_SESSION);
             if (request["type"] != null) return GetTotalRank(user);
+            EndSeason();
+            JsonObject answer = Result(0);
+            answer["rank"] = WeeklyRank(user);
+            if (user.m_iPrevSeasonRank != 0)
+            {
+                JsonArray rewards = new JsonArray();
+                Dictionary<string, string> row = m_pRankRewards.Rows.Find(r => Table.Int(r, "rank") >= user.m_iPrevSeasonRank);
+                foreach (JsonNode r in row == null ? new JsonArray() : Table.Array(row, "rewards"))
+                    foreach (JsonNode reward in GiveRewards(user, (int)r[0], (int)r[1], (int)r[2])) rewards.Add(reward.DeepClone());
+                answer["prevSeasonRank"] = new JsonObject { ["rank"] = user.m_iPrevSeasonRank, ["rewards"] = rewards };
+                user.m_iPrevSeasonRank = 0;
+            }
+            return answer;
+        }
+
+        /// <summary>1 + the users with more BP.</summary>
+        int WeeklyRank(User user)
+        {
             int rank = 1;
             foreach (User u in m_pUsers.All) if ((int)u.Info["bp"] > (int)user.Info["bp"]) rank++;
-            JsonObject answer = Result(0);
-            answer["rank"] = rank;
-            return answer;
+            return rank;
+        }
+
+        /// <summary>Once the running season's time is over, each user who fought in it keeps the rank it ended on.</summary>
+        void EndSeason()
+        {
+            int season = (Users.Now() - m_iSeasonStartTs) / SeasonSeconds;
+            if (season == m_iSeason) return;
+            foreach (User u in m_pUsers.All) if (u.m_iPvPSeason == m_iSeason) u.m_iPrevSeasonRank = WeeklyRank(u);
+            m_iSeason = season;
         }
 
         /// <summary>An enemy: another user whose shelter is not protected (fail 1 when there is none).</summary>
@@ -94,13 +127,24 @@ namespace GameServer
         }
 
         /// <summary>The strikers' hp and rp after the battle; a win takes a tenth of the enemy's gold and
-        /// protects the enemy for a while, and moves BP.</summary>
+        /// protects the enemy for a while, and moves BP. The enemy keeps its gate's hp (gateHp) and gets the
+        /// report in its storage as a PvP result mail (type 3), the strikers and its shelter as JSON objects.</summary>
         JsonObject BattleEnd(JsonObject request)
         {
             User user = SessionUser(request);
             if (user == null || !m_dPvPEnemy.ContainsKey(user)) return Result(user == null ? FAIL_NO_SESSION : 1);
             User enemy = m_dPvPEnemy[user];
             m_dPvPEnemy.Remove(user);
+            EndSeason();
+            user.m_iPvPSeason = m_iSeason;
+
+            enemy.Info["gateHp"] = (int)request["gateHp"];
+            JsonObject report = request["report"].DeepClone().AsObject();
+            foreach (string key in new[] { "striker", "enemy" }) report[key] = JsonNode.Parse((string)report[key]);
+            enemy.m_pData["posts"].AsArray().Add(new JsonObject
+            {
+                ["srl"] = m_pUsers.NextSrl(), ["type"] = 3, ["memo"] = string.Empty, ["sendUserName"] = (string)user.Info["name"], ["ref"] = report,
+            });
 
             foreach (KeyValuePair<string, JsonNode> unit in request["characterPerSrl"].AsObject())
             {
@@ -127,7 +171,7 @@ namespace GameServer
                 user.Info["pvpLoseCnt"] = (int)user.Info["pvpLoseCnt"] + 1;
             }
 
-            JsonObject answer = Result(0);
+            JsonObject answer = Goods(user);
             answer["bp"] = (int)user.Info["bp"];
             answer["pvpWinCnt"] = (int)user.Info["pvpWinCnt"];
             answer["pvpLoseCnt"] = (int)user.Info["pvpLoseCnt"];

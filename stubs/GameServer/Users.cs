@@ -17,6 +17,8 @@ namespace GameServer
         public JsonObject m_pData;
         public int m_iLastDailyRewardDate;  // the day (since 1970) of the last daily reward
         public string m_strPromoCode;       // the promotion code taken, or null
+        public int m_iPvPSeason = -1;       // the PvP season of the last battle
+        public int m_iPrevSeasonRank;       // the final rank of an ended season, until it is handed out (0: none)
 
         public JsonObject Info { get { return m_pData["user"].AsObject(); } }
     }

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using ChemiJson;
+using System.Threading;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -12,6 +12,7 @@ public class OccupationPvPTests : GameSession
     const string OCCUPATION = "SceneController/m_pOccupationSelectPanel";
     const string CITIZENS = "SceneController/m_pOccupationCitizenListPanel";
     const string PVP = "SceneController/m_pLobbyPvP";
+    const string REWARD = "SceneController/m_pRewardBackPanel/RewardResultBack(Clone)";
 
     static LobbyScene_Controller Lobby() { return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>(); }
 
@@ -78,12 +79,52 @@ public class OccupationPvPTests : GameSession
         Assert.Equal("InvasionScene", Shell.Execute("scene").Trim());
     }
 
-    [Fact]
-    public void APvPBattleFindsAnEnemyPlaysOutInItsShelterReportsItsEndAndTheSameSeedGivesTheSameOutcome()
+    /// <summary>Rival: another guest on the server, for the player to be matched with.</summary>
+    void RegisterRival()
     {
-        // Another player to be matched with.
         using (HttpClient http = new HttpClient())
             http.PostAsync(m_pServer.Url + "/regist", new StringContent("{\"channel\":[0,\"rival\"],\"name\":\"Rival\"}", Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+    }
+
+    GameServer.User Me() { return m_pServer.Users.FindBySession(PlayerManager.GetInst().m_strSessionId); }
+
+    /// <summary>The player's first citizen fights Rival's shelter to the end; strong, it breaks the gate at the first blow.</summary>
+    void BattleAgainstRival(bool isStrong)
+    {
+        RegisterRival();
+        ToLobby();
+        if (isStrong) Me().m_pData["characters"][0]["str"] = 1000;
+        foreach (string command in new[] { "call LobbyScene_WebRequest.GetPvPRank", "frames 2", "call LobbyScene_WebRequest.PvPMatching", "frames 2",
+            "call LobbyScene_PvPControl.BattleBtn", "tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent",
+            "call LobbyScene_WebRequest.PvPBattleStart", "frames 80", "wait 120" })
+            Shell.Execute(command);
+    }
+
+    /// <summary>From the battle's result back to the player's own lobby.</summary>
+    static void GoHome()
+    {
+        Shell.Execute("call LobbyScene_PvPControl.ResultOkBtn");
+        Shell.Execute("call LobbyScene_PvPControl.ClosePvPPanel");
+        Shell.Execute("frames 80");
+    }
+
+    /// <summary>Rival's start on this device, into the lobby.</summary>
+    static void RivalToLobby()
+    {
+        PlayerPrefs.SetString("GuestLoginID", "rival");
+        ToLobby(true);
+    }
+
+    /// <summary>The storage's PvP result mail.</summary>
+    static LobbyScene_StorageContent PvPMail()
+    {
+        return Lobby().m_pStorageListPanel.GetComponentsInChildren<LobbyScene_StorageContent>(false).Single(m => m.m_pStorageData.m_iStorageType == 3);
+    }
+
+    [Fact]
+    public void APvPBattleFindsAnEnemyPlaysOutInItsShelterAndReportsItsEnd()
+    {
+        RegisterRival();
         ToLobby();
 
         Shell.Execute("call LobbyScene_WebRequest.GetPvPRank");
@@ -109,14 +150,39 @@ public class OccupationPvPTests : GameSession
         string result = Show(PVP + "/m_pPvPResultPanel");
         Assert.Contains("/Result  label \"" + (PvPManager.GetInst().m_isWin ? "PVP_WIN" : "PVP_LOSE") + "\"", result);
         Assert.Contains("/Bp  label \"BP " + (PvPManager.GetInst().m_isWin ? 10 : 0) + "\"", result);
-        int gateHp = SceneTransManager.GetInst().GetGateHp();
-        int hp = striker.m_pCharacterOwn.m_iHp, rp = striker.m_pCharacterOwn.m_iRp;
-        bool isWin = PvPManager.GetInst().m_isWin;
+    }
 
-        // The replay of the same seed, strikers and shelter ends the same way.
-        string report = "{\"randomSeed\":" + PvPManager.GetInst().GetSeed() + ",\"striker\":" + PvPManager.GetInst().m_pMyStrikers
-            + ",\"enemy\":" + PvPManager.GetInst().m_pEnemyData + "}";
-        Lobby().m_pLobbyPvP.PvPReplayByPostMsg((JsonObjectCollection)new JsonTextParser().Parse(report));
+    [Fact]
+    public void AWonBattlesGoldIsTheLobbysOnce()
+    {
+        BattleAgainstRival(true);
+        Assert.Contains("/Rewards/GameObject/Label  label \"NORMAL_GOODS x 50\"", Show(PVP + "/m_pPvPResultPanel"));
+        Shell.Execute("call LobbyScene_PvPControl.ResultOkBtn");
+        Assert.Null(Shell.Find(REWARD));  // the gold is the answer's: no reveal credits it again
+        Shell.Execute("call LobbyScene_PvPControl.ClosePvPPanel");
+        Shell.Execute("frames 80");
+        Assert.Equal(550, (int)Me().Info["gold"]);
+        Assert.Contains("SceneController/m_pGoldLabel  label \"550\"", Show("SceneController/m_pGoldLabel"));
+    }
+
+    [Fact]
+    public void TheDefendersStorageHoldsTheReportWhoseReplayEndsAsTheBattleDidUntilItIsDeleted()
+    {
+        BattleAgainstRival(false);
+        bool isWin = PvPManager.GetInst().m_isWin;
+        int gateHp = SceneTransManager.GetInst().GetGateHp();
+        CharacterManager.CharacterOwn striker = PvPManager.GetInst().m_lBattleUnitList.Single();
+        int hp = striker.m_iHp, rp = striker.m_iRp;
+
+        RivalToLobby();
+        Shell.Execute("call LobbyScene_Controller.GetStorage");
+        Shell.Execute("frames 2");
+        string mail = Shell.PathOf(PvPMail().gameObject), screen = Show(mail);
+        Assert.Contains(mail + "/ItemImg/Img  sprite " + (isWin ? "lobby_icon_lose" : "lobby_icon_win"), screen);
+        Assert.Contains(mail + "/DeleteBtn", screen);
+
+        // Its OK replays the battle in Rival's shelter, from the same seed to the same end.
+        PvPMail().OkBtn();
         Shell.Execute("wait 122");
         Assert.Equal(SceneTransManager.ViewPoint.eDefenderView, SceneTransManager.GetInst().GetLobbyViewPoint());
         CharacterManager.CharacterOwn replayed = Assert.Single(PvPManager.GetInst().m_lBattleUnitList);
@@ -124,5 +190,63 @@ public class OccupationPvPTests : GameSession
         Assert.Equal(gateHp, SceneTransManager.GetInst().GetGateHp());
         Assert.Equal(hp, replayed.m_iHp);
         Assert.Equal(rp, replayed.m_iRp);
+
+        GoHome();
+        Shell.Execute("call LobbyScene_Controller.GetStorage");
+        PvPMail().DeleteBtn();
+        Shell.Execute("call LobbyScene_Controller.CloseStorageListPanel");
+        Shell.Execute("frames 2");
+        Assert.DoesNotContain(Me().m_pData["posts"].AsArray(), p => (int)p["type"] == 3);
+    }
+
+    [Fact]
+    public void TheGateAFightBrokeIsRepairedForThePriceTheRoomPanelShows()
+    {
+        BattleAgainstRival(true);
+        RivalToLobby();
+        string gate = "SceneController/m_pRooms/" + Lobby().GetRoomById(1).name;
+        Assert.Contains(gate + "/m_pGateHpText  text \"0/100\"", Show(gate));
+
+        int gold = PlayerManager.GetInst().GetGold();
+        Shell.Execute("touch " + gate);
+        Shell.Execute("call LobbyScene_RoomPanel.RepairGate");
+        Assert.Contains(LanguageManager.GetInst().GetText("GATE_REPAIR", "200"), Show(FEEDBACK + "/m_pOkCancelPanel"));
+        Shell.Execute("call UI_OkCancel.OkBtn");
+        Shell.Execute("frames 5");
+        Assert.Contains(gate + "/m_pGateHpText  text \"100/100\"", Show(gate));
+        Assert.Equal(gold - 200, (int)Me().Info["gold"]);
+        Assert.Equal(gold - 200, PlayerManager.GetInst().GetGold());
+    }
+
+    [Fact]
+    public void AfterASeasonTheFirstRankRequestHandsOutItsRankAndRewardsOnce()
+    {
+        m_pServer.SeasonSeconds = 2;
+        BattleAgainstRival(true);
+        GoHome();
+        Thread.Sleep(2000);
+        int gold = PlayerManager.GetInst().GetGold(), ruby = PlayerManager.GetInst().GetRuby();
+
+        Shell.Execute("call LobbyScene_WebRequest.GetPvPRank");
+        Shell.Execute("frames 2");
+        string screen = Show(PVP + "/m_pPvPRewardPanel");
+        Assert.Contains(PVP + "/m_pPvPRewardPanel/Rank  label \"1\"", screen);
+        Assert.Contains("/Rewards/GameObject/Label  label \"SPECIAL_GOODS x 300\"", screen);
+        Assert.Contains("/Rewards/GameObject#2/Label  label \"NORMAL_GOODS x 10000\"", screen);
+        Shell.Execute("call LobbyScene_PvPControl.PvPRewardOkBtn");
+        while (Shell.Find(REWARD) != null)
+        {
+            Shell.Execute("call LobbyScene_RewardResultPanel.UpdateRewardResult");
+            Shell.Execute("wait 2");
+        }
+        Assert.Equal(gold + 10000, PlayerManager.GetInst().GetGold());
+        Assert.Equal(ruby + 300, PlayerManager.GetInst().GetRuby());
+        Assert.Equal(gold + 10000, (int)Me().Info["gold"]);
+        Assert.Equal(ruby + 300, (int)Me().Info["ruby"]);
+
+        Shell.Execute("call LobbyScene_WebRequest.GetPvPRank");
+        Shell.Execute("frames 2");
+        Assert.True(Lobby().m_pLobbyPvP.m_pPvPPanel.activeSelf);
+        Assert.False(Lobby().m_pLobbyPvP.m_pPvPRewardPanel.activeSelf);
     }
 }
