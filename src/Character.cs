@@ -236,7 +236,7 @@ public class Character : UnitBase
             fRate -= speedDowns[i].m_fValue / 100.0f;
         }
 
-        Step(m_vMoveDir, m_fNowSpeed * Mathf.Clamp01(fRate) * Time.deltaTime);
+        Step(m_vMoveDir, m_fNowSpeed * System.Math.Max(0.0f, fRate) * Time.deltaTime);
 
         if (m_vMoveDir != Vector2.zero && m_fNowSpeed > 0)
         {

@@ -57,6 +57,21 @@ public class ExploreTests : GameSession
         play.SetStart(true);
     }
 
+    /// <summary>A fresh press of the stick, held toward the direction.</summary>
+    static void Hold(Vector2 dir)
+    {
+        Shell.Execute("mouse up 360 640");
+        Shell.Execute("mouse down 360 640");
+        Shell.Execute("mouse move " + (360 + dir.x * 100) + " " + (640 + dir.y * 100));
+    }
+
+    /// <summary>From the current stage's start tile along its open middle row or column.</summary>
+    static Vector2 Inward(PlayScene_Controller play)
+    {
+        PlayScene_MapGenerator generator = play.GetNowStage().m_pMapGenerator;
+        return (new Vector2(generator.m_iMapWidthSellSzie / 2 + 0.5f, generator.m_iMapHeightSellSize / 2 + 0.5f) - (Vector2)generator.m_pStartTile.transform.position).normalized;
+    }
+
     [Fact]
     public void TheMapSelectShowsOpenAndLockedMapsUnlocksOneAndAWeakCitizenGetsTheHpWarning()
     {
@@ -427,5 +442,18 @@ public class ExploreTests : GameSession
         Shell.Execute("frames 30");
         Assert.Equal(50 - int.Parse(sale.m_strPrice), PlayerManager.GetInst().GetRuby());
         Assert.Contains("SceneController/m_pRewardBackPanel/RewardResultBack(Clone)/m_pMessageLabel  label \"REWARD_BOX_TOUCH\"", Show());
+    }
+
+    [Fact]
+    public void ASpeedUpBuffWalksThePlayerFaster()
+    {
+        PlayScene_Controller play = ToPlay();
+        KeepMonsters(play, 0);
+        play.m_pChar.AddBuff(BuffManager.GetInst().m_lBuffDataList.First(b => b.m_eType == BuffManager.Type.SpeedUp), 0);
+        Vector3 start = play.m_pChar.transform.position;
+        Hold(Inward(play));
+        Shell.Execute("wait 0.5");
+        // 4 units a second, and the buff's 20% more.
+        Assert.InRange(Vector2.Distance(start, play.m_pChar.transform.position), 2.3f, 2.6f);
     }
 }
