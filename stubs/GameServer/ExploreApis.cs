@@ -174,7 +174,7 @@ namespace GameServer
                 ["shelterRoomTaskStartTs"] = 0, ["itemRecipeId"] = 0,
             };
             character["hp"] = MaxHp(character);
-            character["rp"] = ExploreConst("DEFAULT_MAX_RP") + Table.Int(Level(0), "plusRp");
+            character["rp"] = MaxRp(character);
             return character;
         }
 

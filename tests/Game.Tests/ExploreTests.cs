@@ -383,7 +383,10 @@ public class ExploreTests : GameSession
         Assert.Equal(gold + 7, PlayerManager.GetInst().GetGold());
         ItemManager.Item item = Assert.Single(citizen.m_lHaveItem);
         Assert.Equal(2, item.m_iCount);
-        Assert.Equal(rescued.m_pTempCharacterOwn.m_pData.m_strName, Assert.Single(citizen.m_lRescueCharacter).m_pData.m_strName);
+        CharacterManager.CharacterOwn brought = Assert.Single(citizen.m_lRescueCharacter);
+        Assert.Equal(rescued.m_pTempCharacterOwn.m_pData.m_strName, brought.m_pData.m_strName);
+        // At full RP, its suit's bonus included.
+        Assert.Equal(CharacterManager.GetInst().GetMaxRp(brought), brought.m_iRp);
 
         // The explorer's row opens what it brought back.
         Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
