@@ -547,11 +547,12 @@ public class Character : UnitBase
     }
 
     /// <summary>
-    /// Brings a dead player back with the given HP and RP.
+    /// Brings a dead player back with the given HP and RP, free to move.
     /// </summary>
     public void StartRevival(float hp, float rp)
     {
         m_eUnitState    = UnitState.Normal;
+        m_isMoveLock    = false;
         SetHp(hp);
         m_fRp           = rp;
         m_pPlayScene.SetHpBar();

@@ -40,7 +40,7 @@ public class MissileObj : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (!m_pPlayScene.GetUpdate())
+        if (!m_pPlayScene.GetUpdate() || !m_pPlayScene.IsStart())
         {
             return;
         }

@@ -78,13 +78,14 @@ public class Monster : UnitBase
     }
 
     /// <summary>
-    /// Steps along the direction at the monster's table speed while it is not stunned or dead.
+    /// Steps along the direction at the monster's table speed while the run goes on and it is not
+    /// stunned or dead.
     /// </summary>
     public override void Move(Vector2 dir)
     {
         base.Move(dir);
 
-        if (m_eUnitState == UnitState.Normal)
+        if (m_eUnitState == UnitState.Normal && m_pPlayScene.IsStart())
         {
             Step(dir, MonsterManager.GetInst().GetMonsterData(m_iId).m_iSpeed * Time.deltaTime);
         }

@@ -2954,6 +2954,7 @@ public class PlayScene_Controller : MonoBehaviour
         // The joystick is hidden while the result panel is up; ResultCancel and RevivalStart turn
         // it back on.
         m_pJoyStick.gameObject.SetActive(false);
+        SetStart(false);
 
         m_pResultPanel.SetActive(true);
 

@@ -459,4 +459,52 @@ public class ExploreTests : GameSession
         // 4 units a second, and the buff's 20% more.
         Assert.InRange(Vector2.Distance(start, play.m_pChar.transform.position), 2.3f, 2.6f);
     }
+
+    [Fact]
+    public void TheResultsStopTheRunARevivedCitizenIsSteeredAndTheLobbyShowsWhatTheExitReported()
+    {
+        PlayScene_Controller play = ToPlay();
+        Monster monster = play.GetNowStage().m_pMonsters[0];
+        KeepMonsters(play, 1);
+        Vector2 inward = Inward(play);
+        // Off the start tile and back onto it: the results, with a monster and a missile at the citizen's side.
+        Hold(inward);
+        Shell.Execute("wait 0.5");
+        Hold(-inward);
+        Shell.Execute("wait 1");
+        Assert.Contains("SceneController/m_pResultPanel/GameState", Show());
+        monster.transform.position = play.m_pChar.transform.position;
+        monster.Move(inward);
+        MissileObj.Fire(play, play.m_pChar.transform.position + (Vector3)inward, 1, -inward, 6, false);
+        float hp = play.m_pChar.GetHp();
+        Assert.Empty(RunSeconds(20));
+        Assert.Equal(hp, play.m_pChar.GetHp());
+        Assert.Equal(play.m_pChar.transform.position, monster.transform.position);
+
+        // Killed behind the results and revived, the stick steers him again.
+        play.m_pChar.SufferDamage(hp);
+        Shell.Execute("wait 2");
+        Shell.Execute("call UI_Ok.OkBtn");
+        Shell.Execute("call PlayScene_Controller.ResultOk");
+        Shell.Execute("frames 10");
+        Vector3 revived = play.m_pChar.transform.position;
+        Hold(inward);
+        Shell.Execute("wait 0.5");
+        Assert.InRange(Vector2.Distance(revived, play.m_pChar.transform.position), 1.5f, 2.5f);
+        Hold(-inward);
+        Shell.Execute("wait 1");
+
+        // What the results report is what the lobby shows, the monster at his side meanwhile.
+        monster.transform.position = play.m_pChar.transform.position;
+        string row = "SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent/";
+        CharacterManager.CharacterOwn citizen = PlayerManager.GetInst().m_pSelectCharacter;
+        string hpLine = row + "Hp/Label  label \"" + (int)System.Math.Ceiling(play.m_pChar.GetHp()) + " / " + CharacterManager.GetInst().GetMaxHp(citizen) + "\"";
+        string rpLine = row + "Rp/Label  label \"" + (int)play.m_pChar.GetRp() + " / " + CharacterManager.GetInst().GetMaxRp(citizen) + "\"";
+        Shell.Execute("call PlayScene_Controller.ResultOk");
+        Shell.Execute("frames 120");
+        Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
+        Shell.Execute("frames 10");
+        Assert.Contains(hpLine, Show(row));
+        Assert.Contains(rpLine, Show(row));
+    }
 }
