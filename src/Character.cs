@@ -196,7 +196,8 @@ public class Character : UnitBase
     }
 
     /// <summary>
-    /// A walk starts the run (m_isStart) once the player moves off where it was put.
+    /// A walk starts the run (m_isStart) once the player moves off where it was put; the start or
+    /// end tile it was put on counts as already entered.
     /// </summary>
     public override void Move(Vector2 dir)
     {
@@ -204,6 +205,7 @@ public class Character : UnitBase
 
         if (dir != Vector2.zero && m_fNowSpeed > 0 && !m_pPlayScene.IsStart())
         {
+            PassTileCheck();
             m_pPlayScene.SetStart(true);
         }
     }

@@ -507,4 +507,20 @@ public class ExploreTests : GameSession
         Assert.Contains(hpLine, Show(row));
         Assert.Contains(rpLine, Show(row));
     }
+
+    [Fact]
+    public void HoldingTheStickIntoAnOpenDoorTakesThePlayerOntoTheNextStage()
+    {
+        PlayScene_Controller play = ToPlay();
+        PlayScene_Controller.Stage first = play.GetNowStage();
+        foreach (Monster monster in first.m_pMonsters) monster.SufferDamage(100000);
+        Shell.Execute("wait 5");
+        // From the middle along the open row or column into the door, and on.
+        Vector3 middle = new Vector3(first.m_pMapGenerator.m_iMapWidthSellSzie / 2 + 0.5f, first.m_pMapGenerator.m_iMapHeightSellSize / 2 + 0.5f, 0);
+        MoveTo(play, middle);
+        Hold(((Vector2)(first.m_pMapGenerator.m_pEndTile.transform.position - middle)).normalized);
+        Assert.Empty(RunSeconds(6));
+        Assert.Equal(2, play.GetNowStageNum());
+        Assert.InRange(Vector2.Distance(play.GetNowStage().m_pMapGenerator.m_pStartTile.transform.position, play.m_pChar.transform.position), 4, 100);
+    }
 }
