@@ -196,7 +196,8 @@ public class Character : UnitBase
     }
 
     /// <summary>
-    /// A walk starts the run (m_isStart) once the player moves off where it was put.
+    /// A walk starts the run (m_isStart) once the player moves off where it was put; the start or
+    /// end tile it was put on counts as already entered.
     /// </summary>
     public override void Move(Vector2 dir)
     {
@@ -204,6 +205,7 @@ public class Character : UnitBase
 
         if (dir != Vector2.zero && m_fNowSpeed > 0 && !m_pPlayScene.IsStart())
         {
+            PassTileCheck();
             m_pPlayScene.SetStart(true);
         }
     }
@@ -236,7 +238,7 @@ public class Character : UnitBase
             fRate -= speedDowns[i].m_fValue / 100.0f;
         }
 
-        Step(m_vMoveDir, m_fNowSpeed * Mathf.Clamp01(fRate) * Time.deltaTime);
+        Step(m_vMoveDir, m_fNowSpeed * System.Math.Max(0.0f, fRate) * Time.deltaTime);
 
         if (m_vMoveDir != Vector2.zero && m_fNowSpeed > 0)
         {
@@ -547,11 +549,12 @@ public class Character : UnitBase
     }
 
     /// <summary>
-    /// Brings a dead player back with the given HP and RP.
+    /// Brings a dead player back with the given HP and RP, free to move.
     /// </summary>
     public void StartRevival(float hp, float rp)
     {
         m_eUnitState    = UnitState.Normal;
+        m_isMoveLock    = false;
         SetHp(hp);
         m_fRp           = rp;
         m_pPlayScene.SetHpBar();

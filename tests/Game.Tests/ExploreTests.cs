@@ -57,6 +57,21 @@ public class ExploreTests : GameSession
         play.SetStart(true);
     }
 
+    /// <summary>A fresh press of the stick, held toward the direction.</summary>
+    static void Hold(Vector2 dir)
+    {
+        Shell.Execute("mouse up 360 640");
+        Shell.Execute("mouse down 360 640");
+        Shell.Execute("mouse move " + (360 + dir.x * 100) + " " + (640 + dir.y * 100));
+    }
+
+    /// <summary>From the current stage's start tile along its open middle row or column.</summary>
+    static Vector2 Inward(PlayScene_Controller play)
+    {
+        PlayScene_MapGenerator generator = play.GetNowStage().m_pMapGenerator;
+        return (new Vector2(generator.m_iMapWidthSellSzie / 2 + 0.5f, generator.m_iMapHeightSellSize / 2 + 0.5f) - (Vector2)generator.m_pStartTile.transform.position).normalized;
+    }
+
     [Fact]
     public void TheMapSelectShowsOpenAndLockedMapsUnlocksOneAndAWeakCitizenGetsTheHpWarning()
     {
@@ -369,7 +384,10 @@ public class ExploreTests : GameSession
         Assert.Equal(gold + 7, PlayerManager.GetInst().GetGold());
         ItemManager.Item item = Assert.Single(citizen.m_lHaveItem);
         Assert.Equal(2, item.m_iCount);
-        Assert.Equal(rescued.m_pTempCharacterOwn.m_pData.m_strName, Assert.Single(citizen.m_lRescueCharacter).m_pData.m_strName);
+        CharacterManager.CharacterOwn brought = Assert.Single(citizen.m_lRescueCharacter);
+        Assert.Equal(rescued.m_pTempCharacterOwn.m_pData.m_strName, brought.m_pData.m_strName);
+        // At full RP, its suit's bonus included.
+        Assert.Equal(CharacterManager.GetInst().GetMaxRp(brought), brought.m_iRp);
 
         // The explorer's row opens what it brought back.
         Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
@@ -428,5 +446,82 @@ public class ExploreTests : GameSession
         Shell.Execute("frames 30");
         Assert.Equal(50 - int.Parse(sale.m_strPrice), PlayerManager.GetInst().GetRuby());
         Assert.Contains("SceneController/m_pRewardBackPanel/RewardResultBack(Clone)/m_pMessageLabel  label \"REWARD_BOX_TOUCH\"", Show());
+    }
+
+    [Fact]
+    public void ASpeedUpBuffWalksThePlayerFaster()
+    {
+        PlayScene_Controller play = ToPlay();
+        KeepMonsters(play, 0);
+        play.m_pChar.AddBuff(BuffManager.GetInst().m_lBuffDataList.First(b => b.m_eType == BuffManager.Type.SpeedUp), 0);
+        Vector3 start = play.m_pChar.transform.position;
+        Hold(Inward(play));
+        Shell.Execute("wait 0.5");
+        // 4 units a second, and the buff's 20% more.
+        Assert.InRange(Vector2.Distance(start, play.m_pChar.transform.position), 2.3f, 2.6f);
+    }
+
+    [Fact]
+    public void TheResultsStopTheRunARevivedCitizenIsSteeredAndTheLobbyShowsWhatTheExitReported()
+    {
+        PlayScene_Controller play = ToPlay();
+        Monster monster = play.GetNowStage().m_pMonsters[0];
+        KeepMonsters(play, 1);
+        Vector2 inward = Inward(play);
+        // Off the start tile and back onto it: the results, with a monster and a missile at the citizen's side.
+        Hold(inward);
+        Shell.Execute("wait 0.5");
+        Hold(-inward);
+        Shell.Execute("wait 1");
+        Assert.Contains("SceneController/m_pResultPanel/GameState", Show());
+        monster.transform.position = play.m_pChar.transform.position;
+        monster.Move(inward);
+        MissileObj.Fire(play, play.m_pChar.transform.position + (Vector3)inward, 1, -inward, 6, false);
+        float hp = play.m_pChar.GetHp();
+        Assert.Empty(RunSeconds(20));
+        Assert.Equal(hp, play.m_pChar.GetHp());
+        Assert.Equal(play.m_pChar.transform.position, monster.transform.position);
+
+        // Killed behind the results and revived, the stick steers him again.
+        play.m_pChar.SufferDamage(hp);
+        Shell.Execute("wait 2");
+        Shell.Execute("call UI_Ok.OkBtn");
+        Shell.Execute("call PlayScene_Controller.ResultOk");
+        Shell.Execute("frames 10");
+        Vector3 revived = play.m_pChar.transform.position;
+        Hold(inward);
+        Shell.Execute("wait 0.5");
+        Assert.InRange(Vector2.Distance(revived, play.m_pChar.transform.position), 1.5f, 2.5f);
+        Hold(-inward);
+        Shell.Execute("wait 1");
+
+        // What the results report is what the lobby shows, the monster at his side meanwhile.
+        monster.transform.position = play.m_pChar.transform.position;
+        string row = "SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent/";
+        CharacterManager.CharacterOwn citizen = PlayerManager.GetInst().m_pSelectCharacter;
+        string hpLine = row + "Hp/Label  label \"" + (int)System.Math.Ceiling(play.m_pChar.GetHp()) + " / " + CharacterManager.GetInst().GetMaxHp(citizen) + "\"";
+        string rpLine = row + "Rp/Label  label \"" + (int)play.m_pChar.GetRp() + " / " + CharacterManager.GetInst().GetMaxRp(citizen) + "\"";
+        Shell.Execute("call PlayScene_Controller.ResultOk");
+        Shell.Execute("frames 120");
+        Shell.Execute("call LobbyScene_Controller.OpenCitizenListPanel AllShow true");
+        Shell.Execute("frames 10");
+        Assert.Contains(hpLine, Show(row));
+        Assert.Contains(rpLine, Show(row));
+    }
+
+    [Fact]
+    public void HoldingTheStickIntoAnOpenDoorTakesThePlayerOntoTheNextStage()
+    {
+        PlayScene_Controller play = ToPlay();
+        PlayScene_Controller.Stage first = play.GetNowStage();
+        foreach (Monster monster in first.m_pMonsters) monster.SufferDamage(100000);
+        Shell.Execute("wait 5");
+        // From the middle along the open row or column into the door, and on.
+        Vector3 middle = new Vector3(first.m_pMapGenerator.m_iMapWidthSellSzie / 2 + 0.5f, first.m_pMapGenerator.m_iMapHeightSellSize / 2 + 0.5f, 0);
+        MoveTo(play, middle);
+        Hold(((Vector2)(first.m_pMapGenerator.m_pEndTile.transform.position - middle)).normalized);
+        Assert.Empty(RunSeconds(6));
+        Assert.Equal(2, play.GetNowStageNum());
+        Assert.InRange(Vector2.Distance(play.GetNowStage().m_pMapGenerator.m_pStartTile.transform.position, play.m_pChar.transform.position), 4, 100);
     }
 }
