@@ -381,7 +381,7 @@ namespace GameServer
             return answer;
         }
 
-        /// <summary>The lobby's ad box fell: the next one is due RANDOM_AD_GACHA_NEXT_TIME after now.</summary>
+        /// <summary>The lobby's ad box fell: the next one is due RANDOM_AD_GACHA_NEXT_TIME minutes after now.</summary>
         JsonObject RefreshRandomAdTs(User user, JsonObject request)
         {
             user.Info["lastLobbyRandomAdTs"] = Users.Now();
