@@ -1135,7 +1135,8 @@ public class CharacterManager{
 
     /// <summary>The explorer comes out: the server's gold, rubies and the explorer's hp, rp and exp,
     /// the items it found and the characters it rescued (both kept on it until it reports back), the
-    /// monsters killed, and a cleared map; clearing the last map clears the game.</summary>
+    /// monsters killed, and a cleared map; clearing the last map clears the game. The lobby's steps
+    /// follow the return: its ad box may fall, and a boss's rewards wait behind the boss clear box.</summary>
     public void ParseExploreExit(JsonObjectCollection data, Dictionary<string, object> request)
     {
         CharacterOwn characterOwn = FindCharacter(PlayerManager.GetInst().m_lExploreWaitList, request["characterSrl"]);
@@ -1178,6 +1179,12 @@ public class CharacterManager{
         }
         PlayerManager.GetInst().m_isAllClear = bool.Parse(data["isAllClear"].GetValue().ToString());
         PlayerManager.GetInst().m_isExploreGetAdBox = (bool)request["isWatchableAd"];
+        PlayerManager.GetInst().m_isEndExplore = true;
+        if(data["rewards"] != null)
+        {
+            PlayerManager.GetInst().m_isClear = true;
+            RewardManager.GetInst().ParseRewardData((JsonArrayCollection)data["rewards"]);
+        }
 
         MissionManager.GetInst().SaveMissionProgressAfterExplore();
     }

@@ -220,6 +220,8 @@ public class WebServer : MonoBehaviour
             // LobbyScene and PlayScene
             case "user/updateTutorialProcType":
                 PlayerManager.GetInst().m_isClearTutorial = true;
+                // Played through, not skipped: the lobby gives its ad box for the clear.
+                PlayerManager.GetInst().m_isTutorialFirstClear = (int)request.m_dRequest["tutorialProcType"] == 2;
                 if (GetLobbyWebRequest() != null)
                 {
                     GetLobbyWebRequest().ClearTutorialComplete((bool)request.m_dRequest["isOnGoing"]);

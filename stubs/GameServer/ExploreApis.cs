@@ -84,7 +84,8 @@ namespace GameServer
         /// and rubies picked up are the user's. Alive, it keeps the items and rescued characters it
         /// brings (until it reports back); a clear of the map (isClear) marks it cleared. Answers the
         /// user's gold and rubies, the explorer, its items and rescued characters, and whether every
-        /// map is now cleared.</summary>
+        /// map is now cleared; a kill of the map's boss (bossMonsterId) also answers and credits the
+        /// rewards of its bossClearGachaId box.</summary>
         JsonObject ExploreExit(JsonObject request)
         {
             User user = SessionUser(request);
@@ -128,6 +129,10 @@ namespace GameServer
             answer["haveItems"] = haveItems;
             answer["rescueCharacters"] = rescueCharacters;
             answer["isAllClear"] = isAllClear;
+            Dictionary<string, string> mapRow = m_pExploreMaps.Find("id", (int)character["lastExploreMapId"]);
+            foreach (JsonNode id in (request["killMonsterIds"] as JsonArray) ?? new JsonArray())
+                if ((int)id == Table.Int(mapRow, "bossMonsterId") && Table.Int(mapRow, "bossClearGachaId") != 0)
+                    answer["rewards"] = GiveRewards(user, 5, Table.Int(mapRow, "bossClearGachaId"), 1);
             return answer;
         }
 

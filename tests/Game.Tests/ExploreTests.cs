@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -403,6 +404,70 @@ public class ExploreTests : GameSession
         Assert.Equal("LobbyScene", Shell.Execute("scene").Trim());
         Assert.True(map.m_isClear);
         Assert.False(PlayerManager.GetInst().m_isAllClear);
+    }
+
+    [Fact]
+    public void AfterKillingTheBossTheLobbyShowsItsClearBoxAndRewardThenTheAdBoxFallsAnHourAfterTheLast()
+    {
+        // The second map open, and a citizen of its level 3.
+        ToLobby();
+        GameServer.User user = m_pServer.Users.FindBySession(PlayerManager.GetInst().m_strSessionId);
+        user.m_pData["maps"].AsArray().Add(new JsonObject { ["mapId"] = 2, ["isClear"] = false });
+        user.m_pData["characters"][0]["exp"] = 300;
+        ToLobby(true);
+        // This run's draws: the boss comes, and the ad box falls when it is due.
+        MapManager.GetInst().GetMapData(2).m_iBossRate = 100;
+        GlobalManager.GetInst().GetConstMap()["RANDOM_AD_GACHA_RATE"] = "100";
+        Shell.Execute("call LobbyScene_Controller.OpenMapSelectPanel");
+        Shell.Execute("frames 30");
+        Shell.Execute("call LobbyScene_MapSelectPanel.UpdatePanel");
+        Shell.Execute("tap " + MAPS + "#2/Maps/MapSelectContent");
+        Shell.Execute("call LobbyScene_MapSelectPanel.SelectToggle");
+        Shell.Execute("call LobbyScene_MapSelectPanel.ShowCitizenList");
+        Shell.Execute("frames 10");
+        Shell.Execute("tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent");
+        Shell.Execute("frames 10");
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.GameStartBtn");
+        Shell.Execute("frames 120");
+        Shell.Execute("call PlayScene_Controller.OkCheckMission");
+        PlayScene_Controller play = Play();
+        Assert.Equal(2, MapManager.GetInst().GetNowSelectMap().m_iId);
+        Assert.Contains(play.GetStageMap()[play.GetStageMap().Count].m_pMonsters, m => m.m_isBoss);
+        for (int i = 1; i <= play.GetStageMap().Count; i++)
+        {
+            PlayScene_Controller.Stage stage = play.GetNowStage();
+            foreach (Monster monster in stage.m_pMonsters) monster.SufferDamage(100000);
+            Shell.Execute("wait 5");
+            MoveTo(play, new Vector3(stage.m_pMapGenerator.m_iMapWidthSellSzie / 2.0f, stage.m_pMapGenerator.m_iMapHeightSellSize / 2.0f, 0));
+            Shell.Execute("frames 2");
+            MoveTo(play, stage.m_pMapGenerator.m_pEndTile.transform.position);
+            Shell.Execute("wait 2");
+        }
+        Assert.Contains(MapManager.GetInst().GetMapData(2).m_iBossId, play.m_lKillMonsterList);
+        // The last box fell an hour and a minute ago.
+        PlayerManager.GetInst().m_iLastLobbyRandomAdBoxTs = SubUtill.GetServerTime() - 61 * 60;
+        Shell.Execute("call PlayScene_Controller.ResultOk");
+        Shell.Execute("frames 120");
+        Assert.Equal("LobbyScene", Shell.Execute("scene").Trim());
+
+        // The boss clear box first; its OK reveals the boss's box: the item the server gave.
+        LobbyScene_Controller lobby = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
+        Assert.Contains("SceneController/m_pBoxRewardInfoPanel/Label  label \"" + LanguageManager.GetInst().GetText("BOSS_CLEAR_REWARD") + "\"", Show("SceneController/m_pBoxRewardInfoPanel"));
+        Assert.Null(lobby.m_pLobbyRandomAdBoxObj);
+        Shell.Execute("call LobbyScene_BoxRewardInfoPanel.OkBtn");
+        Shell.Execute("frames 5");
+        Shell.Execute("call LobbyScene_RewardResultPanel.UpdateRewardResult");
+        Shell.Execute("wait 3");
+        JsonNode item = user.m_pData["items"].AsArray().Single(i => (int)i["characterSrl"] == 0);
+        Assert.Equal(3, ItemManager.GetInst().GetItemData((int)item["itemId"]).m_iGrade);
+        Assert.Contains("/m_pRewardContent/Name  label \"" + LanguageManager.GetInst().GetText("ITEM_" + (int)item["itemId"]) + "\"", Show(Shell.PathOf(lobby.m_pRewardResultPanel)));
+        Assert.Equal((int)item["itemId"], InventoryManager.GetInst().m_lItemInventory.Single().m_iId);
+
+        // Its close lets the lobby's steps go on: the ad box falls.
+        Shell.Execute("call LobbyScene_RewardResultPanel.UpdateRewardResult");
+        Shell.Execute("frames 5");
+        Assert.NotNull(lobby.m_pLobbyRandomAdBoxObj);
+        Assert.Equal(PlayerManager.GetInst().m_iLastLobbyRandomAdBoxTs, (int)user.Info["lastLobbyRandomAdTs"]);
     }
 
     [Fact]

@@ -164,6 +164,8 @@ public class TutorialTests : GameSession
         Assert.False(Lobby().m_pTutorialPanel.activeSelf);
         Assert.Same(own, PlayerManager.GetInst().m_lCharacterList.Single());
         Assert.Contains("SceneController/m_pGoldLabel  label \"" + gold + "\"", Show());
+        // The first clear gives the lobby's ad box.
+        Assert.NotNull(Lobby().m_pLobbyRandomAdBoxObj);
         Application.logMessageReceived -= log;
         Assert.Empty(errors);
         ToLobby(true);
@@ -196,6 +198,7 @@ public class TutorialTests : GameSession
         Assert.Same(citizen, PlayerManager.GetInst().m_lCharacterList.Single());
         Assert.Contains("SceneController/m_pGoldLabel  label \"" + gold + "\"", Show());
         Assert.DoesNotContain(Dialog("m_pOkCancelPanel", "TUTORIAL_FIRST"), Show(FEEDBACK));
+        Assert.Null(Lobby().m_pLobbyRandomAdBoxObj);
 
         // The server recorded it: the next login is not offered the tutorial.
         ToLobby(true);
