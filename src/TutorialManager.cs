@@ -525,8 +525,7 @@
 			    dicData = new Dictionary<string, object>();
 			    Dictionary<string, object> characterInfoData = new Dictionary<string, object>();
 
-			    // The speed-up cures every pollution level, so the citizen change that the next steps point at follows.
-			    characterInfoData.Add("cureCnt",lobbyScene.m_pSelectCharacter.m_pData.m_iStartPollutionLevel);
+			    characterInfoData.Add("cureCnt",lobbyScene.m_pSelectCharacter.m_iCureCount+1);
 			    characterInfoData.Add("shelterRoomTaskStartTs",SubUtill.GetServerTime());
 
 			    dicData.Add("character",characterInfoData);			

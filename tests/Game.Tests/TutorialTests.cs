@@ -98,7 +98,11 @@ public class TutorialTests : GameSession
         Assert.Equal(10, walk.m_iProgress);
         foreach (Monster monster in stage.m_pMonsters) monster.gameObject.SetActive(false);
         stage.m_pMonsters.Clear();
-        foreach (Transform target in new[] { stage.m_pItemBoxObjs[0].transform, stage.m_pItemBoxObjs[1].transform, stage.m_pCharacterObjs[0].transform })
+        // The tutorial's stage holds just the three it asks for, one of them a mutant of pollution level 1.
+        Transform[] targets = stage.m_pItemBoxObjs.Select(b => b.transform).Concat(stage.m_pCharacterObjs.Select(c => c.transform)).ToArray();
+        Assert.Equal(3, targets.Length);
+        Assert.Equal(1, stage.m_pCharacterObjs.Single(c => c.m_pTempCharacterOwn.m_pData.m_iGrade == 1).m_pTempCharacterOwn.m_pData.m_iStartPollutionLevel);
+        foreach (Transform target in targets)
         {
             MoveTo(play, target.position);
             Shell.Execute("wait 3.5");
@@ -144,6 +148,7 @@ public class TutorialTests : GameSession
         Step("tap SceneController/m_pMutationListPanel/m_pReuseGrid/LobbyScene_MutationListContent", 3750);
         Step("call Tutorial_PagePanel.NextContent", 3800);
         Step("call LobbyScene_MutationListContent.RubyCure", 3900);
+        Assert.Contains("m_pMutationReuseGrid/LobbyScene_MutationListContent/PollutionLabel  label \"0 / 1\"", Show("SceneController/m_pRoomPanel"));
         Step("call Tutorial_PagePanel.NextContent", 4000);
         Step("call LobbyScene_MutationListContent.Cure", 4100);
         Step("call Tutorial_PagePanel.NextContent", 4200);
