@@ -44,19 +44,19 @@ public class LobbyScene_RoomPanel : MonoBehaviour
 			LanguageManager.GetInst().GetText("SHELTER_ROOM_NAME_" + floorData.m_iShelterRoomId) + " [Lv." + nowLevelData.m_iLevel + "]";
 
 		string strCharVillage = string.Empty;
-		if ( RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iRelationAbilityType == PlayerManager.ABILITY_TYPE.CON)
+		if ( RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iRelationAbilityType == (int)eAbilityStatType.CON)
 		{
 			strCharVillage = "con";
 		}
-		else if( RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iRelationAbilityType == PlayerManager.ABILITY_TYPE.DEX)
+		else if( RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iRelationAbilityType == (int)eAbilityStatType.DEX)
 		{
 			strCharVillage = "dex";
 		}
-		else if( RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iRelationAbilityType == PlayerManager.ABILITY_TYPE.STR)
+		else if( RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iRelationAbilityType == (int)eAbilityStatType.STR)
 		{
 			strCharVillage = "str";
 		}
-		else if( RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iRelationAbilityType == PlayerManager.ABILITY_TYPE.LUCK)
+		else if( RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iRelationAbilityType == (int)eAbilityStatType.LUCK)
 		{
 			strCharVillage = "luck";
 		}
@@ -343,19 +343,19 @@ public class LobbyScene_RoomPanel : MonoBehaviour
 			if( work.Value.m_iId == characterOwn.m_iId)
 			{
 				RoomManager.RoomsData roomData = RoomManager.GetInst().GetRoomData(m_pLobbyScene.m_pSelectRoom.m_pFloorData.m_iShelterRoomId); 
-				if( roomData.m_iRelationAbilityType == PlayerManager.ABILITY_TYPE.CON)
+				if( roomData.m_iRelationAbilityType == (int)eAbilityStatType.CON)
 				{
 					abilityGold = CharacterManager.GetInst().GetConData(work.Value.GetCon()).m_iPlusCreateGold;
 				}
-				else if( roomData.m_iRelationAbilityType == PlayerManager.ABILITY_TYPE.DEX)
+				else if( roomData.m_iRelationAbilityType == (int)eAbilityStatType.DEX)
 				{
 					abilityGold = CharacterManager.GetInst().GetDexData(work.Value.GetDex()).m_iPlusCreateGold;
 				}
-				else if( roomData.m_iRelationAbilityType == PlayerManager.ABILITY_TYPE.STR)
+				else if( roomData.m_iRelationAbilityType == (int)eAbilityStatType.STR)
 				{
 					abilityGold = CharacterManager.GetInst().GetStrData(work.Value.GetStr()).m_iPlusCreateGold;
 				}
-				else if( roomData.m_iRelationAbilityType == PlayerManager.ABILITY_TYPE.LUCK)
+				else if( roomData.m_iRelationAbilityType == (int)eAbilityStatType.LUCK)
 				{
 					abilityGold = CharacterManager.GetInst().GetLuckData(work.Value.GetLuck()).m_iPlusCreateGold;
 				}

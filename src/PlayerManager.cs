@@ -16,14 +16,15 @@ public class PlayerManager//플레이어 정보(재화수 등)를 가지고 있�
     private static PlayerManager m_pInst;
 
     /// <summary>
-    /// Citizen abilities, the values of RoomManager.RoomsData.m_iRelationAbilityType, as ints since
-    /// callers compare that field directly.
+    /// The values of RoomManager.RoomsData.m_iRelationAbilityType (as ints) under the names
+    /// LobbyScene_CitizenListContent gives them: its STR picks the Con data and label, its CON the
+    /// Str ones. LobbyScene_RoomPanel names the same values by eAbilityStatType.
     /// </summary>
     public static class ABILITY_TYPE
     {
-        public const int CON = 1;
+        public const int STR = 1;
         public const int DEX = 2;
-        public const int STR = 3;
+        public const int CON = 3;
         public const int LUCK = 4;
     }
 

@@ -111,6 +111,33 @@ public class ShelterTests : GameSession
     }
 
     [Fact]
+    public void AFarmWorkersRowAndGoldInfoPredictWhatTheFarmPays()
+    {
+        // The farm's related ability is con; Kai's str differs from it.
+        Lobby(user =>
+        {
+            Floors(user, 3, 4);
+            JsonObject kai = Citizen(user, "Kai");
+            kai["con"] = 8;
+            kai["str"] = 1;
+            Seat(kai, 4, 1, Now());
+            user.Info["lastProductTs"] = Now() - 100;
+        });
+        Shell.Execute("touch " + Room(4));
+        Shell.Execute("call LobbyScene_CitizenListContent.OpenGoldProductInfo");
+        string panel = Show(ROOM_PANEL);
+        Assert.Contains(Line(ROOM_PANEL + "/AbilityType/Label", "label", "con"), panel);
+        string row = panel.Split('\n').Single(l => l.Contains("/Create/GoldBtn/Label"));
+        Assert.Contains(Line(ROOM_PANEL + "/m_pProductGoldInfoBack/TotalGold/Label", "label", row.Split('"')[1]), panel);
+
+        int gold = PlayerManager.GetInst().GetGold();
+        Shell.Execute("call LobbyScene_Controller.CreateGold");
+        Shell.Execute("wait 4");
+        int paid = (int)Me().Info["gold"] - gold - RoomManager.GetInst().GetRoomNowLevelData(RoomManager.GetInst().GetRoomFloorData(4)).m_iCreateGold;
+        Assert.EndsWith("label \"+" + paid + "\"", row);
+    }
+
+    [Fact]
     public void TheUnlockPanelListsTheConditionsAndAFloorOpensOnlyWhenTheyHold()
     {
         Lobby(user => { Floors(user, 3, 4, 5); user.Info["gold"] = 1000; user.m_pData["characters"][0]["jobId"] = 2; });
