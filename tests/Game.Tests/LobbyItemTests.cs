@@ -269,6 +269,20 @@ public class LobbyItemTests : GameSession
     }
 
     [Fact]
+    public void ARowsButtonCallsItsOwnRow()
+    {
+        ToLobby();
+        MissionManager.GetInst().IncreaseActiveMissionData(MissionManager.MissionType.AccExploreTime, 0, 60, 1);
+        Shell.Execute("call LobbyScene_Controller.OpenMissionPanel");
+        int gold = PlayerManager.GetInst().GetGold();
+        Shell.Execute("call SceneController/m_pMissionPanel/m_pMissionGrid/MissionContent#2/ProgressBar/LobbyScene_MissionContent.OnClickComplete");
+        Shell.Execute("frames 2");
+        Assert.Equal(gold + 100, PlayerManager.GetInst().GetGold());
+        Assert.Equal(721, PlayerManager.GetInst().m_pMissionList[0].m_iId);
+        Assert.DoesNotContain(PlayerManager.GetInst().m_pMissionList, m => m.m_iId == 722);
+    }
+
+    [Fact]
     public void TheMailListLoadsAReceivedMailCreditsItsRewardAndDeletedOnesGoAway()
     {
         ToLobby();

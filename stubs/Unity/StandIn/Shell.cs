@@ -54,7 +54,9 @@ namespace StandIn
                         Vector3 p = at.transform.position;
                         return p.x.ToString("0.##", CultureInfo.InvariantCulture) + " " + p.y.ToString("0.##", CultureInfo.InvariantCulture);
                     case "show": return Show(w.Length > 1 ? Rest(line, 1) : null);
-                    case "call": return CallMethod(w[1], w.Skip(2).ToArray());
+                    case "call":
+                        int n = Array.FindIndex(w, 1, x => x.Substring(x.LastIndexOf('/') + 1).Contains('.'));
+                        return CallMethod(string.Join(" ", w, 1, n), w.Skip(n + 1).ToArray());
                     case "tap": return Tap(Rest(line, 1));
                     case "touch": return Touch(Rest(line, 1));
                     case "input": return SetInput(w[1], Rest(line, 2));
@@ -158,10 +160,10 @@ namespace StandIn
 
         static string CallMethod(string target, string[] args)
         {
-            int dot = target.LastIndexOf('.');
-            string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
-            Component c = Player.FindActive(typeName);
-            if (c == null) return "error: no active " + typeName;
+            int slash = target.LastIndexOf('/'), dot = target.LastIndexOf('.');
+            string typeName = target.Substring(slash + 1, dot - slash - 1), method = target.Substring(dot + 1);
+            Component c = slash < 0 ? Player.FindActive(typeName) : Nearest(Find(target.Substring(0, slash)), typeName);
+            if (c == null) return "error: no active " + typeName + (slash < 0 ? string.Empty : " at " + target.Substring(0, slash));
             MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
                 .Where(x => x.Name == method && x.GetParameters().Length <= args.Length && (x.GetParameters().Length > 0 || args.Length == 0))
                 .OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
@@ -177,6 +179,14 @@ namespace StandIn
             object result = null;
             Player.Guard(() => result = m.Invoke(c, values));
             return m.ReturnType == typeof(void) ? string.Empty : (result ?? "null").ToString();
+        }
+
+        /// <summary>The component of the type on the active object or its nearest parent holding one (a row's button targets its row).</summary>
+        static Component Nearest(GameObject go, string typeName)
+        {
+            for (Transform t = go != null && go.activeInHierarchy ? go.transform : null; t != null; t = t.parent)
+                foreach (Component c in t.gameObject.GetComponents<Component>()) if (c.GetType().Name == typeName) return c;
+            return null;
         }
 
         static string Tap(string path)
