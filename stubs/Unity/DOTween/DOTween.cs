@@ -3,7 +3,8 @@
 // AppendInterval, AppendCallback), OnComplete, loops (Restart and Yoyo, -1 = endless), eases, ids,
 // Kill and IsPlaying. Only the members the game's scripts call. A tween plays on its own from its
 // creation unless it is put into a sequence, which then owns it; its start value is read on its
-// first step. A tween whose target was destroyed is killed rather than throwing.
+// first step. A tween whose target was destroyed is killed rather than throwing, and an error inside
+// a callback ends the callback and is logged, not thrown (DOTween's safe mode).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -191,9 +192,11 @@ namespace DG.Tweening
             Seek(eased, !back, callbacks);
         }
 
+        /// <summary>An error inside a callback ends it and is logged (DOTween's safe mode): a destroyed object's callback ends.</summary>
         internal static void Fire(Action callback)
         {
-            if (callback != null) StandIn.Player.Guard(callback);
+            try { if (callback != null) callback(); }
+            catch (Exception e) { Debug.Log("DOTween: an error inside a tween callback was taken care of: " + e.GetType().Name + ": " + e.Message); }
         }
 
         /// <summary>A getter or setter threw (DOTween's safe mode): the tween is killed and a message logged.</summary>

@@ -43,9 +43,11 @@ namespace UnityEngine
         }
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
-        /// <summary>The child at index; past the end the missing children are made blank (rule 2).</summary>
+        /// <summary>The child at index; past the end the missing children of a live blank object are made blank
+        /// (rule 2), others throw as Unity does.</summary>
         public Transform GetChild(int index)
         {
+            if (index >= m_lChildren.Count && (m_isDestroyed || !gameObject.m_isBlank)) throw new ArgumentOutOfRangeException("index", "Transform child out of bounds");
             while (index >= m_lChildren.Count) StandIn.Player.CreateBlank("GameObject", this);
             return m_lChildren[index];
         }
