@@ -10,11 +10,13 @@ using UnityEngine;
 public static class Program
 {
     /// <summary>The scenes of the build: LoginScene, LobbyScene and PlayScene have a "SceneController"
-    /// root holding the scene's controller; the controller's fields bring in the rest.</summary>
+    /// root holding the scene's controller (the lobby's PvP control a root "PvPController" of its own);
+    /// the controller's fields bring in the rest.</summary>
     public static void RegisterScenes()
     {
         Player.RegisterScene("LoginScene", new SceneRoot("SceneController", typeof(LoginScene_Controller)));
-        Player.RegisterScene("LobbyScene", new SceneRoot("SceneController", typeof(LobbyScene_Controller)) { Content = LobbyContent });
+        Player.RegisterScene("LobbyScene", new SceneRoot("SceneController", typeof(LobbyScene_Controller)) { Content = LobbyContent },
+            new SceneRoot("PvPController", typeof(LobbyScene_PvPControl)));
         Player.RegisterScene("PlayScene", new SceneRoot("SceneController", typeof(PlayScene_Controller)) { Content = PlayContent });
         Player.RegisterScene("InvasionScene", new SceneRoot("SceneController", typeof(InvasionScene_Controller)));
         Player.RegisterScene("EndingScene");
@@ -26,7 +28,7 @@ public static class Program
     /// recipe and decomposition lists in their scroll views; the category toggles of the inventory and
     /// the collection (one group each, on the "all" and the named-citizen tab); and in the map select a
     /// theme row (with its "Maps") for each map theme, holding a toggle row of the maps' group for each
-    /// active map whose first stage is of that theme.</summary>
+    /// active map whose first stage is of that theme; and the PvP panels kept closed until the game opens them.</summary>
     static void LobbyContent(GameObject root)
     {
         LobbyScene_Controller pLobbyScene = root.GetComponent<LobbyScene_Controller>();
@@ -106,6 +108,11 @@ public static class Program
                 }
             }
         }
+
+        foreach (GameObject pClosed in new[] { pLobbyScene.m_pLobbyPvP.m_pPvPPanel, pLobbyScene.m_pLobbyPvP.m_pPvPRewardPanel, pLobbyScene.m_pLobbyPvP.m_pPvPResultPanel })
+        {
+            pClosed.SetActive(false);
+        }
     }
 
     static void Touched(GameObject pObj, string strTag, Vector2 vSize, Vector2 vOffset)
@@ -118,7 +125,7 @@ public static class Program
 
     /// <summary>What the play scene's author set: four rows of the info log, three rows for the mission
     /// toasts, the HP glow's pulse, and the result panel, the dialogs and the stage clear label kept closed until the game
-    /// opens them.</summary>
+    /// opens them; the market and reward panels, which the game makes when it opens them, are none before.</summary>
     static void PlayContent(GameObject root)
     {
         PlayScene_Controller pPlayScene = root.GetComponent<PlayScene_Controller>();
@@ -140,6 +147,8 @@ public static class Program
         {
             pClosed.SetActive(false);
         }
+        UnityEngine.Object.DestroyImmediate(pPlayScene.m_pMarketPanel);
+        UnityEngine.Object.DestroyImmediate(pPlayScene.m_pRewardResultPanel);
     }
 
     public static void Main(string[] args)

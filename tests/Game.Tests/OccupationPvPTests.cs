@@ -11,7 +11,7 @@ public class OccupationPvPTests : GameSession
 {
     const string OCCUPATION = "SceneController/m_pOccupationSelectPanel";
     const string CITIZENS = "SceneController/m_pOccupationCitizenListPanel";
-    const string PVP = "SceneController/m_pLobbyPvP";
+    const string PVP = "PvPController";
 
     static LobbyScene_Controller Lobby() { return GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>(); }
 
