@@ -44,7 +44,7 @@ public class LoginSceneTests : GameSession
         Shell.Execute("call LoginScene_Controller.ProvisionOkBtn");
         string screen = Show();
         Assert.DoesNotContain("ProvisionBack", screen);
-        Assert.Contains("SceneController/m_pSelectLoginTypePanel/SocialBtn  sprite login_gamecenter", screen);
+        Assert.Contains("SceneController/m_pSelectLoginTypePanel/SocialBtn  sprite login_google", screen);
         Assert.Equal(1, PlayerPrefs.GetInt("Provision"));
     }
 
@@ -128,7 +128,7 @@ public class LoginSceneTests : GameSession
         Shell.Execute("call LoginScene_Controller.SelectLoginTypeSocial");
         Shell.Execute("frames 2");
         string screen = Show();
-        Assert.Contains(Dialog("m_pOkPanel", "GAMECENTER_LOGIN_FAIL"), screen);
+        Assert.Contains(Dialog("m_pOkPanel", "GOOGLE_LOGIN_FAIL"), screen);
         Assert.Contains("SceneController/m_pSelectLoginTypePanel/SocialBtn", screen);
         Assert.Equal(string.Empty, PlayerPrefs.GetString("LoginType"));
     }

@@ -67,6 +67,10 @@ namespace GooglePlayGames
         PlayGamesPlatform() { }
 
         public static PlayGamesPlatform Instance { get { return s_pInstance; } }
+        public static bool DebugLogEnabled { get; set; }
+
+        /// <summary>Would make Play Games the Social platform; Social.localUser stays the one nobody signs in as.</summary>
+        public static PlayGamesPlatform Activate() { return s_pInstance; }
 
         public void SignOut() { }
     }
