@@ -1,7 +1,8 @@
 // Stand-in for the game server's lobby apis of the player's belongings (LobbyScene_WebRequest):
 // equipping, decomposing, fuel, selling, the inventory's level, the market, missions and the
 // storage's mails. Prices, rewards and drops come from the same tables the client reads; an in-app
-// sale is given only against the store's receipt, which only a test's store hands the game.
+// sale is given only against the store's receipt, which only a test's store hands the game, and only
+// while test code has turned paying on (PaysInApp): otherwise it is refused.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -172,14 +173,21 @@ namespace GameServer
             return answer;
         }
 
-        /// <summary>An in-app sale is paid when the request carries the store's receipt of its product: inAppPaidObj,
-        /// base64 of {signed_data: {productId, ...}, signature, transactionID}. No signature is checked.</summary>
-        static bool IsPaidInApp(JsonObject request, Dictionary<string, string> sale)
+        /// <summary>Set by test code alone (no start argument or setting does): in-app sales are paid against their receipts.</summary>
+        public bool PaysInApp;
+
+        /// <summary>An in-app sale is paid only while PaysInApp is on, when the request carries the store's receipt of its
+        /// product: inAppPaidObj, base64 of {signed_data: {productId, ...}, signature, transactionID}. No signature is
+        /// checked; a malformed receipt is unpaid.</summary>
+        bool IsPaidInApp(JsonObject request, Dictionary<string, string> sale)
         {
-            string paid = (string)request["inAppPaidObj"];
-            if (string.IsNullOrEmpty(paid)) return false;
-            JsonNode receipt = JsonNode.Parse(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(paid)));
-            return (string)receipt["signed_data"]?["productId"] == sale["inAppName"];
+            if (!PaysInApp) return false;
+            try
+            {
+                JsonNode receipt = JsonNode.Parse(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)request["inAppPaidObj"] ?? "")));
+                return (string)receipt?["signed_data"]?["productId"] == sale["inAppName"];
+            }
+            catch (Exception) { return false; }
         }
 
         /// <summary>closeId makes way for openId: free once a day (lastRefreshMissionTs), else for MISSION_CHANGE_RUBY.</summary>

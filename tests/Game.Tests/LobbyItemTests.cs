@@ -238,6 +238,22 @@ public class LobbyItemTests : GameSession
     }
 
     [Fact]
+    public void AReceiptIsRefusedUnlessTestCodeTurnsPayingOnAndAMalformedOneFailsAsTheBuy()
+    {
+        ToLobby();
+        string receipt = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("{\"signed_data\":{\"productId\":\"starter_pack_1\"},\"signature\":\"s\",\"transactionID\":\"T1\"}"));
+        foreach (string paid in new[] { receipt, "not-a-receipt" })
+        {
+            Shell.Find(FEEDBACK + "/m_pOkPanel").SetActive(false);
+            Shell.Execute("call LobbyScene_WebRequest.MarketBuy 1 " + paid);
+            Shell.Execute("frames 2");
+            Assert.Contains("MARKET_BUY_ERROR_1", Show(FEEDBACK + "/m_pOkPanel"));
+            Assert.Equal(0, MarketManager.GetInst().GetMarketSaleData(1).m_iNowBuyCnt);
+            m_pServer.PaysInApp = true;
+        }
+    }
+
+    [Fact]
     public void AMetMissionPaysItsRewardAndAChangeIsFreeOncePerDayThenCostsRuby()
     {
         ToLobby();

@@ -84,6 +84,7 @@ public class PluginTests : GameSession
 
         PayingStore store = new PayingStore(InAppManager.Instance, "starter_pack_1");
         InAppManager.Instance.OnInitialized(store, store);
+        m_pServer.PaysInApp = true;
         try
         {
             BuyStarterPack();
