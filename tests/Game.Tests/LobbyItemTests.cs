@@ -238,6 +238,22 @@ public class LobbyItemTests : GameSession
     }
 
     [Fact]
+    public void AReceiptIsRefusedUnlessTestCodeTurnsPayingOnAndAMalformedOneFailsAsTheBuy()
+    {
+        ToLobby();
+        string receipt = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("{\"signed_data\":{\"productId\":\"starter_pack_1\"},\"signature\":\"s\",\"transactionID\":\"T1\"}"));
+        foreach (string paid in new[] { receipt, "not-a-receipt" })
+        {
+            Shell.Find(FEEDBACK + "/m_pOkPanel").SetActive(false);
+            Shell.Execute("call LobbyScene_WebRequest.MarketBuy 1 " + paid);
+            Shell.Execute("frames 2");
+            Assert.Contains("MARKET_BUY_ERROR_1", Show(FEEDBACK + "/m_pOkPanel"));
+            Assert.Equal(0, MarketManager.GetInst().GetMarketSaleData(1).m_iNowBuyCnt);
+            m_pServer.PaysInApp = true;
+        }
+    }
+
+    [Fact]
     public void AMetMissionPaysItsRewardAndAChangeIsFreeOncePerDayThenCostsRuby()
     {
         ToLobby();
@@ -266,6 +282,20 @@ public class LobbyItemTests : GameSession
         Shell.Execute("frames 2");
         Assert.Equal(40, PlayerManager.GetInst().GetRuby());
         Assert.Equal(40, (int)ServerUser().Info["ruby"]);
+    }
+
+    [Fact]
+    public void ARowsButtonCallsItsOwnRow()
+    {
+        ToLobby();
+        MissionManager.GetInst().IncreaseActiveMissionData(MissionManager.MissionType.AccExploreTime, 0, 60, 1);
+        Shell.Execute("call LobbyScene_Controller.OpenMissionPanel");
+        int gold = PlayerManager.GetInst().GetGold();
+        Shell.Execute("call SceneController/m_pMissionPanel/m_pMissionGrid/MissionContent#2/ProgressBar/LobbyScene_MissionContent.OnClickComplete");
+        Shell.Execute("frames 2");
+        Assert.Equal(gold + 100, PlayerManager.GetInst().GetGold());
+        Assert.Equal(721, PlayerManager.GetInst().m_pMissionList[0].m_iId);
+        Assert.DoesNotContain(PlayerManager.GetInst().m_pMissionList, m => m.m_iId == 722);
     }
 
     [Fact]
