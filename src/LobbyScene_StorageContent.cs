@@ -179,7 +179,7 @@ public class LobbyScene_StorageContent : MonoBehaviour {
 
 	public void ReplayPvPResult(){
 
-		if( GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>()!=null){
+		if( GameObject.Find("SceneController").GetComponent<LobbyScene_WebRequest>()!=null){
 			GameObject.Find("PvPController").GetComponent<LobbyScene_PvPControl>().PvPReplayByPostMsg(m_pStorageData.m_jRef);
 		}
 	}

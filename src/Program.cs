@@ -10,12 +10,13 @@ using UnityEngine;
 public static class Program
 {
     /// <summary>The scenes of the build: LoginScene, LobbyScene and PlayScene have a "SceneController"
-    /// root holding the scene's controller (the lobby's PvP control a root "PvPController" of its own);
+    /// root holding the scene's controller (in the lobby with its WebRequest beside it, which the storage's replay
+    /// looks for there, and the PvP control a root "PvPController" of its own);
     /// the controller's fields bring in the rest.</summary>
     public static void RegisterScenes()
     {
         Player.RegisterScene("LoginScene", new SceneRoot("SceneController", typeof(LoginScene_Controller)));
-        Player.RegisterScene("LobbyScene", new SceneRoot("SceneController", typeof(LobbyScene_Controller)) { Content = LobbyContent },
+        Player.RegisterScene("LobbyScene", new SceneRoot("SceneController", typeof(LobbyScene_Controller), typeof(LobbyScene_WebRequest)) { Content = LobbyContent },
             new SceneRoot("PvPController", typeof(LobbyScene_PvPControl)));
         Player.RegisterScene("PlayScene", new SceneRoot("SceneController", typeof(PlayScene_Controller)) { Content = PlayContent });
         Player.RegisterScene("InvasionScene", new SceneRoot("SceneController", typeof(InvasionScene_Controller)));
