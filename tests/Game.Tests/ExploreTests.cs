@@ -400,11 +400,9 @@ public class ExploreTests : GameSession
         Assert.Contains("m_pMutationListContent(Clone)/Name  label \"NAME : " + rescued.m_pTempCharacterOwn.m_pData.m_strName + "\"", panel);
     }
 
-    [Fact]
-    public void LeavingTheLastStageThroughItsDoorClearsTheMapAndTheResultsTakeItHome()
+    /// <summary>Each stage in turn: its monsters killed, then out through its door.</summary>
+    static void ClearEveryStage(PlayScene_Controller play)
     {
-        PlayScene_Controller play = ToPlay();
-        MapManager.MapData map = MapManager.GetInst().GetNowSelectMap();
         for (int i = 1; i <= play.GetStageMap().Count; i++)
         {
             PlayScene_Controller.Stage stage = play.GetNowStage();
@@ -415,6 +413,14 @@ public class ExploreTests : GameSession
             MoveTo(play, stage.m_pMapGenerator.m_pEndTile.transform.position);
             Assert.Empty(RunSeconds(2));
         }
+    }
+
+    [Fact]
+    public void LeavingTheLastStageThroughItsDoorClearsTheMapAndTheResultsTakeItHome()
+    {
+        PlayScene_Controller play = ToPlay();
+        MapManager.MapData map = MapManager.GetInst().GetNowSelectMap();
+        ClearEveryStage(play);
 
         Assert.True(play.GetClear());
         Assert.Contains("SceneController/m_pResultPanel/GameState  label \"" + LanguageManager.GetInst().GetText("EXPLORE_END") + "\"", Show());
@@ -452,16 +458,7 @@ public class ExploreTests : GameSession
         PlayScene_Controller play = Play();
         Assert.Equal(2, MapManager.GetInst().GetNowSelectMap().m_iId);
         Assert.Contains(play.GetStageMap()[play.GetStageMap().Count].m_pMonsters, m => m.m_isBoss);
-        for (int i = 1; i <= play.GetStageMap().Count; i++)
-        {
-            PlayScene_Controller.Stage stage = play.GetNowStage();
-            foreach (Monster monster in stage.m_pMonsters) monster.SufferDamage(100000);
-            Shell.Execute("wait 5");
-            MoveTo(play, new Vector3(stage.m_pMapGenerator.m_iMapWidthSellSzie / 2.0f, stage.m_pMapGenerator.m_iMapHeightSellSize / 2.0f, 0));
-            Shell.Execute("frames 2");
-            MoveTo(play, stage.m_pMapGenerator.m_pEndTile.transform.position);
-            Shell.Execute("wait 2");
-        }
+        ClearEveryStage(play);
         Assert.Contains(MapManager.GetInst().GetMapData(2).m_iBossId, play.m_lKillMonsterList);
         // The last box fell an hour and a minute ago.
         PlayerManager.GetInst().m_iLastLobbyRandomAdBoxTs = SubUtill.GetServerTime() - 61 * 60;
