@@ -273,7 +273,8 @@ public class LobbyScene_PvPControl : MonoBehaviour
         }
         else
         {
-            // 다시보기는 결과만 보여 준다
+            // 다시보기는 결과만 보여 준다: 메일의 isWin 처럼 방어자의 결과
+            PvPManager.GetInst().m_isWin = !isWin;
             RewardManager.GetInst().m_lParseRewardDataList.Clear();
             BattleEndComplete();
         }

@@ -15,12 +15,42 @@ public static class Program
     /// the controller's fields bring in the rest.</summary>
     public static void RegisterScenes()
     {
-        Player.RegisterScene("LoginScene", new SceneRoot("SceneController", typeof(LoginScene_Controller)));
+        Player.RegisterScene("LoginScene", new SceneRoot("SceneController", typeof(LoginScene_Controller)) { Content = LoginContent });
         Player.RegisterScene("LobbyScene", new SceneRoot("SceneController", typeof(LobbyScene_Controller), typeof(LobbyScene_WebRequest)) { Content = LobbyContent },
             new SceneRoot("PvPController", typeof(LobbyScene_PvPControl)));
         Player.RegisterScene("PlayScene", new SceneRoot("SceneController", typeof(PlayScene_Controller)) { Content = PlayContent });
-        Player.RegisterScene("InvasionScene", new SceneRoot("SceneController", typeof(InvasionScene_Controller)));
+        Player.RegisterScene("InvasionScene", new SceneRoot("SceneController", typeof(InvasionScene_Controller))
+            { Content = root => FeedbackContent(root.GetComponent<InvasionScene_Controller>().m_pFeedBackPanel) });
         Player.RegisterScene("EndingScene");
+    }
+
+    /// <summary>What the login scene's author set: the logo, the warning, the login type choice, the register
+    /// panel, the permission check and the feedback panel's dialogs kept closed until the game opens them.</summary>
+    static void LoginContent(GameObject root)
+    {
+        LoginScene_Controller pLoginScene = root.GetComponent<LoginScene_Controller>();
+        Closed(pLoginScene.m_pLogo, pLoginScene.m_pWarning, pLoginScene.m_pSelectLoginTypePanel, pLoginScene.m_pRegistPanel, pLoginScene.m_pAndroidPermissionCheckPanel);
+        FeedbackContent(pLoginScene.m_pFeedBackPanel);
+    }
+
+    /// <summary>The feedback panel, one prefab in every scene: its four dialogs carry the names the lobby's back key
+    /// finds them by, and they, the loading panel and the black back are closed until the game opens them.</summary>
+    static void FeedbackContent(UI_FeedbackPanel pFeedBackPanel)
+    {
+        pFeedBackPanel.m_pOkPanel.name = "OkBack";
+        pFeedBackPanel.m_pOkCancelPanel.name = "OkCancelBack";
+        pFeedBackPanel.m_pImgOkPanel.name = "ImgOkBack";
+        pFeedBackPanel.m_pImgOkCancelPanel.name = "ImgOkCancelBack";
+        Closed(pFeedBackPanel.m_pOkPanel.gameObject, pFeedBackPanel.m_pOkCancelPanel.gameObject, pFeedBackPanel.m_pImgOkPanel.gameObject,
+            pFeedBackPanel.m_pImgOkCancelPanel.gameObject, pFeedBackPanel.m_pLoadingPanel, pFeedBackPanel.m_pBlackBack);
+    }
+
+    static void Closed(params GameObject[] aObjects)
+    {
+        foreach (GameObject pObj in aObjects)
+        {
+            pObj.SetActive(false);
+        }
     }
 
     /// <summary>What the lobby scene's author set: a mission row for each mission the player holds at
@@ -29,7 +59,8 @@ public static class Program
     /// recipe and decomposition lists in their scroll views; the category toggles of the inventory and
     /// the collection (one group each, on the "all" and the named-citizen tab); and in the map select a
     /// theme row (with its "Maps") for each map theme, holding a toggle row of the maps' group for each
-    /// active map whose first stage is of that theme; and the PvP panels kept closed until the game opens them.</summary>
+    /// active map whose first stage is of that theme; and the panels, their black backs and the dialogs kept closed until
+    /// the game opens them, the PvP control's too; the market and reward panels, which the game makes when it opens them, are none before.</summary>
     static void LobbyContent(GameObject root)
     {
         LobbyScene_Controller pLobbyScene = root.GetComponent<LobbyScene_Controller>();
@@ -110,10 +141,22 @@ public static class Program
             }
         }
 
-        foreach (GameObject pClosed in new[] { pLobbyScene.m_pLobbyPvP.m_pPvPPanel, pLobbyScene.m_pLobbyPvP.m_pPvPRewardPanel, pLobbyScene.m_pLobbyPvP.m_pPvPResultPanel })
-        {
-            pClosed.SetActive(false);
-        }
+        Closed(pLobbyScene.m_pRoomPanel, pLobbyScene.m_pMissionPanel, pLobbyScene.m_pDailyRewardPanel, pLobbyScene.m_pMapSelectPanel,
+            pLobbyScene.m_pCitizenListPanel, pLobbyScene.m_pMutationListPanel, pLobbyScene.m_pCitizenInfoPanel, pLobbyScene.m_pUnLockRoomPanel,
+            pLobbyScene.m_pItemListPanel, pLobbyScene.m_pExploreReturnPanel, pLobbyScene.m_pDecomposeItemListPanel, pLobbyScene.m_pEquipItemListPanel,
+            pLobbyScene.m_pItemRecipeListPanel, pLobbyScene.m_pStorageListPanel, pLobbyScene.m_pBoxRewardInfoPanel, pLobbyScene.m_pCollectionPanel,
+            pLobbyScene.m_pSettingPanel, pLobbyScene.m_pProductItemResultPanel, pLobbyScene.m_pItemRecipeGetPanel, pLobbyScene.m_pPromoCodeInputPanel,
+            pLobbyScene.m_pCreditsPanel, pLobbyScene.m_pGuideListPanel, pLobbyScene.m_pGuidePanel, pLobbyScene.m_pLanguagePanel,
+            pLobbyScene.m_pOccupationSelectPanel, pLobbyScene.m_pOccupationInfoPanel, pLobbyScene.m_pOccupationCitizenListPanel,
+            pLobbyScene.m_pOccupationRewardBack, pLobbyScene.m_pTotalRankPanel, pLobbyScene.m_pMappingRegistPanel, pLobbyScene.m_pMappingLoginPanel,
+            pLobbyScene.m_pBuyInfoPanel, pLobbyScene.m_pTutorialPanel, pLobbyScene.m_pBlackBG, pLobbyScene.m_pMarketBackPanel.transform.Find("BlackBack").gameObject,
+            pLobbyScene.m_pRewardBackPanel.transform.Find("BlackBack").gameObject, pLobbyScene.m_pRoomPanel.GetComponent<LobbyScene_RoomPanel>().m_pProductGoldInfoBack,
+            pLobbyScene.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().m_pChangeNameBack,
+            pLobbyScene.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().m_pLevelUpBack,
+            pLobbyScene.m_pLobbyPvP.m_pPvPPanel, pLobbyScene.m_pLobbyPvP.m_pPvPRewardPanel, pLobbyScene.m_pLobbyPvP.m_pPvPResultPanel);
+        FeedbackContent(pLobbyScene.m_pFeedBackPanel);
+        UnityEngine.Object.DestroyImmediate(pLobbyScene.m_pMarketPanel);
+        UnityEngine.Object.DestroyImmediate(pLobbyScene.m_pRewardResultPanel);
     }
 
     static void Touched(GameObject pObj, string strTag, Vector2 vSize, Vector2 vOffset)
@@ -141,13 +184,8 @@ public static class Program
 
         pPlayScene.m_pHPEffect.gameObject.AddComponent<TweenScale>();
 
-        UI_FeedbackPanel pFeedBackPanel = pPlayScene.m_pFeedBackPanel;
-        foreach (GameObject pClosed in new[] { pPlayScene.m_pResultPanel, pPlayScene.m_pStageClearLabel, pPlayScene.m_pStageClearEffect,
-            pPlayScene.m_pTutorialPanel, pPlayScene.m_pUIBlackBack, pFeedBackPanel.m_pOkPanel.gameObject, pFeedBackPanel.m_pOkCancelPanel.gameObject,
-            pFeedBackPanel.m_pImgOkPanel.gameObject, pFeedBackPanel.m_pImgOkCancelPanel.gameObject, pFeedBackPanel.m_pLoadingPanel, pFeedBackPanel.m_pBlackBack })
-        {
-            pClosed.SetActive(false);
-        }
+        Closed(pPlayScene.m_pResultPanel, pPlayScene.m_pStageClearLabel, pPlayScene.m_pStageClearEffect, pPlayScene.m_pTutorialPanel, pPlayScene.m_pUIBlackBack);
+        FeedbackContent(pPlayScene.m_pFeedBackPanel);
         UnityEngine.Object.DestroyImmediate(pPlayScene.m_pMarketPanel);
         UnityEngine.Object.DestroyImmediate(pPlayScene.m_pRewardResultPanel);
     }

@@ -98,7 +98,7 @@ public class ExploreTests : GameSession
         Assert.Contains("sprite lobby_map_stage_icon", Line(Show("SceneController/m_pMapSelectPanel"), MAPS + "#2/Maps/MapSelectContent"));
 
         // The second map opens the invasion too.
-        Assert.Contains(Dialog("m_pOkPanel", "INVASION_UNLOCK_SHOW"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "INVASION_UNLOCK_SHOW"), Show(FEEDBACK));
         Shell.Execute("call UI_Ok.OkBtn");
 
         // Short of half its HP, the citizen is not sent to the first map.
@@ -109,7 +109,7 @@ public class ExploreTests : GameSession
         PlayerManager.GetInst().m_lCharacterList[0].m_iHp = 1;
         Shell.Execute("tap SceneController/m_pCitizenListPanel/m_pReuseGrid/LobbyScene_CitizenListContent");
         Shell.Execute("frames 10");
-        Assert.Contains(Dialog("m_pImgOkCancelPanel", "WARNING_OK_CANCEL_1_MAIN"), Show(FEEDBACK));
+        Assert.Contains(Dialog("ImgOkCancelBack", "WARNING_OK_CANCEL_1_MAIN"), Show(FEEDBACK));
         Assert.Equal("LobbyScene", Shell.Execute("scene").Trim());
     }
 
@@ -497,7 +497,7 @@ public class ExploreTests : GameSession
         Shell.Execute("wait 2");
         Shell.Execute("call UI_Ok.OkBtn");
         Shell.Execute("call PlayScene_Controller.ResultOk");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "LACK_RUBY_GO_MARKET"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkCancelBack", "LACK_RUBY_GO_MARKET"), Show(FEEDBACK));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("frames 30");
 

@@ -36,10 +36,6 @@ public abstract class GameSession : IDisposable
         if (!keepPrefs) PlayerPrefs.DeleteAll();
         Program.RegisterScenes();
         Player.LoadScene("LoginScene");
-        // The scene keeps these panels closed until the code opens them; the stand-in makes them open.
-        foreach (string panel in new[] { "SceneController/m_pRegistPanel", "SceneController/m_pSelectLoginTypePanel",
-            FEEDBACK + "/m_pOkPanel", FEEDBACK + "/m_pOkCancelPanel", FEEDBACK + "/m_pLoadingPanel" })
-            Shell.Find(panel).SetActive(false);
     }
 
     /// <summary>Runs the seconds of game time and answers the exceptions the callbacks threw meanwhile.</summary>

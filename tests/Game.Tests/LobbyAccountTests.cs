@@ -56,7 +56,7 @@ public class LobbyAccountTests : GameSession
         ToLobby();
         Shell.Execute("call LobbyScene_Controller.OpenSettingPanel");
         Shell.Execute("call LobbyScene_SettingPanel.DropOutBtn");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "DROPOUT_POPUP"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkCancelBack", "DROPOUT_POPUP"), Show(FEEDBACK));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("wait 3");
         Assert.Equal("LoginScene", Shell.Execute("scene"));
@@ -72,14 +72,14 @@ public class LobbyAccountTests : GameSession
         Shell.Execute("input SceneController/m_pPromoCodeInputPanel/PromoCode CODE42");
         Shell.Execute("call LobbyScene_Controller.PromoCodeOk");
         Shell.Execute("frames 2");
-        Assert.Contains(Dialog("m_pOkPanel", "CHEMI_PROMO_COMPLETE"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "CHEMI_PROMO_COMPLETE"), Show(FEEDBACK));
         Assert.Contains("SceneController/m_pStorageBtn/Count  label \"2\"", Show("SceneController/m_pStorageBtn"));
 
         Shell.Execute("call LobbyScene_Controller.OpenPromoCodeInputPanel");
         Shell.Execute("input SceneController/m_pPromoCodeInputPanel/PromoCode CHEMI43");
         Shell.Execute("call LobbyScene_Controller.PromoCodeOk");
         Shell.Execute("frames 2");
-        Assert.Contains("PROMO_ERROR_1", Show(FEEDBACK + "/m_pOkPanel"));
+        Assert.Contains("PROMO_ERROR_1", Show(FEEDBACK + "/OkBack"));
     }
 
     [Fact]
@@ -91,14 +91,14 @@ public class LobbyAccountTests : GameSession
         Shell.Execute("input SceneController/m_pMappingRegistPanel/m_pPw1Input pass01");
         Shell.Execute("input SceneController/m_pMappingRegistPanel/m_pPw2Input pass01");
         Shell.Execute("call LobbyScene_MappingRegistPanel.OkBtn");
-        Assert.Contains(Dialog("m_pOkPanel", "MAPPING_REGIST_ERROR"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "MAPPING_REGIST_ERROR"), Show(FEEDBACK));
 
         Shell.Execute("input SceneController/m_pMappingRegistPanel/m_pIdInput hana01");
         Shell.Execute("input SceneController/m_pMappingRegistPanel/m_pPw1Input pass01");
         Shell.Execute("input SceneController/m_pMappingRegistPanel/m_pPw2Input pass01");
         Shell.Execute("call LobbyScene_MappingRegistPanel.OkBtn");
         Shell.Execute("frames 2");
-        Assert.Contains(Dialog("m_pOkPanel", "MAPPING_REGIST_SUCCESS").Replace("#1", "hana01"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "MAPPING_REGIST_SUCCESS").Replace("#1", "hana01"), Show(FEEDBACK));
         Assert.Equal("hana01", PlayerManager.GetInst().m_strMappingId);
 
         // Another device's new guest logs in Hana's account by its id and password.
@@ -111,12 +111,12 @@ public class LobbyAccountTests : GameSession
         Shell.Execute("input SceneController/m_pMappingLoginPanel/m_pPwInput wrong1");
         Shell.Execute("call LobbyScene_MappingLoginPanel.OkBtn");
         Shell.Execute("frames 2");
-        Assert.Contains("USER_MAPPING_GET_ACCOUNT_1", Show(FEEDBACK + "/m_pOkPanel"));
+        Assert.Contains("USER_MAPPING_GET_ACCOUNT_1", Show(FEEDBACK + "/OkBack"));
 
         Shell.Execute("input SceneController/m_pMappingLoginPanel/m_pPwInput pass01");
         Shell.Execute("call LobbyScene_MappingLoginPanel.OkBtn");
         Shell.Execute("frames 2");
-        Assert.Contains("Label  label \"" + LanguageManager.GetInst().GetText("MAPPING_GET_SUCCESS", "Hana"), Show(FEEDBACK + "/m_pOkCancelPanel"));
+        Assert.Contains("Label  label \"" + LanguageManager.GetInst().GetText("MAPPING_GET_SUCCESS", "Hana"), Show(FEEDBACK + "/OkCancelBack"));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("wait 3");
         Assert.Equal("LoginScene", Shell.Execute("scene"));

@@ -71,7 +71,7 @@ public class LobbyItemTests : GameSession
 
         // The suit's decomposition, after its confirm, gives work-suit materials (scrap) in their own list.
         Shell.Execute("call LobbyScene_ItemListContent.DecomposeItem");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "DECOMPOSE_ITEM").Replace("#1", LanguageManager.GetInst().GetText("ITEM_2001")), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkCancelBack", "DECOMPOSE_ITEM").Replace("#1", LanguageManager.GetInst().GetText("ITEM_2001")), Show(FEEDBACK));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("frames 2");
         Assert.Contains("m_pDecomposeItemListTable/m_pItemListContent(Clone)/ItemImg/Img  sprite item_scrap", Show("SceneController/m_pDecomposeItemListPanel"));
@@ -113,7 +113,7 @@ public class LobbyItemTests : GameSession
 
         // Level 1 holds 30 and costs the 50 rubies a new player has; level 2 (40) costs 100.
         Shell.Execute("call LobbyScene_InventoryPanel.UpgradeInventory");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "INVENTORY_UP").Replace("#1", "50"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkCancelBack", "INVENTORY_UP").Replace("#1", "50"), Show(FEEDBACK));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("wait 2");
         string screen = Show(INVENTORY);
@@ -122,7 +122,7 @@ public class LobbyItemTests : GameSession
         Assert.Contains("SceneController/m_pRubyLabel  label \"0\"", Show("SceneController/m_pRubyLabel"));
 
         Shell.Execute("call LobbyScene_InventoryPanel.UpgradeInventory");
-        Assert.Contains(Dialog("m_pOkPanel", "LACK_RUBY"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "LACK_RUBY"), Show(FEEDBACK));
         Assert.Equal(2, (int)ServerUser().Info["inventoryLevel"]);
     }
 
@@ -207,7 +207,7 @@ public class LobbyItemTests : GameSession
 
         Shell.Execute("call LobbyScene_MarketNormalContent.SelectProduct");
         Shell.Execute("call LobbyScene_MarketPanel.BuyFeedBackOkBtn");
-        Assert.Contains(Dialog("m_pOkPanel", "LACK_GOLD"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "LACK_GOLD"), Show(FEEDBACK));
 
         // The daily package, once a day: its four rewards one tap at a time, then sold out.
         Shell.Find(MARKET + "/m_pPackageGrid/m_pPackageContent(Clone)#2").GetComponent<LobbyScene_MarketPackageContent>().SelectPackage();
@@ -231,7 +231,7 @@ public class LobbyItemTests : GameSession
         Shell.Execute("call LobbyScene_MarketNormalContent.SelectProduct");
         Shell.Execute("call LobbyScene_MarketPanel.BuyFeedBackOkBtn");
         Shell.Execute("frames 2");
-        Assert.Contains("MARKET_BUY_ERROR_1", Show(FEEDBACK + "/m_pOkPanel"));
+        Assert.Contains("MARKET_BUY_ERROR_1", Show(FEEDBACK + "/OkBack"));
         Assert.Equal(1000, PlayerManager.GetInst().GetGold());
         Assert.Empty(RewardManager.GetInst().m_lParseRewardDataList);
         Assert.Equal(500, (int)ServerUser().Info["gold"]);
@@ -244,10 +244,10 @@ public class LobbyItemTests : GameSession
         string receipt = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("{\"signed_data\":{\"productId\":\"starter_pack_1\"},\"signature\":\"s\",\"transactionID\":\"T1\"}"));
         foreach (string paid in new[] { receipt, "not-a-receipt" })
         {
-            Shell.Find(FEEDBACK + "/m_pOkPanel").SetActive(false);
+            Shell.Find(FEEDBACK + "/OkBack").SetActive(false);
             Shell.Execute("call LobbyScene_WebRequest.MarketBuy 1 " + paid);
             Shell.Execute("frames 2");
-            Assert.Contains("MARKET_BUY_ERROR_1", Show(FEEDBACK + "/m_pOkPanel"));
+            Assert.Contains("MARKET_BUY_ERROR_1", Show(FEEDBACK + "/OkBack"));
             Assert.Equal(0, MarketManager.GetInst().GetMarketSaleData(1).m_iNowBuyCnt);
             m_pServer.PaysInApp = true;
         }
@@ -272,12 +272,12 @@ public class LobbyItemTests : GameSession
         Assert.Equal(PlayerManager.GetInst().m_pMissionList[0].m_iId, (int)ServerUser().m_pData["missions"][0]["missionId"]);
 
         Shell.Execute("call LobbyScene_MissionContent.ChangeMission");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "MISSION_CHANGE_FREE"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkCancelBack", "MISSION_CHANGE_FREE"), Show(FEEDBACK));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("frames 2");
         Assert.Equal(50, PlayerManager.GetInst().GetRuby());
         Shell.Execute("call LobbyScene_MissionContent.ChangeMission");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "MISSION_CHANGE").Replace("#1", "10"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkCancelBack", "MISSION_CHANGE").Replace("#1", "10"), Show(FEEDBACK));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("frames 2");
         Assert.Equal(40, PlayerManager.GetInst().GetRuby());
@@ -307,7 +307,7 @@ public class LobbyItemTests : GameSession
         Shell.Execute("input SceneController/m_pPromoCodeInputPanel/PromoCode CODE42");
         Shell.Execute("call LobbyScene_Controller.PromoCodeOk");
         Shell.Execute("frames 2");
-        Assert.Contains(Dialog("m_pOkPanel", "CHEMI_PROMO_COMPLETE"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "CHEMI_PROMO_COMPLETE"), Show(FEEDBACK));
         Shell.Execute("call UI_Ok.OkBtn");
 
         Shell.Execute("call LobbyScene_Controller.GetStorage");
@@ -339,7 +339,6 @@ public class LobbyItemTests : GameSession
         ToLobby();
         ServerUser().Info["lastProcDailyRewardDay"] = 2;
         ServerUser().m_iLastDailyRewardDate = 0;
-        Lobby().m_pDailyRewardPanel.SetActive(false);
         ToLobby(true);
         string screen = Show("SceneController/m_pDailyRewardPanel");
         Assert.Contains("m_pDailyRewardGrid/GameObject#2/Checker", screen);
@@ -356,7 +355,6 @@ public class LobbyItemTests : GameSession
     {
         ToLobby();
         ItemManager.GetInst().GetItemData(2002).m_isCollect = true;
-        Lobby().m_pCollectionPanel.SetActive(false);
         Shell.Execute("call LobbyScene_Controller.OpenColletionPanel");
         Assert.Contains("SceneController/m_pCollectionPanel/Count  label \"0 / 2\"", Show("SceneController/m_pCollectionPanel/Count"));
 

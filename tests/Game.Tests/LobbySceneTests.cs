@@ -43,6 +43,32 @@ public class LobbySceneTests : GameSession
     }
 
     [Fact]
+    public void TheBackKeyClosesADialogThenEachOpenPanelThenAsksToExitWhoseOkQuits()
+    {
+        ToLobby();
+        Assert.Contains("SceneController/m_pDailyRewardPanel", Show());   // the first day's reward, which the lobby opened
+        Shell.Execute("call LobbyScene_Controller.OpenMissionPanel");
+        Shell.Execute("call LobbyScene_Controller.OpenOkPanel Hi Normal");
+
+        Shell.Execute("key escape");
+        string screen = Show();
+        Assert.DoesNotContain(FEEDBACK + "/OkBack", screen);
+        Assert.Contains("SceneController/m_pMissionPanel", screen);
+        Shell.Execute("key escape");
+        Shell.Execute("frames 30");
+        screen = Show();
+        Assert.DoesNotContain("SceneController/m_pMissionPanel", screen);
+        Assert.Contains("SceneController/m_pDailyRewardPanel", screen);
+        Shell.Execute("key escape");
+        Assert.DoesNotContain("SceneController/m_pDailyRewardPanel", Show());
+
+        Shell.Execute("key escape");
+        Assert.Contains(Dialog("OkCancelBack", "EXIT"), Show(FEEDBACK));
+        Shell.Execute("call UI_OkCancel.OkBtn");
+        Assert.True(Player.QuitRequested);
+    }
+
+    [Fact]
     public void ACitizenBoundForAnotherFloorRidesTheElevatorThere()
     {
         ToLobby();
@@ -66,18 +92,18 @@ public class LobbySceneTests : GameSession
         Register("Hana");
         Shell.Execute("call LoginScene_Controller.GameStart");
         Shell.Execute("frames 60");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "TUTORIAL_FIRST"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkCancelBack", "TUTORIAL_FIRST"), Show(FEEDBACK));
 
         Shell.Execute("call UI_OkCancel.CancelBtn");
         Shell.Execute("frames 2");
-        Assert.Contains(Dialog("m_pOkPanel", "TUTORIAL_FIRST_CANCEL"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "TUTORIAL_FIRST_CANCEL"), Show(FEEDBACK));
         Assert.True(PlayerManager.GetInst().m_isClearTutorial);
         Assert.False(TutorialManager.Instance.isEnable);
 
-        Shell.Find(FEEDBACK + "/m_pOkCancelPanel").SetActive(false);
+        Shell.Find(FEEDBACK + "/OkCancelBack").SetActive(false);
         ToLobby(true);
         Assert.True(PlayerManager.GetInst().m_isClearTutorial);
-        Assert.DoesNotContain(Dialog("m_pOkCancelPanel", "TUTORIAL_FIRST"), Show(FEEDBACK));
+        Assert.DoesNotContain(Dialog("OkCancelBack", "TUTORIAL_FIRST"), Show(FEEDBACK));
     }
 
     [Fact]
@@ -122,7 +148,6 @@ public class LobbySceneTests : GameSession
     public void EachMenuPanelOpensWithItsContentAndCloses(string open, string close, string panel, string content)
     {
         ToLobby();
-        if (!panel.EndsWith("(Clone)")) Shell.Find(panel).SetActive(false);
         Shell.Execute("call LobbyScene_Controller." + open);
         Shell.Execute("frames 30");
         Assert.Contains(content, Show(panel));

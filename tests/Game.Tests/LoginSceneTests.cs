@@ -54,14 +54,14 @@ public class LoginSceneTests : GameSession
         Start();
         AcceptTerms();
         Shell.Execute("call LoginScene_Controller.SelectLoginTypeGuest");
-        Assert.Contains(Dialog("m_pOkCancelPanel", "GUEST_LOGIN_WARNING"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkCancelBack", "GUEST_LOGIN_WARNING"), Show(FEEDBACK));
 
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("frames 2");
         string screen = Show();
         Assert.Contains("SceneController/m_pRegistPanel", screen);
         Assert.DoesNotContain("m_pSelectLoginTypePanel", screen);
-        Assert.DoesNotContain("m_pOkCancelPanel", screen);
+        Assert.DoesNotContain("OkCancelBack", screen);
         Assert.Null(PlayerManager.GetInst().m_strSessionId);
     }
 
@@ -70,18 +70,18 @@ public class LoginSceneTests : GameSession
     {
         GuestToRegister();
         Register(string.Empty);
-        Assert.Contains(Dialog("m_pOkPanel", "INPUT_NICKNAME"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "INPUT_NICKNAME"), Show(FEEDBACK));
         Register("bad$name");
-        Assert.Contains(Dialog("m_pOkPanel", "INPUT_NICKNAME_ERROR"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "INPUT_NICKNAME_ERROR"), Show(FEEDBACK));
         Register("xx" + LanguageManager.GetInst().m_lProhibitLanguage[0] + "xx");
-        Assert.Contains(Dialog("m_pOkPanel", "INPUT_NICKNAME_ERROR"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "INPUT_NICKNAME_ERROR"), Show(FEEDBACK));
         Shell.Execute("call UI_Ok.OkBtn");
 
         Register("Hana");
         string screen = Show();
         Assert.Contains("SceneController/m_pStateLabel  label \"" + LanguageManager.GetInst().GetText("TOUCH_SCREEN") + "\"", screen);
         Assert.DoesNotContain("m_pRegistPanel", screen);
-        Assert.DoesNotContain("m_pOkPanel", screen);
+        Assert.DoesNotContain("OkBack", screen);
         Assert.Equal("Hana", PlayerManager.GetInst().GetNickName());
         Assert.Equal("GUEST", PlayerPrefs.GetString("LoginType"));
         Assert.Single(PlayerManager.GetInst().m_lCharacterList);
@@ -89,7 +89,7 @@ public class LoginSceneTests : GameSession
 
         GuestToRegister();
         Register("Hana");
-        Assert.Contains(Dialog("m_pOkPanel", "REGIST_ERROR_1"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "REGIST_ERROR_1"), Show(FEEDBACK));
     }
 
     [Fact]
@@ -128,7 +128,7 @@ public class LoginSceneTests : GameSession
         Shell.Execute("call LoginScene_Controller.SelectLoginTypeSocial");
         Shell.Execute("frames 2");
         string screen = Show();
-        Assert.Contains(Dialog("m_pOkPanel", "GOOGLE_LOGIN_FAIL"), screen);
+        Assert.Contains(Dialog("OkBack", "GOOGLE_LOGIN_FAIL"), screen);
         Assert.Contains("SceneController/m_pSelectLoginTypePanel/SocialBtn", screen);
         Assert.Equal(string.Empty, PlayerPrefs.GetString("LoginType"));
     }
@@ -157,14 +157,14 @@ public class LoginSceneTests : GameSession
         Player.Reset();
         Program.RegisterScenes();
         StringWriter output = new StringWriter();
-        Shell.Run(new StringReader("frames 600\ncall LoginScene_Controller.InQuireBtn\nkey escape\nkey escape\nkey escape\n" +
-            "show " + FEEDBACK + "/m_pOkCancelPanel\ncall UI_OkCancel.OkBtn\nshow\n"), output, "LoginScene");
+        Shell.Run(new StringReader("frames 600\ncall LoginScene_Controller.InQuireBtn\nkey escape\n" +
+            "show " + FEEDBACK + "/OkCancelBack\ncall UI_OkCancel.OkBtn\nshow\n"), output, "LoginScene");
         PlayerPrefs.UseFile(null);
         File.Delete(prefs);
 
         string text = output.ToString();
         Assert.Contains("OpenURL mailto:mobile.support@tortero.com?subject=", text);
-        Assert.Contains(Dialog("m_pOkCancelPanel", "EXIT"), text);
+        Assert.Contains(Dialog("OkCancelBack", "EXIT"), text);
         Assert.EndsWith("Quit" + Environment.NewLine, text);
         Assert.True(Player.QuitRequested);
     }
@@ -180,7 +180,7 @@ public class LoginSceneTests : GameSession
         Shell.Execute("frames 600");
 
         string screen = Show();
-        Assert.Contains(Dialog("m_pOkPanel", "WEB_SERVER_ERROR_" + code), screen);
+        Assert.Contains(Dialog("OkBack", "WEB_SERVER_ERROR_" + code), screen);
         Assert.DoesNotContain("m_pLoadingPanel", screen);
         Assert.False(WebServer.Instance.GetIsRequesting());
     }

@@ -181,12 +181,12 @@ public class OccupationPvPTests : GameSession
         Assert.Contains(mail + "/ItemImg/Img  sprite " + (isWin ? "lobby_icon_lose" : "lobby_icon_win"), screen);
         Assert.Contains(mail + "/DeleteBtn", screen);
 
-        // Its OK replays the battle in Rival's shelter, from the same seed to the same end.
+        // Its OK replays the battle in Rival's shelter, from the same seed to the same end, whose result is the defender's, as the mail's.
         PvPMail().OkBtn();
         Shell.Execute("wait 122");
         Assert.Equal(SceneTransManager.ViewPoint.eDefenderView, SceneTransManager.GetInst().GetLobbyViewPoint());
         CharacterManager.CharacterOwn replayed = Assert.Single(PvPManager.GetInst().m_lBattleUnitList);
-        Assert.Equal(isWin, PvPManager.GetInst().m_isWin);
+        Assert.Contains("/Result  label \"" + (isWin ? "PVP_LOSE" : "PVP_WIN") + "\"", Show(PVP + "/m_pPvPResultPanel"));
         Assert.Equal(gateHp, SceneTransManager.GetInst().GetGateHp());
         Assert.Equal(hp, replayed.m_iHp);
         Assert.Equal(rp, replayed.m_iRp);
@@ -210,7 +210,7 @@ public class OccupationPvPTests : GameSession
         int gold = PlayerManager.GetInst().GetGold();
         Shell.Execute("touch " + gate);
         Shell.Execute("call LobbyScene_RoomPanel.RepairGate");
-        Assert.Contains(LanguageManager.GetInst().GetText("GATE_REPAIR", "200"), Show(FEEDBACK + "/m_pOkCancelPanel"));
+        Assert.Contains(LanguageManager.GetInst().GetText("GATE_REPAIR", "200"), Show(FEEDBACK + "/OkCancelBack"));
         Shell.Execute("call UI_OkCancel.OkBtn");
         Shell.Execute("frames 5");
         Assert.Contains(gate + "/m_pGateHpText  text \"100/100\"", Show(gate));

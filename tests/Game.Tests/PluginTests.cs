@@ -52,10 +52,10 @@ public class PluginTests : GameSession
     public void AnExceptionInACallbackOpensTheErrorDialogWhoseOkQuits()
     {
         ToLobby();
-        Shell.Find(FEEDBACK + "/m_pOkPanel").SetActive(false);
+        Shell.Find(FEEDBACK + "/OkBack").SetActive(false);
         Player.Guard(() => { throw new InvalidOperationException("broken"); });
 
-        string dialog = Show(FEEDBACK + "/m_pOkPanel");
+        string dialog = Show(FEEDBACK + "/OkBack");
         Assert.Contains("35 (86)\\n" + LanguageManager.GetInst().GetText("ERROR_EXCEPTION", "Hana"), dialog);
         Assert.True(ErrorExceptionManager.Instance.m_isError);
         Shell.Execute("call UI_Ok.OkBtn");
@@ -77,9 +77,9 @@ public class PluginTests : GameSession
     {
         ToLobby();
         int gold = PlayerManager.GetInst().GetGold();
-        Shell.Find(FEEDBACK + "/m_pOkPanel").SetActive(false);
+        Shell.Find(FEEDBACK + "/OkBack").SetActive(false);
         BuyStarterPack();
-        Assert.Contains(Dialog("m_pOkPanel", "INAPP_ERROR"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "INAPP_ERROR"), Show(FEEDBACK));
         Assert.Equal(gold, PlayerManager.GetInst().GetGold());
 
         PayingStore store = new PayingStore(InAppManager.Instance, "starter_pack_1");

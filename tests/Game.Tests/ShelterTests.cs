@@ -151,7 +151,7 @@ public class ShelterTests : GameSession
         // Without the conditions the server refuses it too.
         Lobby().m_pLobbyWebRequest.UnlockFloor(6);
         Shell.Execute("frames 3");
-        Assert.Contains(SubUtill.GetApiCode("shelterFloor/unlock") + "\\n" + LanguageManager.GetInst().GetText("ROOM_UNLOCK_ERROR_2"), Show(FEEDBACK + "/m_pOkPanel"));
+        Assert.Contains(SubUtill.GetApiCode("shelterFloor/unlock") + "\\n" + LanguageManager.GetInst().GetText("ROOM_UNLOCK_ERROR_2"), Show(FEEDBACK + "/OkBack"));
         Assert.True(RoomManager.GetInst().GetRoomFloorData(6).m_isLock);
 
         ToLobby(true);
@@ -436,7 +436,7 @@ public class ShelterTests : GameSession
             Shell.Find(info + "/m_pChangeNameBack/ChangeName").GetComponent<UIInput>().value = refused;
             Shell.Execute("call LobbyScene_CitizenInfoPanel.ChangeNameBtn");
             Shell.Execute("frames 3");
-            Assert.Contains(LanguageManager.GetInst().GetText("CHANGE_NAME_ERROR_" + (refused == "" ? 1 : 2)), Show(FEEDBACK + "/m_pOkPanel"));
+            Assert.Contains(LanguageManager.GetInst().GetText("CHANGE_NAME_ERROR_" + (refused == "" ? 1 : 2)), Show(FEEDBACK + "/OkBack"));
             Assert.Equal("Kai", own.m_pData.m_strName);
         }
         Shell.Execute("input " + info + "/m_pChangeNameBack/ChangeName Nova");
@@ -465,7 +465,7 @@ public class ShelterTests : GameSession
         // Locked, Kai may not be kicked; unlocked, he is.
         Shell.Execute("call LobbyScene_CitizenInfoPanel.LockBtn");
         Shell.Execute("call LobbyScene_CitizenInfoPanel.KickBtn");
-        Assert.Contains(Dialog("m_pOkPanel", "LOCK_CHARACTER"), Show(FEEDBACK));
+        Assert.Contains(Dialog("OkBack", "LOCK_CHARACTER"), Show(FEEDBACK));
         Shell.Execute("call UI_Ok.OkBtn");
         Shell.Execute("call LobbyScene_CitizenInfoPanel.LockBtn");
         Assert.False(CharacterManager.GetInst().isLockCitizen(own.m_iId));
@@ -617,7 +617,7 @@ public class ShelterTests : GameSession
         Shell.Execute("touch " + Room(1));
         Shell.Execute("call LobbyScene_RoomPanel.RepairGate");
         int price = 50 * int.Parse(GlobalManager.GetInst().GetConstValue("GATE_REPAIR_PRICE_PER_HP"));
-        Assert.Contains(LanguageManager.GetInst().GetText("GATE_REPAIR", price.ToString()), Show(FEEDBACK + "/m_pOkCancelPanel"));
+        Assert.Contains(LanguageManager.GetInst().GetText("GATE_REPAIR", price.ToString()), Show(FEEDBACK + "/OkCancelBack"));
         Ok();
         int full = RoomManager.GetInst().m_lRoomFloorData.Where(f => !f.m_isLock).Sum(f => RoomManager.GetInst().GetRoomNowLevelData(f).m_iHp);
         Assert.Equal(full, SceneTransManager.GetInst().GetGateHp());

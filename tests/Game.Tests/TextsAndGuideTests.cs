@@ -78,6 +78,6 @@ public class TextsAndGuideTests : GameSession
         Shell.Execute("frames 30");
         Assert.False(Shell.Find(GUIDE).activeSelf);
         Assert.True(Shell.Find(INFO).activeSelf);
-        Assert.False(Shell.Find(FEEDBACK + "/m_pOkPanel").activeSelf);
+        Assert.False(Shell.Find(FEEDBACK + "/OkBack").activeSelf);
     }
 }

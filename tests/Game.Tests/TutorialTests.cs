@@ -202,7 +202,7 @@ public class TutorialTests : GameSession
         Assert.False(Lobby().m_pTutorialPanel.activeSelf);
         Assert.Same(citizen, PlayerManager.GetInst().m_lCharacterList.Single());
         Assert.Contains("SceneController/m_pGoldLabel  label \"" + gold + "\"", Show());
-        Assert.DoesNotContain(Dialog("m_pOkCancelPanel", "TUTORIAL_FIRST"), Show(FEEDBACK));
+        Assert.DoesNotContain(Dialog("OkCancelBack", "TUTORIAL_FIRST"), Show(FEEDBACK));
         Assert.Null(Lobby().m_pLobbyRandomAdBoxObj);
 
         // The server recorded it: the next login is not offered the tutorial.
