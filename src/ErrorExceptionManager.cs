@@ -29,6 +29,8 @@ public class ErrorExceptionManager : MonoBehaviour
 
     public static void Destroy()
     {
+        if (m_pInst != null)
+            Object.Destroy(m_pInst.gameObject);
         m_pInst = null;
     }
 
