@@ -757,6 +757,10 @@ public class LobbyScene_CharacterUnit : MonoBehaviour
   if (m_eCharacterMoveState == CharacterMoveState.Normal || m_eCharacterMoveState == CharacterMoveState.SlotEntry)
   {
    m_pMoveSequence.Kill();
+   if (m_pAnimationSequence != null)
+   {
+    m_pAnimationSequence.Kill();
+   }
    m_pNextPos = pos;
 
    NextMove();
