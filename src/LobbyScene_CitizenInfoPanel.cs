@@ -684,14 +684,14 @@ public class LobbyScene_CitizenInfoPanel : MonoBehaviour {
         else{
             m_pHappinessInfoBack.transform.Find("Grid/JobHappy").GetComponent<UISprite>().spriteName = "lobby_icon_happy_smile";
         }
-        m_pHappinessInfoBack.transform.Find("Grid/JobHappy/Label").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("HAPPINESS_JOB_PLUS")+" +"+   jobPlusHappy + "%";
+        m_pHappinessInfoBack.transform.Find("Grid/JobHappy/Label").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("HAPPINESS_JOB_PLUS")+(jobPlusHappy < 0 ? " " : " +")+   jobPlusHappy + "%";
         if(roomPlusHppy < 0){
             m_pHappinessInfoBack.transform.Find("Grid/RoomHappy").GetComponent<UISprite>().spriteName = "lobby_icon_happy_bad";
         }
         else{
             m_pHappinessInfoBack.transform.Find("Grid/RoomHappy").GetComponent<UISprite>().spriteName = "lobby_icon_happy_smile";
         }
-        m_pHappinessInfoBack.transform.Find("Grid/RoomHappy/Label").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("HAPPINESS_ROOM_PLUS")+ " +" + roomPlusHppy + "%";
+        m_pHappinessInfoBack.transform.Find("Grid/RoomHappy/Label").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("HAPPINESS_ROOM_PLUS")+ (roomPlusHppy < 0 ? " " : " +") + roomPlusHppy + "%";
 
         int hpPlusHappy = CharacterManager.GetInst().GetPlusHappinessByHp(character);
 
@@ -701,7 +701,7 @@ public class LobbyScene_CitizenInfoPanel : MonoBehaviour {
         else{
             m_pHappinessInfoBack.transform.Find("Grid/HpHappy").GetComponent<UISprite>().spriteName = "lobby_icon_happy_smile";
         }
-        m_pHappinessInfoBack.transform.Find("Grid/HpHappy/Label").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("HAPPINESS_HP_PLUS")+ " +" + hpPlusHappy + "%";
+        m_pHappinessInfoBack.transform.Find("Grid/HpHappy/Label").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("HAPPINESS_HP_PLUS")+ (hpPlusHappy < 0 ? " " : " +") + hpPlusHappy + "%";
 
 		int desirePlusHappy = 0;
 		if(character.m_iDesireId != 0){
