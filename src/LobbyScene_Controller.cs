@@ -1810,15 +1810,20 @@ public class LobbyScene_Controller : MonoBehaviour {
       int iEventRandomTimeCount = UnityEngine.Random.Range(1, 1 + int.Parse(GlobalManager.GetInst().GetConstValue("DESIRE_EVENT_CITIZEN_RANGE")));  // 욕구이벤트 발생 횟수
 
       // 현재 ID 보유 상태 체크
+      int iCandidateCnt = 0;
       foreach (CharacterManager.CharacterOwn pCharOwn in PlayerManager.GetInst().m_lCharacterList)
       {
         if (pCharOwn.m_iDesireId != 0 && pCharOwn.m_pData.m_iGrade == 2)
         {
           iDesireCitizenCnt++;
         }
+        if (pCharOwn.m_iDesireId == 0 && !PlayerManager.GetInst().m_lWaitCharacterList.Contains(pCharOwn) && pCharOwn.m_pData.m_iGrade == 2)
+        {
+          iCandidateCnt++;
+        }
       }
 
-      while (iDesireCitizenCnt < iMaxDesireCitizenCnt && iEventTimeCount < iEventRandomTimeCount)
+      while (iDesireCitizenCnt < iMaxDesireCitizenCnt && iEventTimeCount < iEventRandomTimeCount && iCandidateCnt > 0)
       {
         int iRandomIndex = UnityEngine.Random.Range(0, PlayerManager.GetInst().m_lCharacterList.Count);
         CharacterManager.CharacterOwn charOwn = PlayerManager.GetInst().m_lCharacterList[iRandomIndex];
@@ -1836,6 +1841,7 @@ public class LobbyScene_Controller : MonoBehaviour {
             charOwn.m_iDesireId = pHappinessDesire.m_iId;
             iDesireCitizenCnt++;
             iEventTimeCount++;
+            iCandidateCnt--;
             pCharacterDesireList.Add(charOwn.m_iId.ToString(), pHappinessDesire.m_iId);
             GetCharacterUnitByCharOwn(charOwn).m_pDesireIcon.SetActive(true);
           }
@@ -2051,7 +2057,7 @@ public class LobbyScene_Controller : MonoBehaviour {
   {
     SoundManager.Instance.PlayShot("uw_snd_coin");
 
-    m_iCreateGoldIconCnt = iconCnt;
+    m_iCreateGoldIconCnt += iconCnt;
     for (int i = 0; i < iconCnt; i++)
     {
       GameObject goldIcon = Instantiate(m_pGoldIcon, m_pFeedBackPanel.transform);

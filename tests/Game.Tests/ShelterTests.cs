@@ -601,6 +601,26 @@ public class ShelterTests : GameSession
     }
 
     [Fact]
+    public void ADesireComesAfterItsIntervalAndNoneWhenNoCitizenCanWish()
+    {
+        int interval = 30 * 60;
+        Lobby(user => user.Info["lastDesireTs"] = Now() - interval - 1);
+        Assert.Equal(interval, int.Parse(GlobalManager.GetInst().GetConstValue("DESIRE_INTERVAL")) * 60);
+        Assert.Empty(RunSeconds(2));
+        CharacterManager.CharacterOwn own = Assert.Single(PlayerManager.GetInst().m_lCharacterList);
+        Assert.NotEqual(0, own.m_iDesireId);
+        Assert.Equal(own.m_iDesireId, (int)OnServer(own.m_iId)["desireId"]);
+
+        // Every citizen waits outside when the next interval has passed: the check finds no one and passes.
+        Me().m_pData["characters"].AsArray().Clear();
+        Mutant(Me(), "Yui", 1);
+        ToLobby(true);
+        PlayerManager.GetInst().m_iLastDesireTime = Now() - interval - 1;
+        Assert.Empty(RunSeconds(2));
+        Assert.True(Now() - PlayerManager.GetInst().m_iLastDesireTime <= interval);
+    }
+
+    [Fact]
     public void TheGateRepairTheRandomEventAndTheLobbyAdBoxPayWhatTheyShow()
     {
         JsonObject rin = null;
