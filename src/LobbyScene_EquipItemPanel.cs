@@ -221,6 +221,13 @@ public class LobbyScene_EquipItemPanel : MonoBehaviour
 		else
 		{
 			transform.Find( "EquipItem/Empty" ).gameObject.SetActive( true );
+			transform.Find( "EquipItem/ItemImg" ).gameObject.SetActive( false );
+			transform.Find( "EquipItem/Name" ).GetComponent<UILabel>().text = string.Empty;
+			transform.Find( "EquipItem/AbilityName1" ).GetComponent<UILabel>().text = string.Empty;
+			transform.Find( "EquipItem/AbilityValue1" ).GetComponent<UILabel>().text = string.Empty;
+			transform.Find( "EquipItem/AbilityName2" ).GetComponent<UILabel>().text = string.Empty;
+			transform.Find( "EquipItem/AbilityValue2" ).GetComponent<UILabel>().text = string.Empty;
+			transform.Find( "EquipItem/Ruby" ).GetComponent<UILabel>().text = string.Empty;
 		}
 
 		int nCount = 0;

@@ -163,6 +163,10 @@ public class LobbyItemTests : GameSession
         Assert.Contains("Suit/Img  sprite inven_default_clothing", Show("SceneController/m_pCitizenInfoPanel"));
         Assert.Equal(45, PlayerManager.GetInst().GetRuby());
         Assert.NotNull(InventoryManager.GetInst().m_lItemInventory.Find(i => i.m_iId == 2003));
+
+        // The emptied slot's card shows no item where the suit's was.
+        Shell.Execute("call LobbyScene_CitizenInfoPanel.OpenCharacterInfoSuit");
+        Assert.DoesNotContain("EquipItem/ItemImg", Show("SceneController/m_pEquipItemListPanel/EquipItem"));
     }
 
     [Fact]
