@@ -232,10 +232,13 @@ public class LobbyScene_InventoryPanel : MonoBehaviour {
 	}
 
 	public void BundleOkBtn() {
+		m_dBundleList = new Dictionary<int, int>();
 		for(int i = 0; i < m_pItemListTable.transform.childCount; i++) {
 			LobbyScene_ItemListContent						itemListContent = m_pItemListTable.transform.GetChild(i).GetComponent<LobbyScene_ItemListContent>();
 			if(itemListContent.GetSellCount() != 0) {
-				m_dBundleList.Add(itemListContent.m_pItemOwn.m_iId, itemListContent.GetSellCount());
+				int											prevCount;
+				m_dBundleList.TryGetValue(itemListContent.m_pItemOwn.m_iId, out prevCount);
+				m_dBundleList[itemListContent.m_pItemOwn.m_iId] = prevCount + itemListContent.GetSellCount();
 			}
 		}
 
