@@ -127,6 +127,7 @@ public class LobbyScene_MarketPackageContent : MonoBehaviour
 				}
 				else
 				{
+					transform.Find("RemainCnt").gameObject.SetActive(true);
 					transform.Find("RemainCnt").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("EXIT");
 					m_isBuy = false;
 				}
@@ -141,6 +142,7 @@ public class LobbyScene_MarketPackageContent : MonoBehaviour
 			else
 			{
 				m_isBuy = false;
+				transform.Find("RemainTime").gameObject.SetActive(true);
 				transform.Find("RemainTime/Time").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("EXIT");
 			}
 		}
@@ -155,6 +157,7 @@ public class LobbyScene_MarketPackageContent : MonoBehaviour
 				}
 				else
 				{
+					transform.Find("RemainCnt").gameObject.SetActive(true);
 					transform.Find("RemainCnt").GetComponent<UILabel>().text = LanguageManager.GetInst().GetText("EXIT");
 					m_isBuy = false;
 				}

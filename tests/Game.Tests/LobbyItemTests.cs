@@ -223,7 +223,9 @@ public class LobbyItemTests : GameSession
         Assert.Equal(200, PlayerManager.GetInst().GetRuby());
         Assert.Equal(50, PlayerManager.GetInst().GetFuel());
         Assert.Equal(2, InventoryManager.GetInst().m_lItemInventory.Count);
-        Assert.Contains("m_pPackageContent(Clone)#2/GradeBack/InAppPrice  label \"Sold Out\"", Show(MARKET));
+        screen = Show(MARKET);
+        Assert.Contains("m_pPackageContent(Clone)#2/GradeBack/InAppPrice  label \"Sold Out\"", screen);
+        Assert.Contains("m_pPackageContent(Clone)#2/RemainCnt  label \"" + LanguageManager.GetInst().GetText("EXIT") + "\"", screen);
     }
 
     [Fact]
