@@ -79,7 +79,7 @@ public class LobbyScene_MissionContent : MonoBehaviour
 					LobbyScene_MissionContent element = panel.m_pMissionGrid.transform.GetChild(i).GetComponent<LobbyScene_MissionContent>();
 					if(element.m_pMissionData.m_iId == m_pMissionData.m_iId)
                     {
-						controller.GettingGoldEffect(element.transform.Find("Reward").transform.position, 0, 360, 50, 80, RoomManager.GetInst().GetGoldIconCnt(PlayerManager.GetInst().m_pMissionList[i].m_iRewardRef));
+						controller.GettingGoldEffect(element.transform.Find("Reward").transform.position, 0, 360, 50, 80, RoomManager.GetInst().GetGoldIconCnt(element.m_pMissionData.m_iRewardRef));
                         break;
                     }
                 }
