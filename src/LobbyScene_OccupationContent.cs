@@ -51,7 +51,7 @@ public class LobbyScene_OccupationContent : MonoBehaviour
             }
             else
             {
-                GetComponent<UISprite>().spriteName = "invasion_maph_lock ";
+                GetComponent<UISprite>().spriteName = "invasion_maph_lock";
             }
         }
     }

@@ -31,7 +31,7 @@ public class OccupationPvPTests : GameSession
         string screen = Show(OCCUPATION);
         Assert.Contains(OCCUPATION + "/m_pOccupationMap/GameObject  sprite invasion_map_open", screen);
         Assert.Contains(OCCUPATION + "/m_pOccupationMap/GameObject#2  sprite invasion_map_lock", screen);
-        Assert.Contains(OCCUPATION + "/m_pOccupationMap/GameObject#3  sprite invasion_maph_lock ", screen);
+        Assert.Contains(OCCUPATION + "/m_pOccupationMap/GameObject#3  sprite invasion_maph_lock\n", screen);
 
         Shell.Execute("tap " + OCCUPATION + "/m_pOccupationMap/GameObject#2");
         screen = Show("SceneController/m_pOccupationRewardBack");
