@@ -75,11 +75,15 @@ public class LobbyScene_Room : MonoBehaviour
         m_pElevatorDoorAnim.GetComponent<SkeletonAnimation>().Skeleton.SetSkin(skinName);
     }
 
-    /// <summary>The gate room's HP display.</summary>
+    /// <summary>The gate room's HP display: the gate's HP of the HP of every open floor's level.</summary>
     public void UpdateGateState()
     {
-        RoomManager.RoomLevelData pLevelData = RoomManager.GetInst().GetRoomNowLevelData(m_pFloorData);
-        m_pGateHpText.text = SceneTransManager.GetInst().GetGateHp() + "/" + pLevelData.m_iHp;
+        int iFullHp = 0;
+        foreach (RoomManager.RoomFloorData pFloor in RoomManager.GetInst().m_lRoomFloorData)
+        {
+            if (!pFloor.m_isLock) iFullHp += RoomManager.GetInst().GetRoomNowLevelData(pFloor).m_iHp;
+        }
+        m_pGateHpText.text = SceneTransManager.GetInst().GetGateHp() + "/" + iFullHp;
     }
 
     /// <summary>After an upgrade: the new level's look, and the room swells once.</summary>

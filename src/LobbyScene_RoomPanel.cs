@@ -304,8 +304,17 @@ public class LobbyScene_RoomPanel : MonoBehaviour
 
 	public void RepairGate()
 	{
-		RoomManager.RoomLevelData levelData = RoomManager.GetInst().GetRoomNowLevelData( m_pLobbyScene.m_pSelectRoom.m_pFloorData);
-		int hpDiff = levelData.m_iHp - SceneTransManager.GetInst().GetGateHp();
+		int totalHp = 0;
+		for( int i=0; i< RoomManager.GetInst().m_lRoomFloorData.Count; i++)
+		{
+			if( !RoomManager.GetInst().m_lRoomFloorData[i].m_isLock)
+			{
+				totalHp += RoomManager.GetInst().GetRoomLevelDataByLevel(
+						RoomManager.GetInst().m_lRoomFloorData[i].m_iShelterRoomId,
+						RoomManager.GetInst().m_lRoomFloorData[i].m_iLevel).m_iHp;
+			}
+		}
+		int hpDiff = totalHp - SceneTransManager.GetInst().GetGateHp();
 		int productGold = hpDiff * int.Parse(GlobalManager.GetInst().GetConstValue("GATE_REPAIR_PRICE_PER_HP"));
 
 		if( productGold > PlayerManager.GetInst().GetGold() )

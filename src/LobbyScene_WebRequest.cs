@@ -1545,9 +1545,16 @@ public class LobbyScene_WebRequest : MonoBehaviour
      */
     public void RepairGateReq()
     {
-        RoomManager.RoomLevelData _pLevelData = RoomManager.GetInst().GetRoomNowLevelData( m_pLobbyScene.m_pSelectRoom.m_pFloorData );
+        int _iTotalHp = 0;
+        for( int i = 0; i < RoomManager.GetInst().m_lRoomFloorData.Count; i++ )
+        {
+            if( !RoomManager.GetInst().m_lRoomFloorData[i].m_isLock )
+            {
+                _iTotalHp += RoomManager.GetInst().GetRoomNowLevelData( RoomManager.GetInst().m_lRoomFloorData[i] ).m_iHp;
+            }
+        }
         //체력 차이
-        int _iLackValue = _pLevelData.m_iHp - SceneTransManager.GetInst().GetGateHp();
+        int _iLackValue = _iTotalHp - SceneTransManager.GetInst().GetGateHp();
         //데미지1당 재화 값
         int _iCost = _iLackValue * int.Parse( GlobalManager.GetInst().GetConstValue( "GATE_REPAIR_PRICE_PER_HP" ) );
         AnalyticsManager.GetInst().GateRepair( _iCost );

@@ -11,7 +11,7 @@ namespace GameServer
 {
     public partial class Server
     {
-        const int ROOM_LIVE = 1, ROOM_PRODUCT_GOLD = 2, ROOM_CURE = 3, ROOM_GATE = 4, ROOM_WORKSHOP = 5;
+        const int ROOM_LIVE = 1, ROOM_PRODUCT_GOLD = 2, ROOM_CURE = 3, ROOM_WORKSHOP = 5;
 
         static readonly Table s_pGlobal = Table.Load("global");
         static readonly Table s_pFloors = Table.Load("shelter_floors");
@@ -332,14 +332,13 @@ namespace GameServer
             return answer;
         }
 
-        /// <summary>The gate is made whole for GATE_REPAIR_PRICE_PER_HP gold an hp it lacks of its room's level hp,
+        /// <summary>The gate is made whole for GATE_REPAIR_PRICE_PER_HP gold an hp it lacks of the open floors' level hp,
         /// as the client prices it. "gateHp" in the user's data is the hp a fight left. 1: not enough gold.</summary>
         JsonObject RepairGateHp(User user, JsonObject request)
         {
-            JsonNode gate = null;
+            int full = 0;
             foreach (JsonNode floor in user.m_pData["shelterFloors"].AsArray())
-                if (RoomType(floor) == ROOM_GATE) gate = floor;
-            int full = Table.Int(LevelRow(gate), "hp");
+                full += Table.Int(LevelRow(floor), "hp");
             int hp = user.Info.ContainsKey("gateHp") ? (int)user.Info["gateHp"] : full;
             int price = Math.Max(0, full - hp) * Const("GATE_REPAIR_PRICE_PER_HP");
             if ((int)user.Info["gold"] < price) return Result(1);

@@ -642,7 +642,7 @@ public class ShelterTests : GameSession
         int full = RoomManager.GetInst().m_lRoomFloorData.Where(f => !f.m_isLock).Sum(f => RoomManager.GetInst().GetRoomNowLevelData(f).m_iHp);
         Assert.Equal(full, SceneTransManager.GetInst().GetGateHp());
         Assert.Equal(gold -= price, PlayerManager.GetInst().GetGold());
-        Assert.Contains(Line(Room(1) + "/m_pGateHpText", "text", full + "/100"), Show(Room(1)));
+        Assert.Contains(Line(Room(1) + "/m_pGateHpText", "text", full + "/" + full), Show(Room(1)));
 
         // Rin found gold at work: the room's production, shown over her head.
         LobbyScene_CharacterUnit unit = Lobby().m_lCharacterUnitList.First(u => u.m_pCharacterOwn.m_iId == (int)rin["srl"]);
