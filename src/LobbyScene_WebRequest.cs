@@ -1862,7 +1862,7 @@ public class LobbyScene_WebRequest : MonoBehaviour
      */
     public void DesireClearFail( int failType )
     {
-        string _strMessage = SubUtill.GetApiCode( "character/desireReset" ) + "\n" + LanguageManager.GetInst().GetText( "CHANGE_NAME_ERROR_" + failType );
+        string _strMessage = SubUtill.GetApiCode( "character/desireReset" ) + "\n" + failType;
         m_pLobbyScene.OpenOkPanel( _strMessage, UI_Ok.State.Normal );
     }
 
