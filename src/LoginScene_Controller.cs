@@ -144,7 +144,7 @@ public class LoginScene_Controller : MonoBehaviour
             {
                 continue;
             }
-            else if (eachField[eachField.Length - 1][eachField[eachField.Length - 1].Length - 1] == '\n')
+            else if (eachField[eachField.Length - 1].Length > 0 && eachField[eachField.Length - 1][eachField[eachField.Length - 1].Length - 1] == '\r')
             {
                 eachField[eachField.Length - 1] = eachField[eachField.Length - 1].Substring(0, eachField[eachField.Length - 1].Length - 1);
             }
@@ -168,7 +168,7 @@ public class LoginScene_Controller : MonoBehaviour
             {
                 continue;
             }
-            else if (eachField[eachField.Length - 1][eachField[eachField.Length - 1].Length - 1] == '\n')
+            else if (eachField[eachField.Length - 1].Length > 0 && eachField[eachField.Length - 1][eachField[eachField.Length - 1].Length - 1] == '\r')
             {
                 eachField[eachField.Length - 1] = eachField[eachField.Length - 1].Substring(0, eachField[eachField.Length - 1].Length - 1);
             }
