@@ -2396,8 +2396,8 @@ public class PlayScene_Controller : MonoBehaviour
 
         m_pClearBlackBackOutSeq.AppendCallback(() =>
         {
-            UpdateBlackBack();
             m_pClearBlackBackOutSeq.Kill(false);
+            UpdateBlackBack();
         });
 
         m_pClearBlackBackOutSeq.Play();
@@ -3366,7 +3366,7 @@ public class PlayScene_Controller : MonoBehaviour
 
                         if (pMGenData.m_aMaskId.Length != 0)
                         {
-                            int iMaskItemId         = pMGenData.m_aMaskId[UnityEngine.Random.Range(0, pMGenData.m_aMaskId.Length - 1)];
+                            int iMaskItemId         = pMGenData.m_aMaskId[UnityEngine.Random.Range(0, pMGenData.m_aMaskId.Length)];
 
                             if (iMaskItemId != 0)
                             {
@@ -3380,7 +3380,7 @@ public class PlayScene_Controller : MonoBehaviour
 
                         if (pMGenData.m_aSuitId.Length != 0)
                         {
-                            int iSuitItemId         = pMGenData.m_aSuitId[UnityEngine.Random.Range(0, pMGenData.m_aSuitId.Length - 1)];
+                            int iSuitItemId         = pMGenData.m_aSuitId[UnityEngine.Random.Range(0, pMGenData.m_aSuitId.Length)];
 
                             if (iSuitItemId != 0)
                             {
@@ -3502,7 +3502,7 @@ public class PlayScene_Controller : MonoBehaviour
 
                         if (pCGenData.m_aMaskId.Length != 0)
                         {
-                            int iMaskItemId     = pCGenData.m_aMaskId[UnityEngine.Random.Range(0, pCGenData.m_aMaskId.Length - 1)];
+                            int iMaskItemId     = pCGenData.m_aMaskId[UnityEngine.Random.Range(0, pCGenData.m_aMaskId.Length)];
 
                             if (iMaskItemId != 0)
                             {
@@ -3516,7 +3516,7 @@ public class PlayScene_Controller : MonoBehaviour
 
                         if (pCGenData.m_aSuitId.Length != 0)
                         {
-                            int iSuitItemId     = pCGenData.m_aSuitId[UnityEngine.Random.Range(0, pCGenData.m_aSuitId.Length - 1)];
+                            int iSuitItemId     = pCGenData.m_aSuitId[UnityEngine.Random.Range(0, pCGenData.m_aSuitId.Length)];
 
                             if (iSuitItemId != 0)
                             {
