@@ -124,6 +124,12 @@ public class SubUtill
                 {
                     continue;
                 }
+                else if (char.IsSurrogatePair(str, i) &&
+                         char.ConvertToUtf32(str, i) >= 0x20000 && char.ConvertToUtf32(str, i) <= 0x2A6DF) // CJK통합 한자 확장 B
+                {
+                    ++i;
+                    continue;
+                }
                 else if (IsJapanese(str[i]))
                 {
                     continue;
