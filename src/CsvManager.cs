@@ -253,7 +253,7 @@ public class CsvManager
 			// A row whose first cell is empty counts as blank and is skipped. This also drops a
 			// real data row that leaves its first column empty.
 			if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-			if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+			if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
 			// The id is the raw cell text, not a number, so "10" and "010" become two different
 			// keys.
 			string sId = aData[dField["id"]];
@@ -278,7 +278,7 @@ public class CsvManager
 		{
 			string[] aData = aLine[i].Split(';');
 			if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-			if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+			if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
 			string sId = aData[dField["id"]];
 			// The Korean entry is added first. If the id clashes, Add throws here before the
 			// Japanese dictionary is touched.
@@ -298,7 +298,7 @@ public class CsvManager
 		{
 			string[] aData = aLine[i].Split(';');
 			if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-			if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+			if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
 			string sId = aData[dField["id"]];
 			LanguageManager.GetInst().m_dKorean.Add(sId, aData[dField["korean"]]);
 			LanguageManager.GetInst().m_dJapanese.Add(sId, aData[dField["japanese"]]);
@@ -321,7 +321,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             // Only the language column is kept. Removing '\r' matters because splitting on '\n'
             // leaves it at the end of each line of a CRLF file, and a word stored with it would
             // fail exact string comparisons.
@@ -341,7 +341,7 @@ public class CsvManager
 		{
 			string[] aData = aLine[i].Split(';');
 			if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-			if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+			if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
 			// Key and value are read by header name, so the table may hold other columns, which
 			// are simply ignored.
 			string sKey = aData[dField["key"]];
@@ -366,7 +366,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             MapManager.MapData m_psModel = new MapManager.MapData();
             // id and nextId are plain ints. Nothing here checks that nextId names a row in this
             // table.
@@ -412,7 +412,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             // A new MapData is constructed here instead of reusing the one from the first pass, so
             // nothing created for MapManager ends up in the tutorial list.
             MapManager.MapData m_psModel = new MapManager.MapData();
@@ -453,7 +453,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             MapManager.ThemaData m_psModel = new MapManager.ThemaData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_strName = aData[dField["name"]];
@@ -476,7 +476,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             StageManager.StageData m_psModel = new StageManager.StageData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             // sizeX and sizeY are stored as given. Zero or negative sizes are not rejected here.
@@ -549,7 +549,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             MapManager.UnlockConditionData m_psModel = new MapManager.UnlockConditionData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iType = int.Parse(aData[dField["type"]]);
@@ -572,7 +572,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             RoomManager.RoomsData m_psModel = new RoomManager.RoomsData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iType = int.Parse(aData[dField["type"]]);
@@ -599,7 +599,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             RoomManager.RoomLevelData RoomLevel = new RoomManager.RoomLevelData();
 
             // The room id becomes the dictionary key and is not stored on RoomLevelData, so a
@@ -647,7 +647,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             RoomManager.RoomSlotData RoomSlot = new RoomManager.RoomSlotData();
 
             int RoomKey = int.Parse(aData[dField["shelterRoomId"]]);
@@ -686,7 +686,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             RoomManager.RoomFloorData Room = new RoomManager.RoomFloorData();
 
             Room.m_iId = int.Parse(aData[dField["id"]]);
@@ -717,7 +717,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             // A new RoomFloorData for each tutorial row, so tutorial floors are built separately
             // from the RoomManager ones.
             RoomManager.RoomFloorData Room = new RoomManager.RoomFloorData();
@@ -748,7 +748,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             RoomManager.FloorUnlockCondition m_psModel = new RoomManager.FloorUnlockCondition();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iType = int.Parse(aData[dField["type"]]);
@@ -770,7 +770,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             ItemManager.ItemData m_psModel = new ItemManager.ItemData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iType = int.Parse(aData[dField["type"]]);
@@ -806,7 +806,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             ItemManager.ItemRecipeData m_psModel = new ItemManager.ItemRecipeData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iRecipeIemId = int.Parse(aData[dField["recipeItemId"]]);
@@ -836,7 +836,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             ItemManager.ItemGrade m_psModel = new ItemManager.ItemGrade();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iType = int.Parse(aData[dField["type"]]);
@@ -862,7 +862,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             ItemManager.ItemSuitData m_psModel = new ItemManager.ItemSuitData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iSuitItemId = int.Parse(aData[dField["suitItemId"]]);
@@ -889,7 +889,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             ItemManager.ItemMaskData m_psModel = new ItemManager.ItemMaskData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iMaskItemId = int.Parse(aData[dField["maskItemId"]]);
@@ -915,7 +915,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             ItemManager.ItemBotData m_psModel = new ItemManager.ItemBotData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iBotItemId = int.Parse(aData[dField["botItemId"]]);
@@ -940,7 +940,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.AbilityConData m_psModel = new CharacterManager.AbilityConData();
             // The stat value itself comes from the column named con and is kept in m_iValue.
             m_psModel.m_iValue = int.Parse(aData[dField["con"]]);
@@ -962,7 +962,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.AbilityDexData m_psModel = new CharacterManager.AbilityDexData();
             m_psModel.m_iValue = int.Parse(aData[dField["dex"]]);
             m_psModel.m_iAvoidRate = int.Parse(aData[dField["avoidRate"]]);
@@ -983,7 +983,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.AbilityStrData m_psModel = new CharacterManager.AbilityStrData();
             m_psModel.m_iValue = int.Parse(aData[dField["str"]]);
             m_psModel.m_iPlusGetItemMaxCnt = int.Parse(aData[dField["plusGetItemMaxCnt"]]);
@@ -1004,7 +1004,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.AbilityLuckData m_psModel = new CharacterManager.AbilityLuckData();
             m_psModel.m_iValue = int.Parse(aData[dField["luck"]]);
             m_psModel.m_iPlusCreateGold = int.Parse(aData[dField["plusProductGold"]]);
@@ -1027,7 +1027,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.CharacterGenData m_psModel = new CharacterManager.CharacterGenData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_aSexType = SubUtill.GetIntOneArrayStr(aData[dField["sexType"]]);
@@ -1049,7 +1049,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.MutationGenData m_psModel = new CharacterManager.MutationGenData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_aStartPollutionLevel = SubUtill.GetIntTwoArrayStr(aData[dField["pollutionLevel"]], 2);
@@ -1070,7 +1070,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.MutationGachaData m_psModel = new CharacterManager.MutationGachaData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_strShowName = aData[dField["showName"]];
@@ -1090,7 +1090,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.MutationPollutionLevelData m_psModel = new CharacterManager.MutationPollutionLevelData();
             m_psModel.m_iLevel = int.Parse(aData[dField["level"]]);
             m_psModel.m_aCitizenGenIds = SubUtill.GetIntOneArrayStr(aData[dField["citizenGenIds"]]);
@@ -1110,7 +1110,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.CitizenGenData m_psModel = new CharacterManager.CitizenGenData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iRareType = int.Parse(aData[dField["rareType"]]);
@@ -1139,7 +1139,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.CitizenGachaData m_psModel = new CharacterManager.CitizenGachaData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_aDefaultGenIds = SubUtill.GetIntTwoArrayStr(aData[dField["defaultGenId"]], 2);
@@ -1160,7 +1160,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.CitizenNamedData m_psModel = new CharacterManager.CitizenNamedData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_strName = aData[dField["name"]];
@@ -1198,7 +1198,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.CitizenNamedGachaData m_psModel = new CharacterManager.CitizenNamedGachaData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_strShowName = aData[dField["showName"]];
@@ -1218,7 +1218,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.CitizenHpPlusHappiness m_psModel = new CharacterManager.CitizenHpPlusHappiness();
             m_psModel.m_iHp = int.Parse(aData[dField["hpRate"]]);
             m_psModel.m_iHappinessBonus = int.Parse(aData[dField["plusHappiness"]]);
@@ -1238,7 +1238,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.HappinessCreate m_psModel = new CharacterManager.HappinessCreate();
             m_psModel.m_iHappinessRate = int.Parse(aData[dField["happinessRate"]]);
             m_psModel.m_iGold = int.Parse(aData[dField["gold"]]);
@@ -1258,7 +1258,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.HappinessDesire m_psModel = new CharacterManager.HappinessDesire();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_eDesireType = (CharacterManager.DesireType)int.Parse(aData[dField["desireType"]]);
@@ -1284,7 +1284,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.HairData m_psModel = new CharacterManager.HairData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_strMutationResName = aData[dField["mutationResName"]];
@@ -1305,7 +1305,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.FaceData m_psModel = new CharacterManager.FaceData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_strMutationResName = aData[dField["mutationResName"]];
@@ -1327,7 +1327,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.CitizenLevelData m_psModel = new CharacterManager.CitizenLevelData();
             m_psModel.m_iLevel = int.Parse(aData[dField["level"]]);
             m_psModel.m_iNextExp = int.Parse(aData[dField["nextExp"]]);
@@ -1352,7 +1352,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.MutationCureData m_psModel = new CharacterManager.MutationCureData();
             m_psModel.m_iCureCnt = int.Parse(aData[dField["cnt"]]);
             m_psModel.m_iCureTime = int.Parse(aData[dField["waitSecs"]]);
@@ -1372,7 +1372,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.GetInst().m_lFirstNameList.Add(aData[dField["name"]]);
         }
     }
@@ -1388,7 +1388,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             CharacterManager.GetInst().m_lLastNameList.Add(aData[dField["name"]]);
         }
     }
@@ -1405,7 +1405,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             BuffManager.buffData m_psModel = new BuffManager.buffData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_eType = (BuffManager.Type)int.Parse(aData[dField["type"]]);
@@ -1437,7 +1437,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             BuffManager.BuffSetData m_psModel = new BuffManager.BuffSetData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_aBuffIds = SubUtill.GetIntOneArrayStr(aData[dField["buffIds"]]);
@@ -1460,7 +1460,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             MonsterManager.MonsterData m_psModel = new MonsterManager.MonsterData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_strResName = aData[dField["resName"]];
@@ -1496,7 +1496,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             MissionManager.MissionOpenCondition m_psModel = new MissionManager.MissionOpenCondition();
             m_psModel.m_eOpenType = (MissionManager.MissionOpenType)int.Parse(aData[dField["openType"]]);
             m_psModel.m_iOpenRef1 = int.Parse(aData[dField["openRef1"]]);
@@ -1540,7 +1540,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             MissionManager.MissionData m_psModel = new MissionManager.MissionData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_eMissionType = (MissionManager.MissionType)int.Parse(aData[dField["missionType"]]);
@@ -1576,7 +1576,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             // A new MissionData for each tutorial row, so the tutorial list holds records built
             // separately from those handed to AddMission.
             MissionManager.MissionData m_psModel = new MissionManager.MissionData();
@@ -1611,7 +1611,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             InventoryManager.InventoryData m_psModel = new InventoryManager.InventoryData();
             m_psModel.m_iLevel = int.Parse(aData[dField["level"]]);
             m_psModel.m_iCount = int.Parse(aData[dField["maxCount"]]);
@@ -1632,7 +1632,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             MissileManager.MissileData m_psModel = new MissileManager.MissileData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iMoveType = int.Parse(aData[dField["moveType"]]);
@@ -1660,7 +1660,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             RewardManager.RewardData RewardPackage = new RewardManager.RewardData();
 
             // The package id becomes the dictionary key and is not stored on RewardData.
@@ -1694,7 +1694,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             RewardManager.Gacha m_psModel = new RewardManager.Gacha();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_strShowName = aData[dField["showName"]];
@@ -1714,7 +1714,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             RoomManager.CreateGoldData m_psModel = new RoomManager.CreateGoldData();
             m_psModel.m_iCnt = int.Parse(aData[dField["count"]]);
             m_psModel.m_iSecond = int.Parse(aData[dField["second"]]);
@@ -1734,7 +1734,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             MarketManager.MarketSaleData m_psModel = new MarketManager.MarketSaleData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iGrade = int.Parse(aData[dField["grade"]]);
@@ -1776,7 +1776,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             MonsterManager.MonsterSetData m_psModel = new MonsterManager.MonsterSetData();
             m_psModel.m_iId =int.Parse(aData[dField["id"]]);
             m_psModel.m_aSet = SubUtill.GetIntTwoArrayStr(aData[dField["monsterSet"]],2);
@@ -1795,7 +1795,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             GuideManager.GuideData m_psModel = new GuideManager.GuideData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_strImgName = aData[dField["imgName"]].Replace("\r", string.Empty);
@@ -1814,7 +1814,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             RewardManager.DailyRewardData m_psData = new RewardManager.DailyRewardData();
             m_psData.m_iDay = int.Parse(aData[dField["day"]]);
             // The reward type is cast to RewardManager.Type without validation.
@@ -1838,7 +1838,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             InvasionManager.OccupationData m_psData = new InvasionManager.OccupationData();
             m_psData.m_iId = int.Parse(aData[dField["id"]]);
             m_psData.m_iGold = int.Parse(aData[dField["gold"]]);
@@ -1876,7 +1876,7 @@ public class CsvManager
         {
             string[] aData = aLine[i].Split(';');
             if (aData.Length == 0 || aData[0].CompareTo(string.Empty) == 0) continue;
-            if (aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\n') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
+            if (aData[aData.Length - 1].Length > 0 && aData[aData.Length - 1][aData[aData.Length - 1].Length - 1] == '\r') aData[aData.Length - 1] = aData[aData.Length - 1].Substring(0, aData[aData.Length - 1].Length - 1);
             RewardManager.PvPRankRewardData m_psData = new RewardManager.PvPRankRewardData();
             m_psData.m_iRank = int.Parse(aData[dField["rank"]]);
             // Shares the reward cell format of the occupation table, not that of the paired rate
