@@ -554,7 +554,7 @@
 			    CharacterManager.MutationPollutionLevelData pExploreCitizenGenData = CharacterManager.GetInst().GetPollutionLevelData(lobbyScene.m_pSelectCharacter.m_pData.m_iStartPollutionLevel);
 			
 			    //생성할 수 있는 시민 중에 하나를 뽑음
-			    int iCitizenGenListRandomID = pExploreCitizenGenData.m_aCitizenGenIds[Random.Range(0,pExploreCitizenGenData.m_aCitizenGenIds.Length-1)];
+			    int iCitizenGenListRandomID = pExploreCitizenGenData.m_aCitizenGenIds[Random.Range(0,pExploreCitizenGenData.m_aCitizenGenIds.Length)];
 						
 			    //랜덤 시민 생성
 			    CharacterManager.CitizenGenData pDefinitionData = CharacterManager.GetInst().GetCitizenGenData(iCitizenGenListRandomID);//대체할 시민에 대한 정보를 가져온다.
@@ -573,20 +573,20 @@
 			
 			    ItemManager.ItemData pMaskItem = null;
 			    if(pDefinitionData.m_aMaskId.Length != 0){
-				    pMaskItem = ItemManager.GetInst().GetItemData(pDefinitionData.m_aMaskId[Random.Range(0,pDefinitionData.m_aMaskId.Length-1)]);
+				    pMaskItem = ItemManager.GetInst().GetItemData(pDefinitionData.m_aMaskId[Random.Range(0,pDefinitionData.m_aMaskId.Length)]);
 			    }
 			
 			    characterInfoData.Add("itemMaskId",pMaskItem!=null ? pMaskItem.m_iId : 0);
 			
 			    ItemManager.ItemData pSuitItem = null;
 			    if(pDefinitionData.m_aSuitId.Length != 0){
-				    pSuitItem = ItemManager.GetInst().GetItemData(pDefinitionData.m_aSuitId[Random.Range(0,pDefinitionData.m_aSuitId.Length-1)]);		
+				    pSuitItem = ItemManager.GetInst().GetItemData(pDefinitionData.m_aSuitId[Random.Range(0,pDefinitionData.m_aSuitId.Length)]);		
 			    }
 			    characterInfoData.Add("itemSuitId",pSuitItem!=null ? pSuitItem.m_iId : 0);
 			
 			    ItemManager.ItemData pBotItem = null;
 			    if(pDefinitionData.m_aBotId.Length != 0){
-				    pBotItem = ItemManager.GetInst().GetItemData(pDefinitionData.m_aBotId[Random.Range(0,pDefinitionData.m_aBotId.Length-1)]);
+				    pBotItem = ItemManager.GetInst().GetItemData(pDefinitionData.m_aBotId[Random.Range(0,pDefinitionData.m_aBotId.Length)]);
 			    }
 			    characterInfoData.Add("itemBotId",pBotItem!=null ? pBotItem.m_iId : 0);
 			
