@@ -1,4 +1,4 @@
-// Stand-in for the game's HTTP server (DESIGN.md, The game server stand-in): takes POST /<api> with
+// Stand-in for the game's HTTP server: takes POST /<api> with
 // the request's JSON object as the body and answers a JSON object whose "result" is 0 on success,
 // otherwise the fail type the client hands to the scene's ...Fail method. A plain stand-in: no
 // persistence, no anti-cheat, every payment unpaid.

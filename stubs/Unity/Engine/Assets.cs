@@ -1,4 +1,4 @@
-// Stand-in for PlayerPrefs (DESIGN.md rule 8), Resources and TextAsset (rule 7) and WWW (rule 9).
+// Stand-in for PlayerPrefs, Resources, TextAsset and WWW.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.GameObject: a named object with a Transform and components, active or
-// not. Blank objects (DESIGN.md rules 2 and 3) stand for the unwritten scene and prefab content.
+// not. Blank objects stand for the unwritten scene and prefab content.
 using System;
 using System.Collections.Generic;
 
@@ -93,7 +93,7 @@ namespace UnityEngine
         public void SendMessage(string methodName) { StandIn.Player.SendMessage(this, methodName, null); }
         public void SendMessage(string methodName, object value) { StandIn.Player.SendMessage(this, methodName, value); }
 
-        /// <summary>The active object at the path; a path that leads nowhere is made of blank objects (rule 2).</summary>
+        /// <summary>The active object at the path; a path that leads nowhere is made of blank objects.</summary>
         public static GameObject Find(string name)
         {
             return StandIn.Player.FindOrCreate(name);

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.MonoBehaviour, coroutines, Invoke and the yield instructions
-// (DESIGN.md rule 5: null and WaitForEndOfFrame wait a frame, WaitForSeconds waits game time,
+// (null and WaitForEndOfFrame wait a frame, WaitForSeconds waits game time,
 // a nested IEnumerator or Coroutine waits until it ends).
 using System;
 using System.Collections;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Object: names, Unity's "destroyed equals null" comparison, Destroy,
-// DontDestroyOnLoad and Instantiate (a clone of the whole hierarchy, DESIGN.md rule 6).
+// DontDestroyOnLoad and Instantiate (a clone of the whole hierarchy).
 using System;
 using System.Collections.Generic;
 using System.Reflection;

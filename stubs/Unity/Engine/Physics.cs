@@ -11,7 +11,7 @@ namespace UnityEngine
         static Camera s_pMain;
         public float orthographicSize = 6.4f;
 
-        /// <summary>The scene's camera; the unwritten scene's one is a blank "Main Camera" (rule 2).</summary>
+        /// <summary>The scene's camera; the unwritten scene's one is a blank "Main Camera".</summary>
         public static Camera main
         {
             get

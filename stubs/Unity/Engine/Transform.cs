@@ -43,8 +43,8 @@ namespace UnityEngine
         }
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
-        /// <summary>The child at index; past the end the missing children of a live blank object are made blank
-        /// (rule 2), others throw as Unity does.</summary>
+        /// <summary>The child at index; past the end the missing children of a live blank object are made blank,
+        /// others throw as Unity does.</summary>
         public Transform GetChild(int index)
         {
             if (index >= m_lChildren.Count && (m_isDestroyed || !gameObject.m_isBlank)) throw new ArgumentOutOfRangeException("index", "Transform child out of bounds");
@@ -52,7 +52,7 @@ namespace UnityEngine
             return m_lChildren[index];
         }
 
-        /// <summary>The descendant at the '/'-separated path; the missing part of the path is made blank (rule 2).</summary>
+        /// <summary>The descendant at the '/'-separated path; the missing part of the path is made blank.</summary>
         public Transform Find(string path)
         {
             Transform t = this;

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's tweeners and UIReuseGrid (DESIGN.md rule 10).
+// Stand-in for NGUI's tweeners and UIReuseGrid.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Instantiate's work in the engine stand-in (DESIGN.md rule 6): the whole hierarchy is cloned
+// Instantiate's work in the engine stand-in: the whole hierarchy is cloned
 // with its components, and the clone's fields that pointed inside the original point at the
 // matching clone objects. A blank object that is cloned is a prefab and leaves the live scene.
 using System;

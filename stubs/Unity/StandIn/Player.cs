@@ -1,6 +1,6 @@
 // The engine stand-in's player: what Unity's runtime does for the game's scripts. It holds the
-// live objects, builds registered scenes (DESIGN.md rule 1), makes blank objects (rules 2 and 3),
-// fills inspector fields (rule 4) and runs the frame loop (rule 5).
+// live objects, builds registered scenes, makes blank objects,
+// fills inspector fields and runs the frame loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -169,7 +169,7 @@ namespace StandIn
             return null;
         }
 
-        /// <summary>A blank object named name under parent (rule 2).</summary>
+        /// <summary>A blank object named name under parent.</summary>
         public static GameObject CreateBlank(string name, Transform parent)
         {
             GameObject go = new GameObject(name);
@@ -250,7 +250,7 @@ namespace StandIn
             Call(c, "OnDisable", null);
         }
 
-        /// <summary>The inspector's fields that a scene fills (rule 4).</summary>
+        /// <summary>The inspector's fields that a scene fills.</summary>
         internal static IEnumerable<FieldInfo> InspectorFields(Type type)
         {
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
@@ -368,7 +368,7 @@ namespace StandIn
             return m;
         }
 
-        /// <summary>Calls the named method of the component, if it has one, and catches what it throws (rule 5).</summary>
+        /// <summary>Calls the named method of the component, if it has one, and catches what it throws.</summary>
         static object Call(Component c, string method, object arg)
         {
             MethodInfo m = FindMethod(c.GetType(), method, arg == null ? 0 : 1) ?? (arg == null ? null : FindMethod(c.GetType(), method, 0));

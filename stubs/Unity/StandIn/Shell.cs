@@ -1,4 +1,4 @@
-// The player's console shell (DESIGN.md, The start and its shell): reads commands, one a line,
+// The player's console shell: reads commands, one a line,
 // drives the player with them and prints what the screen shows.
 using System;
 using System.Collections.Generic;
