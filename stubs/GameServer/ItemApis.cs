@@ -132,9 +132,9 @@ namespace GameServer
             return answer;
         }
 
-        /// <summary>id: the sale. In-app sales (buyType 1) need a paid purchase, which this stand-in never
-        /// sees; ruby (2) and gold (3) sales take the price. A sale with maxBuyCnt counts its buys
-        /// (answered as "changed"); the rewards are answered and credited.</summary>
+        /// <summary>id: the sale. In-app sales (buyType 1) need a paid purchase (IsPaidInApp); ruby (2) and gold (3)
+        /// sales take the price. A sale with maxBuyCnt counts its buys (answered as "changed"); the rewards are
+        /// answered and credited.</summary>
         JsonObject BuyMarketSale(JsonObject request)
         {
             User user = SessionUser(request);

@@ -1,7 +1,7 @@
 // Stand-in for the game's HTTP server: takes POST /<api> with
 // the request's JSON object as the body and answers a JSON object whose "result" is 0 on success,
 // otherwise the fail type the client hands to the scene's ...Fail method. A plain stand-in: no
-// persistence, no anti-cheat, every payment unpaid.
+// persistence, no anti-cheat, in-app payments unpaid unless test code turns PaysInApp on.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -160,7 +160,7 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        /// <summary>Loads a registered scene once the current frame ends.</summary>
+        /// <summary>Loads a registered scene: at once outside a frame, else once the current frame ends.</summary>
         public static void LoadScene(string sceneName) { StandIn.Player.LoadScene(sceneName); }
     }
 }

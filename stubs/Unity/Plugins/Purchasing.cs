@@ -97,7 +97,7 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; private set; }
         public bool availableToPurchase { get; private set; }
-        /// <summary>The store's receipt of a purchase; null, as nothing is paid.</summary>
+        /// <summary>The store's receipt of a purchase; null unless the store paid (the stand-in's store never does).</summary>
         public string receipt { get; private set; }
     }
 
