@@ -41,7 +41,7 @@ namespace GameServer
         JsonObject Login(JsonObject request)
         {
             User user = m_pUsers.FindByChannel((int)request["channel"][0], (string)request["channel"][1]);
-            return user == null ? Result(1) : DailyLogin(user);
+            return user == null ? Result(FAIL_NOT_FOUND) : DailyLogin(user);
         }
 
         /// <summary>A taken name fails with 1; otherwise the user is made on the channel and logged in.</summary>

@@ -197,8 +197,7 @@ namespace StandIn
         internal static Component AddComponent(GameObject go, Type type)
         {
             List<Component> awake = new List<Component>();
-            List<Component> prev = s_lPendingAwake;
-            bool outer = prev == null;
+            bool outer = s_lPendingAwake == null;
             if (outer) s_lPendingAwake = awake;
             Component c;
             try
@@ -456,7 +455,7 @@ namespace StandIn
         internal static void StopCoroutine(MonoBehaviour owner, Coroutine co, IEnumerator routine, string method)
         {
             foreach (Coroutine c in s_lCoroutines.ToArray())
-                if (c.m_pOwner == (object)owner && (c == (object)co || (routine != null && c.m_pRoutine == routine) || (method != null && c.m_strMethod == method)))
+                if (c.m_pOwner == (object)owner && (c == co || (routine != null && c.m_pRoutine == routine) || (method != null && c.m_strMethod == method)))
                     Finish(c);
         }
 
