@@ -314,7 +314,7 @@ public class ExploreTests : GameSession
         Assert.True(first.m_pMapGenerator.m_pEndTile.IsOpen());
         Assert.True(play.GetUpdate());
         // Off the door and back onto it.
-        MoveTo(play, play.m_pChar.transform.position + new Vector3(0, 0, 0) + (Vector3)(Vector2)(new Vector2(first.m_pMapGenerator.m_iMapWidthSellSzie, first.m_pMapGenerator.m_iMapHeightSellSize) / 2 - (Vector2)play.m_pChar.transform.position).normalized * 2);
+        MoveTo(play, play.m_pChar.transform.position + (Vector3)(new Vector2(first.m_pMapGenerator.m_iMapWidthSellSzie, first.m_pMapGenerator.m_iMapHeightSellSize) / 2 - (Vector2)play.m_pChar.transform.position).normalized * 2);
         Shell.Execute("frames 2");
         MoveTo(play, first.m_pMapGenerator.m_pEndTile.transform.position);
         Shell.Execute("wait 2");
@@ -371,7 +371,7 @@ public class ExploreTests : GameSession
         Assert.DoesNotContain("m_pResultPanel", Show());
 
         // Back to the start tile: the results, then the lobby with what was brought.
-        MoveTo(play, play.GetNowStage().m_pMapGenerator.m_pStartTile.transform.position + new Vector3(0, 0, 0));
+        MoveTo(play, play.GetNowStage().m_pMapGenerator.m_pStartTile.transform.position);
         play.m_pChar.transform.position = new Vector3(5, 5, 0);
         Shell.Execute("frames 2");
         MoveTo(play, play.GetNowStage().m_pMapGenerator.m_pStartTile.transform.position);

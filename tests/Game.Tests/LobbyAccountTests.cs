@@ -1,4 +1,3 @@
-using System.Reflection;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -11,7 +10,7 @@ public class LobbyAccountTests : GameSession
 
     GameServer.Users ServerUsers()
     {
-        return (GameServer.Users)typeof(GameServer.Server).GetField("m_pUsers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_pServer);
+        return m_pServer.Users;
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using StandIn;
 using UnityEngine;
@@ -18,8 +17,7 @@ public class LobbyItemTests : GameSession
     /// <summary>The server's state of the player logged in.</summary>
     GameServer.User ServerUser()
     {
-        GameServer.Users users = (GameServer.Users)typeof(GameServer.Server).GetField("m_pUsers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_pServer);
-        return users.FindBySession(PlayerManager.GetInst().m_strSessionId);
+        return m_pServer.Users.FindBySession(PlayerManager.GetInst().m_strSessionId);
     }
 
     /// <summary>Items in the inventory, on the server and in the client, as a finished exploration would leave them.</summary>

@@ -1,7 +1,7 @@
 using ChemiJson;
 using Xunit;
 
-/// <summary>The rules of the first commit's managers that the game's jobs rest on.</summary>
+/// <summary>The rules of the game's managers that its jobs rest on.</summary>
 public class ManagerRulesTests
 {
     static LanguageManager Language()

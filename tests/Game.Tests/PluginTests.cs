@@ -32,7 +32,7 @@ public class PluginTests : GameSession
         string text = RunShell(TO_LOBBY + "pause on\npause off\ncall LobbyScene_Controller.OpenSettingPanel\n" +
             "tap SceneController/m_pSettingPanel/MenuGrid1/Push/Btn\ncall LobbyScene_SettingPanel.SelectToggle\nshow SceneController/m_pSettingPanel/MenuGrid1/Push\npause on\nquit\n");
 
-        // The analytics events of the way in reached the live-ops stand-in.
+        // The analytics events of the way in reached the Adbrix stand-in.
         Assert.Contains("Adbrix firstTimeExperience LoginSuccess", text);
         Assert.Contains("Adbrix retention TutorialComplete True", text);
 

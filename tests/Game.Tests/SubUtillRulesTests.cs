@@ -9,8 +9,7 @@ public class SubUtillRulesTests
     {
         Assert.Equal(new[] { 3, 0, 12 }, SubUtill.GetIntOneArrayStr("[3,0,12]"));
         Assert.Equal(new[] { 0.5f, 2f }, SubUtill.GetFloatOneArrayStr("[0.5,2]"));
-        int[,] pairs = SubUtill.GetIntTwoArrayStr("[[101,30],[102,70]]", 2);
-        Assert.Equal(new[,] { { 101, 30 }, { 102, 70 } }, pairs);
+        Assert.Equal(new[,] { { 101, 30 }, { 102, 70 } }, SubUtill.GetIntTwoArrayStr("[[101,30],[102,70]]", 2));
     }
 
     [Fact]

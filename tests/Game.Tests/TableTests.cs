@@ -44,11 +44,11 @@ public class TableTests
             Assert.NotNull(items.GetItemData(r.m_iRecipeIemId));
             Assert.All(Column(r.m_aNeedItems, 0), id => Assert.NotNull(items.GetItemData(id)));
         });
-        Assert.All(items.m_lItemDataList.Where(d => d.m_iType == 2), d => Assert.NotNull(items.GetSuitItemDataByItemId(d.m_iId)));
-        Assert.All(items.m_lItemDataList.Where(d => d.m_iType == 3), d => Assert.NotNull(items.GetMaskItemDataByItemId(d.m_iId)));
+        Assert.All(items.m_lItemDataList.Where(d => d.m_iType == (int)ItemManager.ItemType.CLOTHING), d => Assert.NotNull(items.GetSuitItemDataByItemId(d.m_iId)));
+        Assert.All(items.m_lItemDataList.Where(d => d.m_iType == (int)ItemManager.ItemType.MASK), d => Assert.NotNull(items.GetMaskItemDataByItemId(d.m_iId)));
         Assert.All(items.m_lItemBotDataList, b =>
         {
-            Assert.Equal(4, items.GetItemData(b.m_iBotItemId).m_iType);
+            Assert.Equal((int)ItemManager.ItemType.PET, items.GetItemData(b.m_iBotItemId).m_iType);
             Assert.NotNull(MissileManager.GetInst().GetMissileData(b.m_iMissileId));
         });
         Assert.Contains(items.m_lItemSuitDataList, s => !s.m_isSexSharing);
@@ -59,7 +59,7 @@ public class TableTests
     {
         Load();
         RoomManager rooms = RoomManager.GetInst();
-        foreach (int type in new[] { RoomManager.ROOM_TYPE.BASIC, RoomManager.ROOM_TYPE.FACILITIES, 3, RoomManager.ROOM_TYPE.BUNKER, RoomManager.ROOM_TYPE.WORKSHOP })
+        foreach (int type in new[] { RoomManager.ROOM_TYPE.BASIC, RoomManager.ROOM_TYPE.FACILITIES, RoomManager.ROOM_TYPE.SHELTER, RoomManager.ROOM_TYPE.BUNKER, RoomManager.ROOM_TYPE.WORKSHOP })
             Assert.Contains(rooms.m_lRoomFloorData, f => rooms.GetRoomData(f.m_iShelterRoomId).m_iType == type);
         Assert.Equal(Enumerable.Range(1, rooms.m_lRoomFloorData.Count), rooms.m_lRoomFloorData.Select(f => f.m_iNowFloor));
         Assert.Equal(rooms.m_lRoomFloorData.Count, TutorialManager.Instance.m_lTutoRoomFloorData.Count);
