@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A tile under a map's Object node that counts the units on it; PlayScene_Controller resets the
-/// count when the player leaves the stage. The player steps onto it when the count goes from 0.
+/// A tile under a map's Object node whose count is 1 while the player stands on it, else 0;
+/// PlayScene_Controller resets it when the player leaves the stage.
 /// </summary>
 public class PassTileObj : MonoBehaviour
 {
