@@ -82,13 +82,13 @@ public class CharacterManager{
         public int GetCon()
         {
             int con = m_iCon;
-            if(GetEquipItemData(2) != null)
+            if(GetEquipItemData((int)ItemManager.ItemType.CLOTHING) != null)
             {
-                con += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData(2).m_iId).m_iCon;
+                con += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData((int)ItemManager.ItemType.CLOTHING).m_iId).m_iCon;
             }
-            if(GetEquipItemData(3) != null)
+            if(GetEquipItemData((int)ItemManager.ItemType.MASK) != null)
             {
-                con += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData(3).m_iId).m_iCon;
+                con += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData((int)ItemManager.ItemType.MASK).m_iId).m_iCon;
             }
             return con;
         }
@@ -96,13 +96,13 @@ public class CharacterManager{
         public int GetDex()
         {
             int dex = m_iDex;
-            if(GetEquipItemData(2) != null)
+            if(GetEquipItemData((int)ItemManager.ItemType.CLOTHING) != null)
             {
-                dex += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData(2).m_iId).m_iDex;
+                dex += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData((int)ItemManager.ItemType.CLOTHING).m_iId).m_iDex;
             }
-            if(GetEquipItemData(3) != null)
+            if(GetEquipItemData((int)ItemManager.ItemType.MASK) != null)
             {
-                dex += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData(3).m_iId).m_iDex;
+                dex += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData((int)ItemManager.ItemType.MASK).m_iId).m_iDex;
             }
             return dex;
         }
@@ -110,13 +110,13 @@ public class CharacterManager{
         public int GetStr()
         {
             int str = m_iStr;
-            if(GetEquipItemData(2) != null)
+            if(GetEquipItemData((int)ItemManager.ItemType.CLOTHING) != null)
             {
-                str += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData(2).m_iId).m_iStr;
+                str += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData((int)ItemManager.ItemType.CLOTHING).m_iId).m_iStr;
             }
-            if(GetEquipItemData(3) != null)
+            if(GetEquipItemData((int)ItemManager.ItemType.MASK) != null)
             {
-                str += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData(3).m_iId).m_iStr;
+                str += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData((int)ItemManager.ItemType.MASK).m_iId).m_iStr;
             }
             return str;
         }
@@ -124,13 +124,13 @@ public class CharacterManager{
         public int GetLuck()
         {
             int luck = m_iLuck;
-            if(GetEquipItemData(2) != null)
+            if(GetEquipItemData((int)ItemManager.ItemType.CLOTHING) != null)
             {
-                luck += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData(2).m_iId).m_iLuck;
+                luck += ItemManager.GetInst().GetSuitItemDataByItemId(GetEquipItemData((int)ItemManager.ItemType.CLOTHING).m_iId).m_iLuck;
             }
-            if(GetEquipItemData(3) != null)
+            if(GetEquipItemData((int)ItemManager.ItemType.MASK) != null)
             {
-                luck += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData(3).m_iId).m_iLuck;
+                luck += ItemManager.GetInst().GetMaskItemDataByItemId(GetEquipItemData((int)ItemManager.ItemType.MASK).m_iId).m_iLuck;
             }
             return luck;
         }
@@ -781,13 +781,13 @@ public class CharacterManager{
     public int GetMaxRp(CharacterOwn characterOwn)
     {
         int plusRp = 0;
-        if(characterOwn.GetEquipItemData(2) != null)
+        if(characterOwn.GetEquipItemData((int)ItemManager.ItemType.CLOTHING) != null)
         {
-            plusRp += ItemManager.GetInst().GetSuitItemDataByItemId(characterOwn.GetEquipItemData(2).m_iId).m_iPlusRp;
+            plusRp += ItemManager.GetInst().GetSuitItemDataByItemId(characterOwn.GetEquipItemData((int)ItemManager.ItemType.CLOTHING).m_iId).m_iPlusRp;
         }
-        if(characterOwn.GetEquipItemData(3) != null)
+        if(characterOwn.GetEquipItemData((int)ItemManager.ItemType.MASK) != null)
         {
-            plusRp += ItemManager.GetInst().GetMaskItemDataByItemId(characterOwn.GetEquipItemData(3).m_iId).m_iPlusRp;
+            plusRp += ItemManager.GetInst().GetMaskItemDataByItemId(characterOwn.GetEquipItemData((int)ItemManager.ItemType.MASK).m_iId).m_iPlusRp;
         }
 
         return int.Parse(GlobalManager.GetInst().GetConstValue("DEFAULT_MAX_RP"))
@@ -804,9 +804,9 @@ public class CharacterManager{
     public int GetCharacterAp(CharacterOwn characterOwn)
     {
         int ap = characterOwn.GetStr();
-        if(characterOwn.GetEquipItemData(4) != null)
+        if(characterOwn.GetEquipItemData((int)ItemManager.ItemType.PET) != null)
         {
-            ap += ItemManager.GetInst().GetBotItemDataByItemId(characterOwn.GetEquipItemData(4).m_iId).m_iAttackDamage;
+            ap += ItemManager.GetInst().GetBotItemDataByItemId(characterOwn.GetEquipItemData((int)ItemManager.ItemType.PET).m_iId).m_iAttackDamage;
         }
         return ap;
     }
@@ -1034,7 +1034,7 @@ public class CharacterManager{
         for(int i=0; i<equipItems.Count; i++)
         {
             ItemManager.ItemData itemData = ItemManager.GetInst().GetItemData(equipItems[i].m_iId);
-            if(itemData.m_iType == 2)
+            if(itemData.m_iType == (int)ItemManager.ItemType.CLOTHING)
             {
                 suit = itemData.m_strResName;
                 if(!ItemManager.GetInst().GetSuitItemDataByItemId(itemData.m_iId).m_isSexSharing)
@@ -1042,7 +1042,7 @@ public class CharacterManager{
                     suit += GetSexSuffix(data.m_iSexType);
                 }
             }
-            else if(itemData.m_iType == 3)
+            else if(itemData.m_iType == (int)ItemManager.ItemType.MASK)
             {
                 mask = "mask_" + itemData.m_strResName;
             }
@@ -1096,7 +1096,7 @@ public class CharacterManager{
                 RoomManager.RoomFloorData floorData = RoomManager.GetInst().GetRoomFloorData(roomFloorData, floorId);
                 floorData.m_dWorkSlotList.Add(ParseInt(character, "shelterRoomSlot"), characterOwn);
                 // 작업장은 아이템 제작 중일 때만 시작된 상태
-                characterOwn.m_isSlotStart = RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType != 5 || characterOwn.m_iProductItemRecipeId != 0;
+                characterOwn.m_isSlotStart = RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType != RoomManager.ROOM_TYPE.WORKSHOP || characterOwn.m_iProductItemRecipeId != 0;
             }
         }
     }

@@ -342,7 +342,7 @@ public class LobbyScene_PvPControl : MonoBehaviour
         int iAp = 0;
         foreach (RoomManager.RoomFloorData pFloor in SceneTransManager.GetInst().GetRoomFloorDataList())
         {
-            if (RoomManager.GetInst().GetRoomData(pFloor.m_iShelterRoomId).m_iType == 4)
+            if (RoomManager.GetInst().GetRoomData(pFloor.m_iShelterRoomId).m_iType == RoomManager.ROOM_TYPE.BUNKER)
             {
                 foreach (CharacterManager.CharacterOwn pOwn in pFloor.m_dWorkSlotList.Values)
                 {
