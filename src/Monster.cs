@@ -38,7 +38,8 @@ public class Monster : UnitBase
     public Action                                               m_eDetectionAfterAction;
 
     /// <summary>
-    /// Leaves pollution liquid behind while it moves (the liquid comes from ObjPoolManager's pool).
+    /// A monster that leaves pollution liquid; PlayScene_Controller counts these to size ObjPoolManager's
+    /// pollution liquid pool.
     /// </summary>
     public bool                                                 m_isPollutionMove;
 
