@@ -323,7 +323,7 @@ public class LobbyScene_PvPControl : MonoBehaviour
     }
 
     /// <summary>The gate's HP as PlayerManager counts the player's: the HP of every open floor's level.</summary>
-    int GetGateHp(List<RoomManager.RoomFloorData> lFloorList)
+    public int GetGateHp(List<RoomManager.RoomFloorData> lFloorList)
     {
         int iHp = 0;
         foreach (RoomManager.RoomFloorData pFloor in lFloorList)

@@ -75,14 +75,10 @@ public class LobbyScene_Room : MonoBehaviour
         m_pElevatorDoorAnim.GetComponent<SkeletonAnimation>().Skeleton.SetSkin(skinName);
     }
 
-    /// <summary>The gate room's HP display: the gate's HP of the HP of every open floor's level.</summary>
+    /// <summary>The gate room's HP display: the gate's HP out of the full HP of the shown shelter's open floors.</summary>
     public void UpdateGateState()
     {
-        int iFullHp = 0;
-        foreach (RoomManager.RoomFloorData pFloor in RoomManager.GetInst().m_lRoomFloorData)
-        {
-            if (!pFloor.m_isLock) iFullHp += RoomManager.GetInst().GetRoomNowLevelData(pFloor).m_iHp;
-        }
+        int iFullHp = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_pLobbyPvP.GetGateHp(SceneTransManager.GetInst().GetRoomFloorDataList());
         m_pGateHpText.text = SceneTransManager.GetInst().GetGateHp() + "/" + iFullHp;
     }
 

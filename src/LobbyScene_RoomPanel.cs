@@ -304,17 +304,7 @@ public class LobbyScene_RoomPanel : MonoBehaviour
 
 	public void RepairGate()
 	{
-		int totalHp = 0;
-		for( int i=0; i< RoomManager.GetInst().m_lRoomFloorData.Count; i++)
-		{
-			if( !RoomManager.GetInst().m_lRoomFloorData[i].m_isLock)
-			{
-				totalHp += RoomManager.GetInst().GetRoomLevelDataByLevel(
-						RoomManager.GetInst().m_lRoomFloorData[i].m_iShelterRoomId,
-						RoomManager.GetInst().m_lRoomFloorData[i].m_iLevel).m_iHp;
-			}
-		}
-		int hpDiff = totalHp - SceneTransManager.GetInst().GetGateHp();
+		int hpDiff = m_pLobbyScene.m_pLobbyPvP.GetGateHp(RoomManager.GetInst().m_lRoomFloorData) - SceneTransManager.GetInst().GetGateHp();
 		int productGold = hpDiff * int.Parse(GlobalManager.GetInst().GetConstValue("GATE_REPAIR_PRICE_PER_HP"));
 
 		if( productGold > PlayerManager.GetInst().GetGold() )

@@ -1545,16 +1545,8 @@ public class LobbyScene_WebRequest : MonoBehaviour
      */
     public void RepairGateReq()
     {
-        int _iTotalHp = 0;
-        for( int i = 0; i < RoomManager.GetInst().m_lRoomFloorData.Count; i++ )
-        {
-            if( !RoomManager.GetInst().m_lRoomFloorData[i].m_isLock )
-            {
-                _iTotalHp += RoomManager.GetInst().GetRoomNowLevelData( RoomManager.GetInst().m_lRoomFloorData[i] ).m_iHp;
-            }
-        }
         //체력 차이
-        int _iLackValue = _iTotalHp - SceneTransManager.GetInst().GetGateHp();
+        int _iLackValue = m_pLobbyScene.m_pLobbyPvP.GetGateHp( RoomManager.GetInst().m_lRoomFloorData ) - SceneTransManager.GetInst().GetGateHp();
         //데미지1당 재화 값
         int _iCost = _iLackValue * int.Parse( GlobalManager.GetInst().GetConstValue( "GATE_REPAIR_PRICE_PER_HP" ) );
         AnalyticsManager.GetInst().GateRepair( _iCost );
