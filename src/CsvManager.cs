@@ -12,6 +12,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Keeps no table data of its own: it reads assets and writes records into other managers, so its
@@ -512,7 +513,7 @@ public class CsvManager
             // is not above the maximum. The ruby bounds below work the same way.
             m_psModel.m_iMinGold = int.Parse(aData[dField["minGold"]]);
             m_psModel.m_iMaxGold = int.Parse(aData[dField["maxGold"]]);
-            m_psModel.m_fRubyRate = float.Parse(aData[dField["isRubyRate"]]);
+            m_psModel.m_fRubyRate = float.Parse(aData[dField["isRubyRate"]], CultureInfo.InvariantCulture);
             m_psModel.m_iMinRuby = int.Parse(aData[dField["minRuby"]]);
             m_psModel.m_iMaxRuby = int.Parse(aData[dField["maxRuby"]]);
             m_psModel.m_iThemaId = int.Parse(aData[dField["themaId"]]);
@@ -521,13 +522,13 @@ public class CsvManager
             m_psModel.m_aMapPieces = SubUtill.GetIntOneArrayStr(aData[dField["mapPieces"]]);
             // Damage, timing and box-opening values are floats, so fractional seconds are allowed
             // in these cells.
-            m_psModel.m_fSufferDamageTime = float.Parse(aData[dField["sufferDamageTime"]]);
-            m_psModel.m_fSufferDamage = float.Parse(aData[dField["sufferDamage"]]);
+            m_psModel.m_fSufferDamageTime = float.Parse(aData[dField["sufferDamageTime"]], CultureInfo.InvariantCulture);
+            m_psModel.m_fSufferDamage = float.Parse(aData[dField["sufferDamage"]], CultureInfo.InvariantCulture);
             m_psModel.m_iRescueExp = int.Parse(aData[dField["rescueExp"]]);
             m_psModel.m_iBoxExp = int.Parse(aData[dField["boxExp"]]);
-            m_psModel.m_fBuffBoxOpenTime = float.Parse(aData[dField["buffBoxOpenTime"]]);
-            m_psModel.m_fItemBoxOpenTime = float.Parse(aData[dField["itemBoxOpenTime"]]);
-            m_psModel.m_fRescueTime = float.Parse(aData[dField["rescueTime"]]);
+            m_psModel.m_fBuffBoxOpenTime = float.Parse(aData[dField["buffBoxOpenTime"]], CultureInfo.InvariantCulture);
+            m_psModel.m_fItemBoxOpenTime = float.Parse(aData[dField["itemBoxOpenTime"]], CultureInfo.InvariantCulture);
+            m_psModel.m_fRescueTime = float.Parse(aData[dField["rescueTime"]], CultureInfo.InvariantCulture);
             // revivalRuby is the last field read. The record is only appended once every field has
             // parsed, so a failure never leaves a half-filled stage in the list.
             m_psModel.m_iRevivalRuby = int.Parse(aData[dField["revivalRuby"]]);
@@ -920,9 +921,9 @@ public class CsvManager
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iBotItemId = int.Parse(aData[dField["botItemId"]]);
             // Stored in m_fDetectRagne, the field name as the record declares it.
-            m_psModel.m_fDetectRagne = float.Parse(aData[dField["detectRange"]]);
+            m_psModel.m_fDetectRagne = float.Parse(aData[dField["detectRange"]], CultureInfo.InvariantCulture);
             m_psModel.m_iAttackDamage = int.Parse(aData[dField["attackDamage"]]);
-            m_psModel.m_fAttackDelay = float.Parse(aData[dField["attackDelay"]]);
+            m_psModel.m_fAttackDelay = float.Parse(aData[dField["attackDelay"]], CultureInfo.InvariantCulture);
             m_psModel.m_iMissileId = int.Parse(aData[dField["missileId"]]);
             ItemManager.GetInst().m_lItemBotDataList.Add(m_psModel);
         }
@@ -1415,7 +1416,7 @@ public class CsvManager
             m_psModel.m_iConsumeAccrueType = int.Parse(aData[dField["consumeAccrueType"]]);
             // value is a float, unlike most other numeric buff columns, so fractional strengths
             // are allowed.
-            m_psModel.m_fValue = float.Parse(aData[dField["value"]]);
+            m_psModel.m_fValue = float.Parse(aData[dField["value"]], CultureInfo.InvariantCulture);
             m_psModel.m_isValueAccrue = bool.Parse(aData[dField["isValueAccrue"]]);
             m_psModel.m_isDebuff = bool.Parse(aData[dField["isDebuff"]]);
             m_psModel.m_isGetEffectShow = bool.Parse(aData[dField["isGetEffectShow"]]);
@@ -1475,7 +1476,7 @@ public class CsvManager
             // missile table, which is parsed later in the load.
             m_psModel.m_iLongAttackMissileId = int.Parse(aData[dField["longAttackMissileId"]]);
             m_psModel.m_iLongAttackDamage = int.Parse(aData[dField["longAttackDamage"]]);
-            m_psModel.m_fLongAttackDelay = float.Parse(aData[dField["longAttackDelay"]]);
+            m_psModel.m_fLongAttackDelay = float.Parse(aData[dField["longAttackDelay"]], CultureInfo.InvariantCulture);
             m_psModel.m_iPollutionDamage = int.Parse(aData[dField["pollutionDamage"]]);
             m_psModel.m_isKill = false;
             MonsterManager.GetInst().m_lMonsterDataList.Add(m_psModel);
@@ -1636,12 +1637,12 @@ public class CsvManager
             MissileManager.MissileData m_psModel = new MissileManager.MissileData();
             m_psModel.m_iId = int.Parse(aData[dField["id"]]);
             m_psModel.m_iMoveType = int.Parse(aData[dField["moveType"]]);
-            m_psModel.m_fAttackRange = float.Parse(aData[dField["attackRange"]]);
+            m_psModel.m_fAttackRange = float.Parse(aData[dField["attackRange"]], CultureInfo.InvariantCulture);
             m_psModel.m_iBuffId = int.Parse(aData[dField["buffId"]]);
-            m_psModel.m_fSpeed = float.Parse(aData[dField["speed"]]);
+            m_psModel.m_fSpeed = float.Parse(aData[dField["speed"]], CultureInfo.InvariantCulture);
             m_psModel.m_iExplosionId = int.Parse(aData[dField["explosionId"]]);
-            m_psModel.m_fExplosionRange = float.Parse(aData[dField["explosionRange"]]);
-            m_psModel.m_fKnockbackPower = float.Parse(aData[dField["knockbackPower"]]);
+            m_psModel.m_fExplosionRange = float.Parse(aData[dField["explosionRange"]], CultureInfo.InvariantCulture);
+            m_psModel.m_fKnockbackPower = float.Parse(aData[dField["knockbackPower"]], CultureInfo.InvariantCulture);
             // Removing '\r' keeps a CRLF file from leaving a carriage return on the resource name.
             m_psModel.m_strResName = aData[dField["resName"]].Replace("\r", string.Empty);
             MissileManager.GetInst().m_lMissileDataList.Add(m_psModel);

@@ -285,7 +285,7 @@ public class LoginScene_Controller : MonoBehaviour
         }
         else
         {
-            WebServer.Instance.SetServerDomain("http://api-server.example:12000");
+            WebServer.Instance.SetServerDomain("https://api-server.example:12000");
 
             AndroidPermissionCheck();
         }

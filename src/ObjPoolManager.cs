@@ -32,7 +32,7 @@ public class ObjPoolManager
         m_pInst = null;
     }
 
-    public void LoadPool(ObjPool pool, int count, Object obj)
+    public void LoadPool(ref ObjPool pool, int count, Object obj)
     {
         pool = new ObjPool(count, () =>
         {

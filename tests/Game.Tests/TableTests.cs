@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -133,6 +134,7 @@ public class TableTests
     [Fact]
     public void MapsChainFromTheFirstMapThroughStagesToMonstersBoxesAndBuffs()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a device whose decimal separator is a comma
         Load();
         MapManager maps = MapManager.GetInst();
         Assert.True(maps.m_lMapDataList.Count >= 2);
@@ -164,6 +166,7 @@ public class TableTests
             m => Assert.NotNull(MissileManager.GetInst().GetMissileData(m.m_iLongAttackMissileId)));
         Assert.All(new[] { 1, 2, 3 }, id => Assert.NotNull(BuffManager.GetInst().GetBuffData(id)));
         Assert.Equal(0.5f, StageManager.GetInst().GetStageById(1001).m_fRubyRate);
+        Assert.Equal(1.5f, StageManager.GetInst().GetStageById(1001).m_fBuffBoxOpenTime);
     }
 
     [Fact]
