@@ -604,7 +604,8 @@ public class ShelterTests : GameSession
     public void ADesireComesAfterItsIntervalAndNoneWhenNoCitizenCanWish()
     {
         int interval = 30 * 60;
-        Lobby(user => user.Info["lastDesireTs"] = Now() - interval - 1);
+        // The client's clock may run a second behind the server's (both are read in whole seconds).
+        Lobby(user => user.Info["lastDesireTs"] = Now() - interval - 2);
         Assert.Equal(interval, int.Parse(GlobalManager.GetInst().GetConstValue("DESIRE_INTERVAL")) * 60);
         Assert.Empty(RunSeconds(2));
         CharacterManager.CharacterOwn own = Assert.Single(PlayerManager.GetInst().m_lCharacterList);
@@ -615,7 +616,7 @@ public class ShelterTests : GameSession
         Me().m_pData["characters"].AsArray().Clear();
         Mutant(Me(), "Yui", 1);
         ToLobby(true);
-        PlayerManager.GetInst().m_iLastDesireTime = Now() - interval - 1;
+        PlayerManager.GetInst().m_iLastDesireTime = Now() - interval - 2;
         Assert.Empty(RunSeconds(2));
         Assert.True(Now() - PlayerManager.GetInst().m_iLastDesireTime <= interval);
     }
