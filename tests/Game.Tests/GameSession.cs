@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using StandIn;
@@ -47,6 +48,16 @@ public abstract class GameSession : IDisposable
         Shell.Execute("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
         Application.logMessageReceived -= log;
         return errors;
+    }
+
+    /// <summary>Touches the lobby's object at path; of the citizens that walk in front of it, only unit (if given) can take the touch.</summary>
+    protected static void TouchOnly(string path, LobbyScene_CharacterUnit unit = null)
+    {
+        List<BoxCollider2D> others = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_lCharacterUnitList
+            .Where(u => u != unit).Select(u => u.GetComponent<BoxCollider2D>()).Where(c => c.enabled).ToList();
+        others.ForEach(c => c.enabled = false);
+        Shell.Execute("touch " + path);
+        others.ForEach(c => c.enabled = true);
     }
 
     protected static string Show(string path = null) { return Shell.Execute(path == null ? "show" : "show " + path); }

@@ -208,7 +208,7 @@ public class OccupationPvPTests : GameSession
         Assert.Contains(gate + "/m_pGateHpText  text \"0/100\"", Show(gate));
 
         int gold = PlayerManager.GetInst().GetGold();
-        Shell.Execute("touch " + gate);
+        TouchOnly(gate);
         Shell.Execute("call LobbyScene_RoomPanel.RepairGate");
         Assert.Contains(LanguageManager.GetInst().GetText("GATE_REPAIR", "200"), Show(FEEDBACK + "/OkCancelBack"));
         Shell.Execute("call UI_OkCancel.OkBtn");

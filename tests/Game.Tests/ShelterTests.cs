@@ -123,7 +123,7 @@ public class ShelterTests : GameSession
             Seat(kai, 4, 1, Now());
             user.Info["lastProductTs"] = Now() - 100;
         });
-        Shell.Execute("touch " + Room(4));
+        TouchOnly(Room(4));
         Shell.Execute("call LobbyScene_CitizenListContent.OpenGoldProductInfo");
         string panel = Show(ROOM_PANEL);
         Assert.Contains(Line(ROOM_PANEL + "/AbilityType/Label", "label", "con"), panel);
@@ -141,7 +141,7 @@ public class ShelterTests : GameSession
     public void TheUnlockPanelListsTheConditionsAndAFloorOpensOnlyWhenTheyHold()
     {
         Lobby(user => { Floors(user, 3, 4, 5); user.Info["gold"] = 1000; user.m_pData["characters"][0]["jobId"] = 2; });
-        Shell.Execute("touch " + Room(6));
+        TouchOnly(Room(6));
         Shell.Execute("frames 2");
         string panel = Show("SceneController/m_pUnLockRoomPanel");
         Assert.Contains(Line("SceneController/m_pUnLockRoomPanel/OpenBtn/Gold", "label", 800), panel);
@@ -158,7 +158,7 @@ public class ShelterTests : GameSession
         Citizen(Me(), "Kai");
         Item(Me(), 1001, 3);
         ToLobby(true);
-        Shell.Execute("touch " + Room(6));
+        TouchOnly(Room(6));
         Shell.Execute("call LobbyScene_UnlockFloorPanel.UnLockFloorBtn");
         Shell.Execute("wait 2");
         Assert.False(RoomManager.GetInst().GetRoomFloorData(6).m_isLock);
@@ -169,7 +169,7 @@ public class ShelterTests : GameSession
         Assert.False(Lobby().GetRoomById(6).m_pLockObj.activeSelf);
 
         // Upgrading the gate raises its level and the gate's HP.
-        Shell.Execute("touch " + Room(1));
+        TouchOnly(Room(1));
         Shell.Execute("call LobbyScene_RoomPanel.UpgradeFloor");
         Shell.Execute("frames 3");
         int hp = RoomManager.GetInst().m_lRoomFloorData.Where(f => !f.m_isLock).Sum(f => RoomManager.GetInst().GetRoomNowLevelData(f).m_iHp);
@@ -184,19 +184,11 @@ public class ShelterTests : GameSession
     {
         ToLobby();
         Assert.Contains(Line(Room(1) + "/m_pGateHpText", "text", "100/100"), Show(Room(1)));
-        Shell.Execute("touch " + Room(2));
+        TouchOnly(Room(2));
         Assert.DoesNotContain(LanguageManager.GetInst().GetText("GATE_HP"), Show(ROOM_PANEL));
     }
 
     static T Row<T>(string path) where T : Component { return Shell.Find(path).GetComponent<T>(); }
-
-    /// <summary>Touches the citizen; no other that walks in front of it takes the touch.</summary>
-    static void TouchOnly(LobbyScene_CharacterUnit unit)
-    {
-        foreach (LobbyScene_CharacterUnit other in Lobby().m_lCharacterUnitList)
-            if (other != unit) other.GetComponent<BoxCollider2D>().enabled = false;
-        Shell.Execute("touch " + Shell.PathOf(unit.gameObject));
-    }
 
     static string Slot(int n) { return ROOM_PANEL + "/m_pCitizenReuseGrid/LobbyScene_CitizenListContent" + (n > 1 ? "#" + n : ""); }
 
@@ -216,7 +208,7 @@ public class ShelterTests : GameSession
             rin["exp"] = 90;
             Seat(rin, 4, 1, Now() - 200);
         });
-        Shell.Execute("touch " + Room(2));
+        TouchOnly(Room(2));
         string panel = Show(ROOM_PANEL);
         Assert.Contains(Line(ROOM_PANEL + "/m_pNowLevelGrid/m_pRoomInfoContent(Clone)/Label", "label", "SLOT : 2"), panel);
         Assert.Contains(Line(ROOM_PANEL + "/m_pNextLevelGrid/m_pRoomInfoContent(Clone)#2/Label", "label", "PLUS_POPULATION : 6"), panel);
@@ -231,7 +223,7 @@ public class ShelterTests : GameSession
         Assert.True(Own((int)kai["srl"]).m_isSlotStart);
 
         // Mio leaves at once for the ruby the slot shows; Kai leaves with the hp healed so far.
-        Shell.Execute("touch " + Room(2));
+        TouchOnly(Room(2));
         int price = int.Parse(Row<UILabel>(Slot(2) + "/SlotState/Live/RubyCureBtn/Label").text);
         int ruby = PlayerManager.GetInst().GetRuby();
         Row<LobbyScene_CitizenListContent>(Slot(2)).RubyHpCure();
@@ -249,7 +241,7 @@ public class ShelterTests : GameSession
         LobbyScene_CharacterUnit rinUnit = Lobby().m_lCharacterUnitList.First(u => u.m_pCharacterOwn.m_iId == (int)rin["srl"]);
         rinUnit.m_isRandomEvent = false;    // the lobby's luck roll found no gold on her this time
         string unit = Shell.PathOf(rinUnit.gameObject);
-        TouchOnly(rinUnit);
+        TouchOnly(unit, rinUnit);
         Shell.Execute("frames 3");
         Assert.Equal(100, Own((int)rin["srl"]).GetExp());
         Assert.Equal(2, CharacterManager.GetInst().GetCitizenLevelByExp(Own((int)rin["srl"]).GetExp()));
@@ -273,14 +265,14 @@ public class ShelterTests : GameSession
         CharacterManager.CharacterOwn own = Own((int)sam["srl"]);
         for (int craft = 1; craft <= 3; craft++)
         {
-            Shell.Execute("touch " + Room(6));
+            TouchOnly(Room(6));
             Row<LobbyScene_CitizenListContent>(Slot(1)).SelectItemRecipe();
             Shell.Execute("call LobbyScene_ItemRecipeListContent.SelectRecipe");
             Shell.Execute("frames 3");
             Assert.Equal(1, own.m_iProductItemRecipeId);
             Assert.Equal(1000 - 100 * craft, PlayerManager.GetInst().GetGold());
             Assert.Equal(9 - 3 * craft, InventoryManager.GetInst().m_lItemInventory.Where(i => i.m_iId == 1001).Sum(i => i.m_iCount));
-            Shell.Execute("touch " + Room(6));
+            TouchOnly(Room(6));
             if (craft == 1)
             {
                 // The time is up (a minute passed on both sides): the item is made.
@@ -332,7 +324,7 @@ public class ShelterTests : GameSession
         Assert.Same(own, RoomManager.GetInst().GetRoomFloorData(3).m_dWorkSlotList[1]);
 
         // The first step is bought with ruby, the second waits its time out.
-        Shell.Execute("touch " + Room(3));
+        TouchOnly(Room(3));
         string cure = ROOM_PANEL + "/m_pMutationReuseGrid/LobbyScene_MutationListContent";
         int price = int.Parse(Row<UILabel>(cure + "/SlotState/RubyCureBtn/RubyCount").text);
         int ruby = PlayerManager.GetInst().GetRuby();
@@ -635,7 +627,7 @@ public class ShelterTests : GameSession
 
         // A fight left the gate at 50 of its 100.
         int gold = PlayerManager.GetInst().GetGold();
-        Shell.Execute("touch " + Room(1));
+        TouchOnly(Room(1));
         Shell.Execute("call LobbyScene_RoomPanel.RepairGate");
         int price = 50 * int.Parse(GlobalManager.GetInst().GetConstValue("GATE_REPAIR_PRICE_PER_HP"));
         Assert.Contains(LanguageManager.GetInst().GetText("GATE_REPAIR", price.ToString()), Show(FEEDBACK + "/OkCancelBack"));
@@ -649,7 +641,7 @@ public class ShelterTests : GameSession
         LobbyScene_CharacterUnit unit = Lobby().m_lCharacterUnitList.First(u => u.m_pCharacterOwn.m_iId == (int)rin["srl"]);
         unit.m_isRandomEvent = true;
         int amount = RoomManager.GetInst().GetProductionAmount(RoomManager.GetInst().GetRoomFloorData(4));
-        TouchOnly(unit);
+        TouchOnly(Shell.PathOf(unit.gameObject), unit);
         Shell.Execute("frames 3");
         Assert.Contains(Line(Shell.PathOf(unit.gameObject) + "/m_pTextMesh", "text", "+" + amount + "N"), Show(Shell.PathOf(unit.gameObject)));
         Shell.Execute("wait 3");
@@ -658,7 +650,7 @@ public class ShelterTests : GameSession
         // The lobby's ad box falls; touched and watched, it gives the item its reward shows.
         Lobby().m_pLobbyWebRequest.LobbyRandomAdReNew();
         Shell.Execute("wait 6");
-        Shell.Execute("touch " + Shell.PathOf(Lobby().m_pLobbyRandomAdBoxObj));
+        TouchOnly(Shell.PathOf(Lobby().m_pLobbyRandomAdBoxObj));
         Assert.Contains("SceneController/m_pBoxRewardInfoPanel/Box  sprite lobby_adbox", Show("SceneController/m_pBoxRewardInfoPanel"));
         Shell.Execute("call LobbyScene_BoxRewardInfoPanel.OkBtn");
         Shell.Execute("frames 5");

@@ -23,7 +23,8 @@ public class TutorialTests : GameSession
     /// <summary>Runs the user's command and checks the step the tutorial reached.</summary>
     static void Step(string command, int step)
     {
-        Shell.Execute(command);
+        if (command.StartsWith("touch ")) TouchOnly(command.Substring(6));
+        else Shell.Execute(command);
         Shell.Execute("frames 2");
         Assert.Equal(step, TutorialManager.Instance.GetNowStep());
     }
